@@ -1,5 +1,7 @@
 using Rendazo.DalraNex.DatabaseAccess;
 using Rendazo.DalraNex.DatabaseAccess.UnitOfWorkInterfaces;
+using Rendazo.DalraNex.Services.Interfaces.Prognose;
+using Rendazo.DalraNex.Services.Prognose;
 using Unity;
 
 namespace Rendazo.DalraNex.Services
@@ -19,7 +21,27 @@ namespace Rendazo.DalraNex.Services
             DataProviderContainer.Container = container;
             DataProviderContainer.UnitOfWorkProvider = provider;
             DataProviderContainer.DefaultUnitOfWork = provider.GetUnitOfWork("Default");
+            container.RegisterInstance<IPrognoseCache>(CreatePrognoseCache(DataProviderContainer.DefaultUnitOfWork));
             return container;
+        }
+
+        /// <summary>The forecast with all its workers; they get the unit of work after they are added.</summary>
+        private static PrognoseCache CreatePrognoseCache(IUnitOfWork unitOfWork)
+        {
+            var prognoseCache = new PrognoseCache();
+            prognoseCache.AddWorker(new PrognoseWorkerKontostaende());
+            prognoseCache.AddWorker(new PrognoseWorkerErwartet());
+            prognoseCache.AddWorker(new PrognoseWorkerErwartetUeberfaellig());
+            prognoseCache.AddWorker(new PrognoseWorkerVorgemerkt());
+            prognoseCache.AddWorker(new PrognoseWorkerVorgemerktZukuenftig());
+            prognoseCache.AddWorker(new PrognoseWorkerAnstehend());
+            prognoseCache.AddWorker(new PrognoseWorkerZukuenftig());
+            prognoseCache.AddWorker(new PrognoseWorkerTerminUndDauerauftrag());
+            prognoseCache.AddWorker(new PrognoseWorkerStatischePrognose());
+            prognoseCache.AddWorker(new PrognoseWorkerSteuervorschau());
+            prognoseCache.AddWorker(new PrognoseWorkerBudgetPrognose());
+            prognoseCache.SetUnitOfWork(unitOfWork);
+            return prognoseCache;
         }
 
         /// <summary>Releases the open data file.</summary>

@@ -81,6 +81,7 @@ namespace Rendazo.DalraNex.Services.BuchungsHelper {
                 return true;
             }
             HandleAusgleichsbuchung(splitablePoco);
+            ExistsAusgleichsbuchung(splitablePoco)?.SetHauswaehrungsBetraege();
             // Run after the balancing step so the new or changed balancing entry is part of the
             // sum.
             UpdateBetragHauswaehrung(splitablePoco);

@@ -118,7 +118,7 @@ namespace Rendazo.DalraNex.Services.BuchungsHelper {
             
             if (ausgleichsbuchung != null) {
                 // berechnet die Diff. neu
-                ausgleichsbuchung.Betrag += dif;
+                ausgleichsbuchung.Betrag = ausgleichsbuchung.Betrag.GetValueOrDefault() + dif;
                 // A balancing entry that drops to zero is removed from the repository instead of
                 // kept as a zero split.
                 if (ausgleichsbuchung.Betrag == 0) {

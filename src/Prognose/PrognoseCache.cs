@@ -47,7 +47,7 @@ namespace Rendazo.DalraNex.Services.Prognose
             if (prognoseParameter.PrognoseAsyncFinished == null) { throw new ValueNullException("PrognoseAsyncFinished"); }
             var prog = await InternalGetPrognoseAsync(prognoseParameter).ConfigureAwait(false);
             var progResult = prog;
-            if (prognoseParameter.Dispatcher != null && !prognoseParameter.Dispatcher.CheckAccess()) { await prognoseParameter.Dispatcher.BeginInvoke((Action)(() => prognoseParameter.PrognoseAsyncFinished(prognoseParameter, progResult))); }
+            if (prognoseParameter.Dispatcher != null && !prognoseParameter.Dispatcher.CheckAccess()) { await prognoseParameter.Dispatcher.BeginInvoke((Action)(() => prognoseParameter.PrognoseAsyncFinished(prognoseParameter, progResult))).Task; }
             else { prognoseParameter.PrognoseAsyncFinished(prognoseParameter, progResult); }
         }
 
@@ -277,6 +277,7 @@ namespace Rendazo.DalraNex.Services.Prognose
                 // The worker gets a back reference so it can report changes through
                 // WorkerDataChanged.
                 worker.PrognoseCache = this;
+                if (_unitOfWork != null) { worker.UnitOfWork = _unitOfWork; }
             }
             else if (Workers[prognoseType] != worker) { throw new TypeAlreadyRelatedToOtherWorkerException(); }
 
@@ -313,8 +314,7 @@ namespace Rendazo.DalraNex.Services.Prognose
         public void SetUnitOfWork(IUnitOfWork unitOfWork)
         {
             _unitOfWork = unitOfWork;
-            // Only workers registered at this point get the unit of work. AddWorker does not pass
-            // it on to workers added later.
+            // Workers added later get it from AddWorker.
             foreach (var cache in Workers.Values) { cache.UnitOfWork = unitOfWork; }
         }
 

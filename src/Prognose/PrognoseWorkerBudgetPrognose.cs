@@ -141,14 +141,14 @@ namespace Rendazo.DalraNex.Services.Prognose {
       foreach(var prognoseBuchung in buchungenToSubstract) {
         if(prognoseBuchung.AuswertungBuchung.Valuta >= budgetPrgnoseTimeframe.Von &&
             prognoseBuchung.AuswertungBuchung.Valuta <= budgetPrgnoseTimeframe.Bis) {
-          buchungBudgetUnrelevant.Betrag -= prognoseBuchung.Betrag.GetValueOrDefault();
-          buchungBudgetUnrelevant.BetragHauswaehrung -= prognoseBuchung.Betrag.GetValueOrDefault();
+          buchungBudgetUnrelevant.Betrag -= prognoseBuchung.BetragHauswaehrung.GetValueOrDefault();
+          buchungBudgetUnrelevant.BetragHauswaehrung -= prognoseBuchung.BetragHauswaehrung.GetValueOrDefault();
           // A booking without a Termin gives null here, so it reduces only the first entry and
           // never this one.
           if(prognoseBuchung.AuswertungBuchung?.Termin?.IstPlanungsbuchung != null &&
               !prognoseBuchung.AuswertungBuchung.Termin.IstPlanungsbuchung) {
-            buchungBudgetRelevant.Betrag -= prognoseBuchung.Betrag.GetValueOrDefault();
-            buchungBudgetRelevant.BetragHauswaehrung -= prognoseBuchung.Betrag.GetValueOrDefault();
+            buchungBudgetRelevant.Betrag -= prognoseBuchung.BetragHauswaehrung.GetValueOrDefault();
+            buchungBudgetRelevant.BetragHauswaehrung -= prognoseBuchung.BetragHauswaehrung.GetValueOrDefault();
           }
         }
       }

@@ -1,0 +1,32 @@
+using System.Collections.Generic;
+using Rendazo.DalraNex.DatabaseAccess.UnitOfWorkInterfaces;
+using Rendazo.DalraNex.Services.Base.Enums;
+
+namespace Rendazo.DalraNex.Services.Interfaces.Prognose
+{
+    /// <summary>The financial forecast: one worker per kind of row.</summary>
+    public interface IPrognoseCache
+    {
+        event PrognoseDataChanged PrognoseDataChanged;
+
+        IEnumerable<IPrognoseBuchung> GetPrognose(PrognoseParameter prognoseParameter);
+
+        void GetPrognoseAsync(PrognoseParameterAsync prognoseParameter);
+
+        bool AnyDataAvailable();
+
+        bool AnyDataAvailable(PrognoseBuchungType prognoseBuchungType);
+
+        void AddWorker(IPrognoseWorker worker);
+
+        void SetUnitOfWork(IUnitOfWork unitOfWork);
+
+        void WorkerDataChanged(PrognoseBuchungType prognoseBuchungType);
+
+        PrognoseBuchungType AllPrognoseBuchungTypes { get; }
+
+        PrognoseBuchungType AllRegisteredPrognoseBuchungTypes { get; }
+
+        void Reset();
+    }
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace Rendazo.DalraNex.Services.Interfaces
+{
+    public class SteuervorschauExternDataEventArgs : EventArgs
+    {
+    }
+}
