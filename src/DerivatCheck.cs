@@ -304,19 +304,19 @@ namespace Rendazo.DalraNex.Services
         {
             List<Buchung> returnList = new List<Buchung>();
 
-            var kategorie1transactions = transactions.Where(b => b.KategorieID1 != 0);
+            var kategorie1transactions = transactions.Where(b => b.KategorieID1.GetValueOrDefault() != 0);
             returnList.AddRange(kategorie1transactions);
 
-            var kategorie2transactions = transactions.Where(b => b.KategorieID2 != 0);
+            var kategorie2transactions = transactions.Where(b => b.KategorieID2.GetValueOrDefault() != 0);
             returnList.AddRange(kategorie2transactions);
 
-            var kategorie3transactions = transactions.Where(b => b.KategorieID3 != 0);
+            var kategorie3transactions = transactions.Where(b => b.KategorieID3.GetValueOrDefault() != 0);
             returnList.AddRange(kategorie3transactions);
 
-            var kategorie4transactions = transactions.Where(b => b.KategorieID4 != 0);
+            var kategorie4transactions = transactions.Where(b => b.KategorieID4.GetValueOrDefault() != 0);
             returnList.AddRange(kategorie4transactions);
 
-            var kategorie5transactions = transactions.Where(b => b.KategorieID5 != 0);
+            var kategorie5transactions = transactions.Where(b => b.KategorieID5.GetValueOrDefault() != 0);
             returnList.AddRange(kategorie5transactions);
 
             return returnList;

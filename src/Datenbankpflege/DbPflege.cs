@@ -241,6 +241,7 @@ namespace Rendazo.DalraNex.Services.Datenbankpflege
                 _args.Utils.StepProgress();
             }
 
+            _args.Utils.ResetUserDaten();
             _args.Utils.EndProgress();
 
             // Silent mode skips the status bar and dialog. The result and counters are still set.

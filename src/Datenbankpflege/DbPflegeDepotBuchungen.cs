@@ -24,8 +24,8 @@ namespace Rendazo.DalraNex.Services.Datenbankpflege
         /// <returns> Ergebnis der Ausführung.</returns>
         public override bool Execute()
         {
-            // Loads every booking into memory. The progress bar is advanced twice here, although
-            // Steps reports 1.
+            // Loads every booking into memory. The progress bar is advanced twice here, as Steps
+            // reports.
             Prepare();
             Args.Utils.StepProgress();
 
@@ -44,7 +44,7 @@ namespace Rendazo.DalraNex.Services.Datenbankpflege
         /// </summary>
         public override int Steps
         {
-            get { return 1; }
+            get { return 2; }
         }
 
         /// <summary>

@@ -92,6 +92,9 @@ namespace Rendazo.DalraNex.Services.Datenbankpflege
             _buchungen = Args.Data.GetData<Buchung>().ToList();
             _termine = Args.Data.GetData<Termin>().ToList();
             _musterkategorien = Args.Data.GetData<KategorieMuster>().ToList();
+            // The tree handed in may come from another unit of work; its own row here is the one
+            // whose categories are renamed and saved.
+            _baum = Args.Data.GetRepository<Baum>().GetById(_baum.BaumID) ?? _baum;
 
             // The preloads make the navigation properties available that the checks read, such as
             // Kategorie1.BaumID and _baum.KategorieSet.

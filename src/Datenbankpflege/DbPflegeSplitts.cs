@@ -76,11 +76,11 @@ namespace Rendazo.DalraNex.Services.Datenbankpflege {
     }
 
     /// <summary>
-    /// Must equal the number of StepProgress calls in Execute (nine), or the progress display will
+    /// Must equal the number of StepProgress calls in Execute (eleven), or the progress display will
     /// be off.
     /// </summary>
     public override int Steps {
-      get { return 9; }
+      get { return 11; }
     }
 
     private void Prepare() {
@@ -119,8 +119,8 @@ namespace Rendazo.DalraNex.Services.Datenbankpflege {
       }
 
       foreach(var buchung in _buchungen.Where(b => b.HauptSplit?.Kategorie1 != null && b.HauptSplit.Kategorie1.KategorieID != 1).ToList()) {
-        buchung.KategorieID1 = 1;
-        Args.Utils.LogDb(buchung.BuchungID, "Kategorie auf Splitbuchung geändert", LogDBPflegeTyp.Buchung);
+        buchung.SplittHauptBuchung.KategorieID1 = 1;
+        Args.Utils.LogDb(buchung.SplittHauptBuchung.BuchungID, "Kategorie auf Splitbuchung geändert", LogDBPflegeTyp.Buchung);
         count++;
       }
 
@@ -231,8 +231,8 @@ namespace Rendazo.DalraNex.Services.Datenbankpflege {
       }
 
       foreach(var termin in _termine.Where(t => t.HauptSplit?.Kategorie1 != null && t.HauptSplit.Kategorie1.KategorieID != 1).ToList()) {
-        termin.KategorieID1 = 1;
-        Args.Utils.LogDb(termin.TerminID, "Kategorie auf Splitbuchung geändert", LogDBPflegeTyp.Termin);
+        termin.HauptSplittTermin.KategorieID1 = 1;
+        Args.Utils.LogDb(termin.HauptSplittTermin.TerminID, "Kategorie auf Splitbuchung geändert", LogDBPflegeTyp.Termin);
         count++;
       }
 

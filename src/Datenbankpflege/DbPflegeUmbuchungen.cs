@@ -19,7 +19,7 @@ namespace Rendazo.DalraNex.Services.Datenbankpflege {
     }
 
     public override int Steps {
-      get { return 2; }
+      get { return 1; }
     }
 
     public override bool Execute() {

@@ -5,6 +5,11 @@ namespace Rendazo.DalraNex.Services.LicenseAccess
         DockAnsichtKategorien,
         ZahlungserinnerungBhv,
         SteuerVorauszExtern,
-        MenuAnsichtBrowser
+        MenuAnsichtBrowser,
+        Reports,
+        Export,
+        Kategorien,
+        Onlinecenter,
+        Onlinebanking
     }
 }

@@ -2,6 +2,10 @@ namespace Rendazo.DalraNex.Services.LicenseAccess
 {
     public enum BookingFeatures
     {
-        Auswertungsdatum
+        Auswertungsdatum,
+        Splitbuchung,
+        Umbuchungen,
+        SplittBuchungen = Splitbuchung,
+        UmbuchungsVorlagen = Umbuchungen
     }
 }

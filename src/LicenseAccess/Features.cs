@@ -12,5 +12,25 @@ namespace Rendazo.DalraNex.Services.LicenseAccess
         {
             return false;
         }
+
+        public bool IsAllowed(TransactionTypes feature)
+        {
+            return false;
+        }
+
+        public bool IsAllowed(DashboardFeatures feature)
+        {
+            return false;
+        }
+
+        public bool IsAllowed(BSEFeatures feature)
+        {
+            return false;
+        }
+
+        public bool IsAllowed(AccountTypes feature)
+        {
+            return false;
+        }
     }
 }

@@ -1,0 +1,45 @@
+namespace Rendazo.DalraNex.LetsTrade.Constanten
+{
+    /// <summary>The kinds of banking orders.</summary>
+    public enum TransactionType
+    {
+        NormaleUeberweisung,
+        LoeschAuftrag,
+        DauerLoeschAuftrag,
+        EmpfangeneSepaUeberweisungGutschrift,
+        UmbuchungPostbank,
+        UmbuchungPostbankDatentraeger,
+        InterneUmbuchung,
+        SepaUeberweisungAnlegen,
+        SepaTerminLoeschen,
+        SepaDauerauftragLoeschen,
+        SepaTerminOfflineUeberweisungEinreichen,
+        SepaTerminUeberweisungAnlegen,
+        SepaTerminUeberweisungLoeschen,
+        SepaTerminUeberweisungBearbeiten,
+        DauerTerminBearbeiten,
+        DauerTerminFinanzkommissionseinreichung,
+        SepaTerminOfflineBearbeiten,
+        SepaTerminOfflineEinreichen,
+        DauerBearbeiten,
+        DauerFinanzkommissionseinreichung,
+        SepaDauerauftragAnlegen,
+        SepaDauerBearbeiten,
+        SepaLastschrift,
+        SepaLastschriftBearbeiten,
+        SepaLastschriftLoeschen,
+        LastschriftEinzug,
+        SepaDauerauftragLoeschenRuecklastschrift,
+        SepaTerminLoeschenRuecklastschrift,
+        SepaLastschriftLoeschenRuecklastschrift,
+        SepaRuecklastschriftAnzeigen,
+        SepaRuecklastschriftLoeschen,
+        SepaRuecklastschriftBearbeiten,
+        BankenuebergreifendeSepaEmpfangUeberweisungAnlegen,
+        BankenuebergreifendeSepaEmpfangUeberweisungLoeschen,
+        BankenuebergreifendeSepaEmpfangUeberweisungBearbeiten,
+        BankenuebergreifendeSepaSofortUeberweisungAnlegen,
+        BankenuebergreifendeSepaSofortUeberweisungBearbeiten,
+        BankenuebergreifendeSepaSofortUeberweisungLoeschen
+    }
+}
