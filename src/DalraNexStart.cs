@@ -1,5 +1,7 @@
 using Rendazo.DalraNex.DatabaseAccess;
 using Rendazo.DalraNex.DatabaseAccess.UnitOfWorkInterfaces;
+using Rendazo.DalraNex.Services.Configurations;
+using Rendazo.DalraNex.Services.Configurations.Data;
 using Unity;
 
 namespace Rendazo.DalraNex.Services
@@ -19,6 +21,8 @@ namespace Rendazo.DalraNex.Services
             DataProviderContainer.Container = container;
             DataProviderContainer.UnitOfWorkProvider = provider;
             DataProviderContainer.DefaultUnitOfWork = provider.GetUnitOfWork("Default");
+            UserConfig.CreateInstance();
+            Config.CreateInstance();
             return container;
         }
 

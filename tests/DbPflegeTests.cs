@@ -1,0 +1,381 @@
+using System;
+using System.IO;
+using System.Linq;
+using Rendazo.DalraNex.DatabaseAccess.UnitOfWorkInterfaces;
+using Rendazo.DalraNex.Services.Base.Enums;
+using Rendazo.DalraNex.Services.Datenbankpflege;
+using Rendazo.DalraNex.Services.FileAccess;
+using Rendazo.DalraNex.Services.FileAccess.Interfaces;
+using Rendazo.DalraNex.Services.Interfaces;
+using Rendazo.DalraNex.Services.Interfaces.Prognose;
+using Rendazo.DalraNex.Services.PocoEntities;
+using Unity;
+using Xunit;
+
+namespace Rendazo.DalraNex.Services.Tests
+{
+    /// <summary>Each maintenance step on a data file with the fault it repairs, run and saved as the maintenance run does.</summary>
+    [Collection("Start")]
+    public class DbPflegeTests
+    {
+        private static T Neu<T>(Action<T> werte) where T : PocoBase
+        {
+            var repository = DataProviderContainer.DefaultUnitOfWork.GetRepository<T>();
+            var entity = repository.CreateObject();
+            werte(entity);
+            repository.Add(entity);
+            return entity;
+        }
+
+        private static DbPflegeArgs NeueArgs()
+        {
+            DataProviderContainer.DefaultUnitOfWork.Save();
+            return new DbPflegeArgs(true, DataProviderContainer.UnitOfWorkProvider.GetUnitOfWork("Datenbankpflege", NotificationMethod.WPF));
+        }
+
+        /// <summary>Runs the step, saves it as the maintenance run does and gives back the text log.</summary>
+        private static string Ausfuehren(DbPflegeItem item)
+        {
+            Assert.True(item.Execute());
+            if (item.Args.Data.Changed())
+            {
+                item.Args.Data.Save();
+            }
+            return item.Args.Utils.LogMessage;
+        }
+
+        private static T Gespeichert<T>(int id) where T : PocoBase
+        {
+            return DataProviderContainer.UnitOfWorkProvider.GetUnitOfWork("Pruefung", NotificationMethod.None).GetRepository<T>().GetById(id);
+        }
+
+        private static ILookup<LogDBPflegeTyp, int> Protokoll()
+        {
+            return DataProviderContainer.UnitOfWorkProvider.GetUnitOfWork("Pruefung", NotificationMethod.None)
+                .GetRepository<LogDBPflege>().GetAll().ToLookup(l => l.Typ, l => l.ReferenzID);
+        }
+
+        private class Dateizugriff : IFileAccess
+        {
+            public string Filename { get; set; }
+
+            public IAutoBackup CreateAutoBackup() => new AutoBackup(Filename);
+        }
+
+        [Fact]
+        public void BackupIsMadeAndRemovedAfterACleanRunAndKeptAfterAFailedOne()
+        {
+            using (var data = new TestData())
+            {
+                FileAccessContainer.FileAccess = new Dateizugriff { Filename = data.DataFile };
+                try
+                {
+                    using (var args = NeueArgs())
+                    {
+                        new DbPflegeBackup(args).Execute();
+                        new DbPflegeEinleitung(args).Execute();
+                        Assert.True(File.Exists(args.BackupFileName));
+                        Assert.Equal(File.ReadAllText(data.DataFile), File.ReadAllText(args.BackupFileName));
+                        new DbPflegeBackupDone(args).Execute();
+                        Assert.False(File.Exists(args.BackupFileName));
+                        Assert.Contains("Folgende Prüfungen/Änderungen wurden durchgeführt:", args.Utils.LogMessage);
+
+                        new DbPflegeBackup(args).Execute();
+                        args.ExecuteNOk = 1;
+                        new DbPflegeBackupDone(args).Execute();
+                        Assert.True(File.Exists(args.BackupFileName));
+                        Assert.Contains(args.BackupFileName, args.Utils.LogMessage);
+                    }
+                }
+                finally
+                {
+                    FileAccessContainer.FileAccess = null;
+                }
+            }
+        }
+
+        [Fact]
+        public void PayeeNamesFollowTheAddress()
+        {
+            using (new TestData())
+            {
+                var adresse = Neu<Adresse>(a => a.SpeichernUnter = "Stadtwerke");
+                Neu<Bankverbindung>(b => { b.AdresseID = adresse.AdresseID; b.AlsEmpfaengerVerwenden = true; });
+                var konto = Neu<Konto>(k => k.Kontoname = "Giro");
+                var buchung = Neu<Buchung>(b => { b.Konto = konto; b.Adresse = adresse; b.Empfaenger = "Stadtw."; });
+                var korb = Neu<Ausgangskorb>(k => { k.BuchungID = buchung.BuchungID; k.AkEmpfName = "alt"; });
+                var ohneTankstelle = Neu<VDAutoBenzin>(v => v.TankstelleID = 999);
+                var tankstelle = Neu<VDAutoBenzin>(v => { v.TankstelleID = adresse.AdresseID; v.Tankstelle = "Tanke"; });
+                var ohneAdresse = Neu<VDAutoBenzin>(v => v.AdresseID = 998);
+                var termin = Neu<Termin>(t => { t.EmpfAdresseID = adresse.AdresseID; t.Empfaenger = "alt"; });
+
+                using (var args = NeueArgs())
+                {
+                    var log = Ausfuehren(new DbPflegeEmpfaenger(args));
+                    Assert.Contains("1 Adressen \"Als Empfänger verwenden\"", log);
+                    Assert.Contains("6 Empfängerzuordnungen", log);
+                }
+
+                Assert.True(Gespeichert<Adresse>(adresse.AdresseID).AlsEmpfaengerVerwenden);
+                Assert.Equal("Stadtwerke", Gespeichert<Buchung>(buchung.BuchungID).Empfaenger);
+                Assert.Equal("Stadtwerke", Gespeichert<Ausgangskorb>(korb.AusgangskorbID).AkEmpfName);
+                Assert.Null(Gespeichert<VDAutoBenzin>(ohneTankstelle.VDAutoBenzinID).TankstelleID);
+                Assert.Equal("Stadtwerke", Gespeichert<VDAutoBenzin>(tankstelle.VDAutoBenzinID).Tankstelle);
+                Assert.Null(Gespeichert<VDAutoBenzin>(ohneAdresse.VDAutoBenzinID).AdresseID);
+                Assert.Equal("Stadtwerke", Gespeichert<Termin>(termin.TerminID).Empfaenger);
+                var protokoll = Protokoll();
+                Assert.Equal(new[] { buchung.BuchungID }, protokoll[LogDBPflegeTyp.EmpfaengerZuordnungsPflegeBuchung]);
+                Assert.Equal(3, protokoll[LogDBPflegeTyp.EmpfaengerTankbelege].Count());
+                Assert.Equal(new[] { termin.TerminID }, protokoll[LogDBPflegeTyp.EmpfaengerZuordnungsPflegeTerminen]);
+            }
+        }
+
+        [Fact]
+        public void CategoryTreeKeepsKeineDropsTreeZeroBreaksForeignAndCyclicParentsAndRenumbers()
+        {
+            using (new TestData())
+            {
+                Neu<Kategorie>(k => { k.AllowIdZero = true; k.KategorieID = 0; k.BaumID = 0; k.Kategoriename = "Nichts"; });
+                var wohnen = Neu<Kategorie>(k => { k.BaumID = 1; k.Kategoriename = "Wohnen"; });
+                var miete = Neu<Kategorie>(k => { k.BaumID = 1; k.Kategoriename = "Miete"; k.ParentKategorie = wohnen; });
+                var fremd = Neu<Kategorie>(k => { k.BaumID = 2; k.Kategoriename = "Firma"; });
+                var strom = Neu<Kategorie>(k => { k.BaumID = 1; k.Kategoriename = "Strom"; k.ParentKategorie = fremd; });
+                var e = Neu<Kategorie>(k => { k.BaumID = 1; k.Kategoriename = "E"; });
+                var f = Neu<Kategorie>(k => { k.BaumID = 1; k.Kategoriename = "F"; k.ParentKategorie = e; });
+                e.ParentKategorie = f;
+                var ohneBaum = Neu<Kategorie>(k => { k.BaumID = 0; k.Kategoriename = "Verwaist"; });
+                var buchung = Neu<Buchung>(b => b.KategorieID2 = ohneBaum.KategorieID);
+
+                using (var args = NeueArgs())
+                {
+                    Assert.Contains("4 Überkategoriezuordnungen", Ausfuehren(new DbPflegeParentKategorie(args)));
+                }
+
+                Assert.Equal("Keine", Gespeichert<Kategorie>(0).Kategoriename);
+                Assert.Null(Gespeichert<Kategorie>(ohneBaum.KategorieID));
+                Assert.Equal(0, Gespeichert<Buchung>(buchung.BuchungID).KategorieID2);
+                Assert.Null(Gespeichert<Kategorie>(strom.KategorieID).ParentKategorieID);
+                Assert.Null(Gespeichert<Kategorie>(e.KategorieID).ParentKategorieID);
+                Assert.Equal(e.KategorieID, Gespeichert<Kategorie>(f.KategorieID).ParentKategorieID);
+                var oben = Gespeichert<Kategorie>(wohnen.KategorieID);
+                var unten = Gespeichert<Kategorie>(miete.KategorieID);
+                Assert.True(oben.TrieCodeLeftID < unten.TrieCodeLeftID && unten.TrieCodeRightID < oben.TrieCodeRightID);
+                Assert.True(Gespeichert<Kategorie>(strom.KategorieID).TrieCodeLeftID > oben.TrieCodeRightID);
+                Assert.Equal(new[] { strom.KategorieID, e.KategorieID },
+                    Protokoll()[LogDBPflegeTyp.GTLogDBDatabaseMaintenanceTypeCategoryDeleted].OrderBy(i => i));
+            }
+        }
+
+        [Fact]
+        public void CategoriesOfAnotherTreeAreMappedByNameAndFixedTreeNamesRestored()
+        {
+            using (new TestData())
+            {
+                Neu<Kategorie>(k => { k.AllowIdZero = true; k.KategorieID = 0; k.BaumID = 0; k.Kategoriename = "Keine"; });
+                var privat = Neu<Baum>(b => { b.BaumID = 1; b.Baumbezeichnung = "Privat"; });
+                var steuer = Neu<Baum>(b => { b.BaumID = 3; b.Baumbezeichnung = "Steuer"; b.Typ = (int)CategoryTreeType.Steuer; });
+                var auto = Neu<Kategorie>(k => { k.BaumID = 1; k.Kategoriename = "Auto"; });
+                var autoFremd = Neu<Kategorie>(k => { k.BaumID = 2; k.Kategoriename = "Auto"; });
+                var reisen = Neu<Kategorie>(k => { k.BaumID = 2; k.Kategoriename = "Reisen"; });
+                var werbung = Neu<Kategorie>(k => { k.BaumID = 3; k.Ident = 7; k.Kategoriename = "Werbungskostn"; });
+                Neu<KategorieMuster>(m => { m.Typ = (int)CategoryTreeType.Steuer; m.Ident = 7; m.Kategoriename = "Werbungskosten"; });
+                var b1 = Neu<Buchung>(b => b.KategorieID1 = autoFremd.KategorieID);
+                var b2 = Neu<Buchung>(b => b.KategorieID1 = reisen.KategorieID);
+                var termin = Neu<Termin>(t => t.KategorieID1 = autoFremd.KategorieID);
+
+                using (var args = NeueArgs())
+                {
+                    // The trees come from the default unit of work, as the tree manager hands them out.
+                    Assert.Contains("3 Kategoriezuordnungen (Privat)", Ausfuehren(new DbPflegeKategorie(args, privat)));
+                    Assert.Contains("1 Kategoriezuordnungen (Steuer)", Ausfuehren(new DbPflegeKategorie(args, steuer)));
+                }
+
+                Assert.Equal(auto.KategorieID, Gespeichert<Buchung>(b1.BuchungID).KategorieID1);
+                Assert.Equal(0, Gespeichert<Buchung>(b2.BuchungID).KategorieID1);
+                Assert.Equal(auto.KategorieID, Gespeichert<Termin>(termin.TerminID).KategorieID1);
+                Assert.Equal("Werbungskosten", Gespeichert<Kategorie>(werbung.KategorieID).Kategoriename);
+                Assert.False(DataProviderContainer.DefaultUnitOfWork.Changed());
+                var protokoll = Protokoll();
+                Assert.Equal(new[] { b1.BuchungID, b2.BuchungID }, protokoll[LogDBPflegeTyp.Buchungen].OrderBy(i => i));
+                Assert.Equal(new[] { termin.TerminID }, protokoll[LogDBPflegeTyp.Zahlungsverwaltung]);
+                Assert.Equal(new[] { werbung.KategorieID }, protokoll[LogDBPflegeTyp.Kategorien]);
+            }
+        }
+
+        [Fact]
+        public void OrphanBookingsGoBalancesAreRecalculatedAndSplitPartsGetHomeAmounts()
+        {
+            using (new TestData())
+            {
+                var konto = Neu<Konto>(k => { k.Kontoname = "Giro"; k.Kontostand = 5; });
+                Neu<Buchung>(b => { b.Konto = konto; b.Betrag = 10; });
+                var ohneKonto = Neu<Buchung>(b => b.Betrag = 99);
+                var depot = Neu<Buchung>(b => { b.Betrag = 7; b.BuchungstypEnum = BuchungsTyp.Depotbuchung; });
+                var ohneKorb = Neu<Buchung>(b => { b.Konto = konto; b.Betrag = 40; b.BuchungstypEnum = BuchungsTyp.Terminbuchung; });
+                var mitKorb = Neu<Buchung>(b => { b.Konto = konto; b.Betrag = 50; b.BuchungstypEnum = BuchungsTyp.Terminbuchung; });
+                Neu<Ausgangskorb>(a => a.BuchungID = mitKorb.BuchungID);
+                var haupt = Neu<Buchung>(b => { b.Konto = konto; b.Betrag = 30; });
+                var teil = Neu<Buchung>(b => { b.Konto = konto; b.Betrag = 30; b.Kurs = 2; b.SplittHauptBuchung = haupt; });
+
+                using (var args = NeueArgs())
+                {
+                    var log = Ausfuehren(new DbPflegeKonten(args));
+                    Assert.Contains("1 Fehlerhafte Terminbuchungen", log);
+                    Assert.Contains("2 Kontenzuordnungen/Kontostände", log);
+                }
+
+                Assert.Null(Gespeichert<Buchung>(ohneKonto.BuchungID));
+                Assert.Null(Gespeichert<Buchung>(ohneKorb.BuchungID));
+                Assert.NotNull(Gespeichert<Buchung>(depot.BuchungID));
+                Assert.NotNull(Gespeichert<Buchung>(mitKorb.BuchungID));
+                Assert.Equal(40, Gespeichert<Konto>(konto.KontoID).Kontostand);
+                Assert.Equal(15, Gespeichert<Buchung>(teil.BuchungID).BetragHauswaehrung);
+                var protokoll = Protokoll();
+                Assert.Equal(new[] { ohneKonto.BuchungID, ohneKorb.BuchungID },
+                    protokoll[LogDBPflegeTyp.GTLogDBDatabaseMaintenanceTypeBookingDeleted].OrderBy(i => i));
+                Assert.Equal(new[] { konto.KontoID }, protokoll[LogDBPflegeTyp.GTLogDBDatabaseMaintenanceTypeBookingUpdated]);
+            }
+        }
+
+        private class Caches : IPrognoseCache, IDepotBuchungenCache
+        {
+            public string Aufrufe = "";
+
+            public void Reset() => Aufrufe += "Reset;";
+
+            public void Start() => Aufrufe += "Start;";
+
+            public void Stop() => Aufrufe += "Stop;";
+        }
+
+        [Fact]
+        public void RulesCountZeroWithoutRulesModuleAndCachesAreReset()
+        {
+            using (var data = new TestData())
+            {
+                using (var args = NeueArgs())
+                {
+                    Assert.Contains("0 Regeln wurden geprüft", Ausfuehren(new DbPflegeRegeln(args)));
+                }
+
+                var caches = new Caches();
+                data.Container.RegisterInstance<IPrognoseCache>(caches);
+                data.Container.RegisterInstance<IDepotBuchungenCache>(caches);
+                using (var args = NeueArgs())
+                {
+                    Assert.Contains("Caches für Depot und Prognose wurden zurückgesetzt", Ausfuehren(new DbPflegeCache(args)));
+                }
+                Assert.Equal("Reset;Stop;Reset;Start;", caches.Aufrufe);
+            }
+        }
+
+        [Fact]
+        public void BuiltInDocumentTypesAndKeywordsAreRestoredAndUnfiledDocumentsFiled()
+        {
+            using (new TestData())
+            {
+                Neu<DokumentArt>(a => { a.SysID = 1; a.Name = "Auszüge"; a.SysFlags = 11; });
+                var ordner = Neu<DokumentOrdner>(o => { o.Name = "Dokumente"; o.LeftID = 1; o.RightID = 2; });
+                ordner.ParentFolder = ordner.DokumentOrdnerID;
+                var abgelegt = Neu<Dokument>(d => { });
+                Neu<DokumentInOrdner>(d => { d.Dokument = abgelegt; d.DokumentOrdner = ordner; });
+                var dokument = Neu<Dokument>(d => { });
+
+                using (var args = NeueArgs())
+                {
+                    Assert.Contains("10 Dokumentprüfung", Ausfuehren(new DbPflegeDokumente(args)));
+                }
+
+                var uow = DataProviderContainer.UnitOfWorkProvider.GetUnitOfWork("Pruefung", NotificationMethod.None);
+                Assert.Equal("Auszüge", uow.GetRepository<DokumentArt>().Single(a => a.SysID == 1).Name);
+                var mandat = uow.GetRepository<DokumentArt>().Single(a => a.SysID == 2);
+                Assert.Equal(new[] { "SEPA-Mandat", "19" }, new[] { mandat.Name, mandat.SysFlags.ToString() });
+                var keywords = uow.GetRepository<Keyword>().ToDictionary(k => k.SysID);
+                Assert.Equal(2, keywords[4].Datentyp);
+                Assert.Equal(new[] { "1-1", "1-2", "2-3", "2-4" }, uow.GetRepository<KeywordDokumentArt>()
+                    .Select(z => uow.GetRepository<DokumentArt>().GetById(z.DokumentArtID).SysID + "-" + uow.GetRepository<Keyword>().GetById(z.KeywordID).SysID)
+                    .OrderBy(s => s));
+                var neu = uow.GetRepository<DokumentOrdner>().Single(o => o.Name == "Dokumente ohne Zuordnung");
+                Assert.Equal(new[] { ordner.DokumentOrdnerID, 3, 4, 4 }, new[] { neu.ParentFolder, neu.LeftID, neu.RightID, uow.GetRepository<DokumentOrdner>().GetById(ordner.DokumentOrdnerID).RightID });
+                Assert.Equal(neu.DokumentOrdnerID, uow.GetRepository<Dokument>().GetById(dokument.DokumentID).DokumentInOrdners.Single().DokumentOrdnerID);
+                var protokoll = Protokoll();
+                Assert.Equal(new[] { mandat.DokumentArtID }, protokoll[LogDBPflegeTyp.DokumentArtErstellt]);
+                Assert.Equal(4, protokoll[LogDBPflegeTyp.DokumentKeywordErstellt].Count());
+                Assert.Equal(4, protokoll[LogDBPflegeTyp.DokumentKeywordZuordnungErstellt].Count());
+            }
+        }
+
+        [Fact]
+        public void TransferLinksAreMadeToAgree()
+        {
+            using (new TestData())
+            {
+                var a = Neu<Buchung>(b => { b.KontoID = 1; b.GegenkontoID = 2; });
+                var b1 = Neu<Buchung>(b => { b.KontoID = 2; b.GegenkontoID = 1; });
+                a.GegenBuchungID = b1.BuchungID;
+                var c = Neu<Buchung>(b => { b.KontoID = 1; b.GegenBuchungID = 999; });
+                var d = Neu<Buchung>(b => { b.KontoID = 1; b.GegenkontoID = 2; });
+                var e = Neu<Buchung>(b => { b.KontoID = 2; b.GegenkontoID = 5; b.GegenBuchungID = d.BuchungID; });
+                d.GegenBuchungID = e.BuchungID;
+                var f = Neu<Buchung>(b => { b.KontoID = 1; b.GegenBuchungID = e.BuchungID; });
+
+                using (var args = NeueArgs())
+                {
+                    Assert.Contains("4 Umbuchungen", Ausfuehren(new DbPflegeUmbuchungen(args)));
+                }
+
+                Assert.Equal(a.BuchungID, Gespeichert<Buchung>(b1.BuchungID).GegenBuchungID);
+                Assert.Null(Gespeichert<Buchung>(c.BuchungID).GegenBuchungID);
+                Assert.Equal(1, Gespeichert<Buchung>(e.BuchungID).GegenkontoID);
+                Assert.Null(Gespeichert<Buchung>(f.BuchungID).GegenBuchungID);
+                Assert.Equal(4, Protokoll()[LogDBPflegeTyp.Umbuchung].Count());
+            }
+        }
+
+        [Fact]
+        public void BudgetRowsWithoutReferenceAreDeleted()
+        {
+            using (new TestData())
+            {
+                var detail = Neu<BudgetDetail>(d => { });
+                var zuordnung = Neu<BudgetZuordnung>(z => { });
+                var halb = Neu<BudgetZuordnung>(z => z.KategorieID = 4);
+                var leer = Neu<Budget>(b => { });
+                var budget = Neu<Budget>(b => { });
+                Neu<BudgetDetail>(d => d.BudgetID = budget.BudgetID);
+
+                using (var args = NeueArgs())
+                {
+                    Assert.Contains("3 Datenbanksätze ohne Bezug gelöscht", Ausfuehren(new DbPflegeLeichen(args)));
+                }
+
+                Assert.Null(Gespeichert<BudgetDetail>(detail.BudgetDetailID));
+                Assert.Null(Gespeichert<BudgetZuordnung>(zuordnung.BudgetZuordnungID));
+                Assert.NotNull(Gespeichert<BudgetZuordnung>(halb.BudgetZuordnungID));
+                Assert.Null(Gespeichert<Budget>(leer.BudgetID));
+                Assert.NotNull(Gespeichert<Budget>(budget.BudgetID));
+                Assert.Equal(new[] { leer.BudgetID }, Protokoll()[LogDBPflegeTyp.GTLogDBDatabaseMaintenanceTypeBudgetDeleted]);
+            }
+        }
+
+        [Fact]
+        public void BookingsOfSecuritiesDepotsAreDeleted()
+        {
+            using (new TestData())
+            {
+                var depot = Neu<Konto>(k => k.KontotypID = Kontotyp.Wertpapier);
+                var giro = Neu<Konto>(k => k.KontotypID = 101);
+                var depotBuchung = Neu<Buchung>(b => b.Konto = depot);
+                var giroBuchung = Neu<Buchung>(b => b.Konto = giro);
+
+                using (var args = NeueArgs())
+                {
+                    Assert.Contains("1 Depotbuchungen", Ausfuehren(new DbPflegeDepotBuchungen(args)));
+                }
+
+                Assert.Null(Gespeichert<Buchung>(depotBuchung.BuchungID));
+                Assert.NotNull(Gespeichert<Buchung>(giroBuchung.BuchungID));
+            }
+        }
+    }
+}
