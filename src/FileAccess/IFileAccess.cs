@@ -5,8 +5,5 @@ namespace Rendazo.DalraNex.Services.FileAccess
     {
         /// <summary>The full path of the open data file.</summary>
         string Filename { get; }
-
-        /// <summary>A backup of the open data file.</summary>
-        Interfaces.IAutoBackup CreateAutoBackup();
     }
 }
