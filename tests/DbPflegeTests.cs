@@ -4,8 +4,6 @@ using System.Linq;
 using Rendazo.DalraNex.DatabaseAccess.UnitOfWorkInterfaces;
 using Rendazo.DalraNex.Services.Base.Enums;
 using Rendazo.DalraNex.Services.Datenbankpflege;
-using Rendazo.DalraNex.Services.FileAccess;
-using Rendazo.DalraNex.Services.FileAccess.Interfaces;
 using Rendazo.DalraNex.Services.Interfaces;
 using Rendazo.DalraNex.Services.Interfaces.Prognose;
 using Rendazo.DalraNex.Services.PocoEntities;
@@ -55,42 +53,26 @@ namespace Rendazo.DalraNex.Services.Tests
                 .GetRepository<LogDBPflege>().GetAll().ToLookup(l => l.Typ, l => l.ReferenzID);
         }
 
-        private class Dateizugriff : IFileAccess
-        {
-            public string Filename { get; set; }
-
-            public IAutoBackup CreateAutoBackup() => new AutoBackup(Filename);
-        }
-
         [Fact]
         public void BackupIsMadeAndRemovedAfterACleanRunAndKeptAfterAFailedOne()
         {
             using (var data = new TestData())
+            using (var args = NeueArgs())
             {
-                FileAccessContainer.FileAccess = new Dateizugriff { Filename = data.DataFile };
-                try
-                {
-                    using (var args = NeueArgs())
-                    {
-                        new DbPflegeBackup(args).Execute();
-                        new DbPflegeEinleitung(args).Execute();
-                        Assert.True(File.Exists(args.BackupFileName));
-                        Assert.Equal(File.ReadAllText(data.DataFile), File.ReadAllText(args.BackupFileName));
-                        new DbPflegeBackupDone(args).Execute();
-                        Assert.False(File.Exists(args.BackupFileName));
-                        Assert.Contains("Folgende Prüfungen/Änderungen wurden durchgeführt:", args.Utils.LogMessage);
+                new DbPflegeBackup(args).Execute();
+                new DbPflegeEinleitung(args).Execute();
+                Assert.True(File.Exists(args.BackupFileName));
+                Assert.Equal(File.ReadAllText(data.DataFile), File.ReadAllText(args.BackupFileName));
+                new DbPflegeBackupDone(args).Execute();
+                Assert.False(File.Exists(args.BackupFileName));
+                Assert.Contains("Folgende Prüfungen/Änderungen wurden durchgeführt:", args.Utils.LogMessage);
 
-                        new DbPflegeBackup(args).Execute();
-                        args.ExecuteNOk = 1;
-                        new DbPflegeBackupDone(args).Execute();
-                        Assert.True(File.Exists(args.BackupFileName));
-                        Assert.Contains(args.BackupFileName, args.Utils.LogMessage);
-                    }
-                }
-                finally
-                {
-                    FileAccessContainer.FileAccess = null;
-                }
+                new DbPflegeBackup(args).Execute();
+                args.ExecuteNOk = 1;
+                new DbPflegeBackupDone(args).Execute();
+                Assert.True(File.Exists(args.BackupFileName));
+                Assert.Contains(args.BackupFileName, args.Utils.LogMessage);
+                File.Delete(args.BackupFileName);
             }
         }
 
