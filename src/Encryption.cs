@@ -135,6 +135,11 @@ namespace Rendazo.DalraNex.Services
         {
             try
             {
+                if (string.IsNullOrEmpty(key))
+                {
+                    key = KeyDb;
+                }
+
                 var rc4 = new Rc4Encryption();
 
                 return rc4.Decrypt(dataToDecrypt, key);
