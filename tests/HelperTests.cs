@@ -1,0 +1,53 @@
+using System;
+using Rendazo.DalraNex.Services.Classes;
+using Xunit;
+
+namespace Rendazo.DalraNex.Services.Tests
+{
+    public class HelperTests
+    {
+        [Fact]
+        public void PinAndDataRoundTripWithTheDefaultKey()
+        {
+            var encryption = new Encryption();
+            var pin = encryption.EncryptPin("12345");
+            Assert.Equal("12345", encryption.DecryptPin(pin));
+            Assert.NotEqual(pin, encryption.EncryptPin("12345"));
+            Assert.Equal(string.Empty, encryption.DecryptPin(encryption.EncryptPin(string.Empty)));
+            var langePin = new string('7', 30);
+            Assert.Equal(langePin, encryption.DecryptPin(encryption.EncryptPin(langePin)));
+
+            var daten = encryption.EncryptData("Überweisung an Müller");
+            Assert.NotEqual("Überweisung an Müller", daten);
+            Assert.Equal("Überweisung an Müller", encryption.DecryptData(daten));
+            Assert.Equal(string.Empty, encryption.EncryptData(string.Empty));
+        }
+
+        [Fact]
+        public void DataNeedsItsOwnKeyAndBadCipherTextGivesEmpty()
+        {
+            var geheim = Encryption.EncryptByRc4("Kontonummer 1234", "Schluessel");
+            Assert.Equal("Kontonummer 1234", Encryption.DecryptByRc4(geheim, "Schluessel"));
+            Assert.NotEqual("Kontonummer 1234", Encryption.DecryptByRc4(geheim, "Anderer"));
+            Assert.Equal(string.Empty, Encryption.DecryptByRc4("kein Chiffrat", "Schluessel"));
+        }
+
+        [Fact]
+        public void PanelSettingsRoundTripThroughXml()
+        {
+            var setting = new PanelSetting();
+            setting.BerichtIntSettings.AddRange(new[] { 3, 1 });
+            setting.BerichtIntSettings2.Add(7);
+            setting.BerichtStringSettings.Add("Größe & Währung");
+            setting.BerichtDateTimeSettings.Add(new DateTime(2022, 12, 31, 8, 15, 0));
+
+            var wieder = PanelSetting.Deserialize(setting.Serialize());
+
+            Assert.Equal(new[] { 3, 1 }, wieder.BerichtIntSettings);
+            Assert.Equal(new[] { 7 }, wieder.BerichtIntSettings2);
+            Assert.Equal(new[] { "Größe & Währung" }, wieder.BerichtStringSettings);
+            Assert.Equal(new[] { new DateTime(2022, 12, 31, 8, 15, 0) }, wieder.BerichtDateTimeSettings);
+            Assert.Throws<InvalidOperationException>(() => PanelSetting.Deserialize("<kein xml"));
+        }
+    }
+}
