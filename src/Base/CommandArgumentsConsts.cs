@@ -24,5 +24,8 @@ namespace Rendazo.DalraNex.Services.Base
         public const string ShowPdfPreviewOptions = "ShowPdfPreviewOptions";
         public const string DisableUpdateService = "DisableUpdateService";
         public const string MobseServer = "MobseServer";
+        public const string MobseUseTestServer = "MobseUseTestServer";
+        public const string InfoCenterTest = "InfoCenterTest";
+        public const string BetaEnte = "BetaEnte";
     }
 }
