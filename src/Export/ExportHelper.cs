@@ -327,7 +327,7 @@ namespace Rendazo.DalraNex.Services.Export
             try
             {
                 var fileInfo = new FileInfo(path);
-                stream = fileInfo.Open(FileMode.Open, FileAccess.ReadWrite, FileShare.None);
+                stream = fileInfo.Open(FileMode.Open, System.IO.FileAccess.ReadWrite, FileShare.None);
             }
             catch (IOException)
             {

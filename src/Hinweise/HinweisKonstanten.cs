@@ -1,0 +1,21 @@
+namespace Rendazo.DalraNex.Services.Hinweise
+{
+    /// <summary>The ids of the notices the program shows.</summary>
+    public static class HinweisKonstanten
+    {
+        /// <summary>The file is open in another program.</summary>
+        public const int HDateiBereitsGeoeffnet = 20;
+
+        /// <summary>The file could not be written (file name as text).</summary>
+        public const int HFehlerExcelSpeichern = 21;
+
+        /// <summary>Saving failed.</summary>
+        public const int HSpeichernFehler = 22;
+
+        /// <summary>Asks whether the document just made is to be opened (yes/no).</summary>
+        public const int HErstelltesDokumentOeffnen = 23;
+
+        /// <summary>The file could not be opened (file name as text).</summary>
+        public const int HFehlerDateiOeffnen = 24;
+    }
+}
