@@ -1,5 +1,7 @@
 using Rendazo.DalraNex.DatabaseAccess;
 using Rendazo.DalraNex.DatabaseAccess.UnitOfWorkInterfaces;
+using Rendazo.DalraNex.Services.Configurations;
+using Rendazo.DalraNex.Services.Configurations.Data;
 using Unity;
 
 namespace Rendazo.DalraNex.Services
@@ -14,6 +16,8 @@ namespace Rendazo.DalraNex.Services
         public static IUnityContainer Open(string dataFile)
         {
             Close();
+            UserConfig.CreateInstance();
+            Config.CreateInstance();
             var provider = new UnitOfWorkProvider(XmlDataStore.Open(dataFile));
             var container = new UnityContainer();
             DataProviderContainer.Container = container;

@@ -1,11 +1,54 @@
 using System;
+using System.IO;
 using Rendazo.DalraNex.Services.Classes;
 using Xunit;
 
 namespace Rendazo.DalraNex.Services.Tests
 {
+    [Collection("Start")]
     public class HelperTests
     {
+        [Fact]
+        public void PaymentTextIsCleanedForSepaAndOtherTransfers()
+        {
+            var remover = new SpecialCharacterRemover();
+            const string text = "ÖL für Jürgen & Café (Rg. 7) #1";
+            Assert.Equal("OEL fuer Juergen  Cafe (Rg. 7) 1", remover.ErsetzeSonderzeichen(text, 140, true));
+            Assert.Equal("OEL fuer Juergen & Cafe Rg. 7 1", remover.ErsetzeSonderzeichen(text, 140, false));
+            Assert.Equal("Stras", remover.ErsetzeSonderzeichen("Straße", 5, true));
+            Assert.Equal(string.Empty, remover.ErsetzeSonderzeichen(string.Empty, 140, true));
+            Assert.Null(remover.ErsetzeSonderzeichen(null, 140, false));
+
+            Assert.True(remover.ContainsSonderzeichen("Müller"));
+            Assert.False(remover.ContainsSonderzeichen(new[] { string.Empty, null, "Mueller (Rg. 5)" }));
+            Assert.True(remover.ContainsSonderzeichen(new[] { "Miete", "Rg. #5" }));
+            Assert.Equal("IBANDE1234", remover.EntferneSonderzeichen("IBAN: DE12-34"));
+        }
+
+        [Fact]
+        public void ConstantsTakeTheirDefaultsWhenTheCommandLineLacksTheSwitches()
+        {
+            Assert.Equal(3, DalraNexKonstanten.PreloadWorkers);
+            Assert.Equal(99, DalraNexKonstanten.PerformanceMaxThreads);
+            Assert.Equal(10, DalraNexKonstanten.DbReorgEachXxClose);
+            Assert.True(DalraNexKonstanten.UseNumericArgumentOnAxisX);
+            Assert.False(DalraNexKonstanten.PerformanceLog);
+            Assert.False(DalraNexKonstanten.DebugZe);
+            Assert.Equal(string.Empty, DalraNexKonstanten.MobseServer);
+        }
+
+        [Fact]
+        public void FileDialogRemembersAnExistingFolderOnly()
+        {
+            using (var data = new TestData())
+            {
+                FileDialog.InitialDir = data.Folder;
+                Assert.Equal(data.Folder, FileDialog.InitialDir);
+                FileDialog.InitialDir = Path.Combine(data.Folder, "fehlt");
+                Assert.Equal(SpecialFolders.GetMyDocumentsDirectory(), FileDialog.InitialDir);
+            }
+        }
+
         [Fact]
         public void PinAndDataRoundTripWithTheDefaultKey()
         {
