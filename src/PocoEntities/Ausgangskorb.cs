@@ -17,6 +17,8 @@ namespace Rendazo.DalraNex.Services.PocoEntities
 
         public int? BuchungID { get; set; }
 
+        public string AkEmpfName { get; set; }
+
         public Buchung Buchung
         {
             get => GetEntity(BuchungID, _buchung);
@@ -25,6 +27,11 @@ namespace Rendazo.DalraNex.Services.PocoEntities
                 _buchung = value;
                 BuchungID = value?.BuchungID;
             }
+        }
+
+        public static void PreloadDataAndAllNavigationSets(IUnitOfWork uow)
+        {
+            uow.GetRepository<Ausgangskorb>().GetAll();
         }
     }
 }

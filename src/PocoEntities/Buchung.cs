@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel.DataAnnotations.Schema;
 using System.Linq;
 using Rendazo.DalraNex.DatabaseAccess.UnitOfWorkInterfaces;
 using Rendazo.DalraNex.Services.Base.Enums;
@@ -15,11 +14,11 @@ namespace Rendazo.DalraNex.Services.PocoEntities
 
         private Konto _konto;
         private Konto _gegenKonto;
-        private Adresse _adresse;
         private Termin _termin;
-        private Buchung _hauptSplit;
-        private readonly Kategorie[] _kategorien = new Kategorie[5];
         private DateTime? _auswertungsdatum;
+        private Adresse _adresse;
+        private Buchung _splittHauptBuchung;
+        private readonly Kategorie[] _kategorien = new Kategorie[5];
 
         public int BuchungID { get; set; }
 
@@ -27,10 +26,16 @@ namespace Rendazo.DalraNex.Services.PocoEntities
 
         public decimal? Betrag { get; set; }
 
+        public decimal BetragHauswaehrung { get; set; }
+
+        public decimal? Kurs { get; set; }
+
         /// <summary>The kind of row: 0 booked, 1 outbox order, 2 expected, 3 future, 4 scheduled (vorgemerkt).</summary>
         public int Buchungstyp { get; set; }
 
         public int? Art { get; set; }
+
+        public string Vorgang { get; set; }
 
         public DateTime Valuta { get; set; }
 
@@ -43,18 +48,17 @@ namespace Rendazo.DalraNex.Services.PocoEntities
             set => _auswertungsdatum = value;
         }
 
-        public decimal BetragHauswaehrung { get; set; }
-
-        /// <summary>Foreign units per home unit; null or 0 for the home currency.</summary>
-        public decimal? Kurs { get; set; }
-
         public decimal? MWSTSatz { get; set; }
 
         public decimal? NettoHauswaehrung { get; set; }
 
         public decimal? MWSTHauswaehrung { get; set; }
 
-        public string Verwendungszweck { get; set; }
+        public string Notiz { get; set; }
+
+        public int SteuerRelevanz { get; set; }
+
+        public int? TerminID { get; set; }
 
         public string Empfaenger { get; set; }
 
@@ -62,26 +66,13 @@ namespace Rendazo.DalraNex.Services.PocoEntities
 
         public string EmpfKontonummer { get; set; }
 
-        public string Notiz { get; set; }
+        public string Verwendungszweck { get; set; }
 
-        public string Vorgang { get; set; }
+        public int? AdresseID { get; set; }
 
         public bool? Legitimiert { get; set; }
 
         public bool? Gelesen { get; set; }
-
-        public int SteuerRelevanz { get; set; }
-
-        public int? GegenkontoID { get; set; }
-
-        public int? GegenBuchungID { get; set; }
-
-        /// <summary>The BuchungID of the main row of a split part, otherwise null.</summary>
-        public int? SplittID { get; set; }
-
-        public int? AdresseID { get; set; }
-
-        public int? TerminID { get; set; }
 
         public int? KategorieID1 { get; set; }
 
@@ -93,19 +84,12 @@ namespace Rendazo.DalraNex.Services.PocoEntities
 
         public int? KategorieID5 { get; set; }
 
-        [NotMapped]
-        public BuchungsTyp BuchungstypEnum
-        {
-            get => (BuchungsTyp)Buchungstyp;
-            set => Buchungstyp = (int)value;
-        }
+        /// <summary>The BuchungID of the split main booking of a split part, else null.</summary>
+        public int? SplittID { get; set; }
 
-        [NotMapped]
-        public Buchungsart ArtEnum
-        {
-            get => (Buchungsart)Art.GetValueOrDefault();
-            set => Art = (int)value;
-        }
+        public int? GegenBuchungID { get; set; }
+
+        public int? GegenkontoID { get; set; }
 
         public Konto Konto
         {
@@ -117,16 +101,6 @@ namespace Rendazo.DalraNex.Services.PocoEntities
             }
         }
 
-        public Konto GegenKonto
-        {
-            get => GetEntity(GegenkontoID, _gegenKonto);
-            set
-            {
-                _gegenKonto = value;
-                GegenkontoID = value?.KontoID;
-            }
-        }
-
         public Adresse Adresse
         {
             get => GetEntity(AdresseID, _adresse);
@@ -134,6 +108,16 @@ namespace Rendazo.DalraNex.Services.PocoEntities
             {
                 _adresse = value;
                 AdresseID = value?.AdresseID;
+            }
+        }
+
+        public Konto GegenKonto
+        {
+            get => GetEntity(GegenkontoID, _gegenKonto);
+            set
+            {
+                _gegenKonto = value;
+                GegenkontoID = value?.KontoID;
             }
         }
 
@@ -148,61 +132,86 @@ namespace Rendazo.DalraNex.Services.PocoEntities
             }
         }
 
-        public Kategorie Kategorie1
+        public Buchung GegenBuchung => GetEntity<Buchung>(GegenBuchungID);
+
+        public Kategorie Kategorie1 { get => GetKategorie(0, KategorieID1); set => KategorieID1 = SetKategorie(0, value); }
+
+        public Kategorie Kategorie2 { get => GetKategorie(1, KategorieID2); set => KategorieID2 = SetKategorie(1, value); }
+
+        public Kategorie Kategorie3 { get => GetKategorie(2, KategorieID3); set => KategorieID3 = SetKategorie(2, value); }
+
+        public Kategorie Kategorie4 { get => GetKategorie(3, KategorieID4); set => KategorieID4 = SetKategorie(3, value); }
+
+        public Kategorie Kategorie5 { get => GetKategorie(4, KategorieID5); set => KategorieID5 = SetKategorie(4, value); }
+
+        public string Kategoriename => Kategorie1?.Kategoriename;
+
+        public string Kategorie2Name => Kategorie2?.Kategoriename ?? "Keine";
+
+        public string Kategorie3Name => Kategorie3?.Kategoriename ?? "Keine";
+
+        public string Kategorie4Name => Kategorie4?.Kategoriename ?? "Keine";
+
+        public string Kategorie5Name => Kategorie5?.Kategoriename ?? "Keine";
+
+        public int KategorieId2NonNull => KategorieID2 ?? 0;
+
+        public int KategorieId3NonNull => KategorieID3 ?? 0;
+
+        public int KategorieId4NonNull => KategorieID4 ?? 0;
+
+        public int KategorieId5NonNull => KategorieID5 ?? 0;
+
+        [System.ComponentModel.DataAnnotations.Schema.NotMapped]
+        public BuchungsTyp BuchungstypEnum
         {
-            get => GetEntity(KategorieID1, _kategorien[0]);
-            set => KategorieID1 = SetKategorie(0, value);
+            get => (BuchungsTyp)Buchungstyp;
+            set => Buchungstyp = (int)value;
         }
 
-        public Kategorie Kategorie2
+        [System.ComponentModel.DataAnnotations.Schema.NotMapped]
+        public Buchungsart ArtEnum
         {
-            get => GetEntity(KategorieID2, _kategorien[1]);
-            set => KategorieID2 = SetKategorie(1, value);
+            get => (Buchungsart)Art.GetValueOrDefault();
+            set => Art = (int)value;
         }
 
-        public Kategorie Kategorie3
+        /// <summary>The split main booking of a split part; setting it makes this booking its part.</summary>
+        public Buchung SplittHauptBuchung
         {
-            get => GetEntity(KategorieID3, _kategorien[2]);
-            set => KategorieID3 = SetKategorie(2, value);
-        }
-
-        public Kategorie Kategorie4
-        {
-            get => GetEntity(KategorieID4, _kategorien[3]);
-            set => KategorieID4 = SetKategorie(3, value);
-        }
-
-        public Kategorie Kategorie5
-        {
-            get => GetEntity(KategorieID5, _kategorien[4]);
-            set => KategorieID5 = SetKategorie(4, value);
-        }
-
-        /// <summary>The parts of this split main row.</summary>
-        public IList<Buchung> SplittBuchungSet => GetSet<Buchung>(b => b.SplittID == BuchungID);
-
-        /// <summary>The outbox entries of this booking.</summary>
-        public IList<Ausgangskorb> AusgangskorbSet => GetSet<Ausgangskorb>(a => a.BuchungID == BuchungID);
-
-        ISplitablePoco ISplitablePoco.HauptSplit
-        {
-            get => GetEntity(SplittID, _hauptSplit);
+            get => GetEntity(SplittID, _splittHauptBuchung);
             set
             {
-                _hauptSplit = (Buchung)value;
-                SplittID = _hauptSplit?.BuchungID;
+                _splittHauptBuchung = value;
+                SplittID = value?.BuchungID;
             }
         }
 
-        IEnumerable<ISplitablePoco> ISplitablePoco.SplitSet => SplittBuchungSet;
+        /// <summary>The split parts of a split main booking.</summary>
+        public ICollection<Buchung> SplittBuchungSet => GetSet<Buchung>(b => b.SplittID == BuchungID);
+
+        /// <summary>The outbox entries of this booking.</summary>
+        public IEnumerable<Ausgangskorb> AusgangskorbSet => GetSet<Ausgangskorb>(a => a.BuchungID == BuchungID);
+
+        public Buchung HauptSplit
+        {
+            get => SplittHauptBuchung;
+            set => SplittHauptBuchung = value;
+        }
+
+        ISplitablePoco ISplitablePoco.HauptSplit
+        {
+            get => SplittHauptBuchung;
+            set => SplittHauptBuchung = (Buchung)value;
+        }
+
+        public IEnumerable<ISplitablePoco> SplitSet => SplittBuchungSet;
 
         public bool IsSplitKategorie => KategorieID1 == SplitKategorieID;
 
         public bool IsUmbuchung => GegenkontoID.HasValue;
 
         public string Kontoname => Konto?.Kontoname;
-
-        public string Kategoriename => Kategorie1?.Kategoriename;
 
         public string GegenbuchungKontoName => GegenKonto?.Kontoname;
 
@@ -214,16 +223,26 @@ namespace Rendazo.DalraNex.Services.PocoEntities
         /// <summary>A stored booking belongs to no forecast kind.</summary>
         public PrognoseBuchungType PrognoseType => PrognoseBuchungType.None;
 
-        /// <summary>Sets the home-currency amount from Betrag and Kurs (home = foreign / Kurs, to the cent).</summary>
+        public static void PreloadDataAndAllNavigationSets(IUnitOfWork uow)
+        {
+            uow.GetRepository<Buchung>().GetAll();
+        }
+
+        /// <summary>Sets the amount in the home currency from Betrag and the rate Kurs (foreign units per home unit).</summary>
         public void SetHauswaehrungsBetraege()
         {
             var betrag = Betrag.GetValueOrDefault();
             BetragHauswaehrung = Kurs.GetValueOrDefault() == 0 ? betrag : Math.Round(betrag / Kurs.Value, 2, MidpointRounding.AwayFromZero);
         }
 
-        private int? SetKategorie(int index, Kategorie kategorie)
+        private Kategorie GetKategorie(int slot, int? id)
         {
-            _kategorien[index] = kategorie;
+            return GetEntity(id, _kategorien[slot]?.KategorieID == id ? _kategorien[slot] : null);
+        }
+
+        private int? SetKategorie(int slot, Kategorie kategorie)
+        {
+            _kategorien[slot] = kategorie;
             return kategorie?.KategorieID;
         }
     }

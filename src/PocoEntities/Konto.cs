@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations.Schema;
 using System.Linq;
 using Rendazo.DalraNex.DatabaseAccess.UnitOfWorkInterfaces;
+using Rendazo.DalraNex.Services.Base.Enums;
 using Rendazo.DalraNex.Services.PocoEntities.Interface;
 
 namespace Rendazo.DalraNex.Services.PocoEntities
@@ -68,6 +69,10 @@ namespace Rendazo.DalraNex.Services.PocoEntities
 
         public bool IsDepot => KontotypID == 401 || KontotypID == 402 || KontotypID == 501;
 
+        public bool IsOnlineKonto => OnlineZugang > 0;
+
+        public bool IsWertpapierDepot => KontotypID == Kontotyp.Wertpapier;
+
         /// <summary>An online account whose program balance differs from the bank balance.</summary>
         public bool KontostandAbweichung => OnlineZugang > 0 && Kontostand.GetValueOrDefault() != Bankkontostand.GetValueOrDefault();
 
@@ -90,6 +95,21 @@ namespace Rendazo.DalraNex.Services.PocoEntities
             return BuchungKontoIDSet
                 .Where(b => !b.SplittID.HasValue && b.Valuta.Date <= datum.Date
                             && (b.Buchungstyp == 0 || mitErwarteten && b.Buchungstyp == 2 || mitVorgemerkten && b.Buchungstyp == 4 || mitZukuenftigen && b.Buchungstyp == 3))
+                .Sum(b => b.Betrag.GetValueOrDefault());
+        }
+
+        public static void PreloadDataAndAllNavigationSets(IUnitOfWork uow)
+        {
+            uow.GetRepository<Konto>().GetAll();
+        }
+
+        /// <summary>
+        /// Sets Kontostand to the sum of the account's bookings that are booked on it; split parts are left out,
+        /// their main booking carries the total. Nothing is saved.
+        /// </summary>
+        public void CalculateAccountBalance(bool speichern)
+        {
+            Kontostand = BuchungKontoIDSet.Where(b => b.BuchungstypEnum == BuchungsTyp.Konto && b.SplittID == null)
                 .Sum(b => b.Betrag.GetValueOrDefault());
         }
     }

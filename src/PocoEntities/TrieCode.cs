@@ -3,18 +3,19 @@ using System.Linq;
 
 namespace Rendazo.DalraNex.Services.PocoEntities
 {
-    /// <summary>Nested-set codes along the category trees.</summary>
+    /// <summary>The nested-set codes of the category trees.</summary>
     public static class TrieCode
     {
         /// <summary>
-        /// Numbers the categories depth first from 1 on: each category gets a left code before and a right code
-        /// after those of its subcategories, so a category's range holds exactly the ranges of its descendants.
+        /// Numbers the categories along their parents, from 1 on, so that the range TrieCodeLeftID..TrieCodeRightID of
+        /// a category holds the ranges of all its subcategories and of nothing else. The list must be free of cycles.
         /// </summary>
         public static void UpdateTrieCode(List<Kategorie> kategorien)
         {
-            var kinder = kategorien.ToLookup(k => kategorien.Contains(k.ParentKategorie) ? k.ParentKategorie : null);
+            var kinder = kategorien.Where(k => k.ParentKategorie != null && kategorien.Contains(k.ParentKategorie))
+                .ToLookup(k => k.ParentKategorie);
             var code = 0;
-            foreach (var wurzel in kinder[null].OrderBy(k => k.KategorieID))
+            foreach (var wurzel in kategorien.Where(k => k.ParentKategorie == null || !kategorien.Contains(k.ParentKategorie)))
             {
                 Nummeriere(wurzel, kinder, ref code);
             }
@@ -23,7 +24,7 @@ namespace Rendazo.DalraNex.Services.PocoEntities
         private static void Nummeriere(Kategorie kategorie, ILookup<Kategorie, Kategorie> kinder, ref int code)
         {
             kategorie.TrieCodeLeftID = ++code;
-            foreach (var kind in kinder[kategorie].OrderBy(k => k.KategorieID))
+            foreach (var kind in kinder[kategorie])
             {
                 Nummeriere(kind, kinder, ref code);
             }

@@ -1,0 +1,15 @@
+namespace Rendazo.DalraNex.Services.LicenseAccess
+{
+    public enum BasicFeatures
+    {
+        DockAnsichtKategorien,
+        ZahlungserinnerungBhv,
+        SteuerVorauszExtern,
+        MenuAnsichtBrowser,
+        Reports,
+        Export,
+        Kategorien,
+        Onlinecenter,
+        Onlinebanking
+    }
+}
