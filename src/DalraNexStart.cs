@@ -1,5 +1,11 @@
-using Rendazo.DalraNex.DatabaseAccess;
 using Rendazo.DalraNex.DatabaseAccess.UnitOfWorkInterfaces;
+using Rendazo.DalraNex.LetsTrade.Contracts;
+using Rendazo.DalraNex.Services.Base;
+using Rendazo.DalraNex.Services.Configurations;
+using Rendazo.DalraNex.Services.Configurations.Data;
+using Rendazo.DalraNex.Services.Configurations.Einstellungen;
+using Rendazo.DalraNex.Services.FileAccess;
+using Rendazo.DalraNex.Services.FileAccess.Interfaces;
 using Unity;
 
 namespace Rendazo.DalraNex.Services
@@ -11,25 +17,59 @@ namespace Rendazo.DalraNex.Services
     /// </summary>
     public static class DalraNexStart
     {
+        /// <summary>The per-machine settings file; the recent-files list is kept beside it.</summary>
+        public const string ConfigFile = "AppConfig.xml";
+
+        private static FileAccessService _fileAccess;
+
         public static IUnityContainer Open(string dataFile)
         {
             Close();
-            var provider = new UnitOfWorkProvider(XmlDataStore.Open(dataFile));
+            CreateSettings();
             var container = new UnityContainer();
             DataProviderContainer.Container = container;
-            DataProviderContainer.UnitOfWorkProvider = provider;
-            DataProviderContainer.DefaultUnitOfWork = provider.GetUnitOfWork("Default");
+            container.RegisterInstance<IFileAccess>(_fileAccess);
+            _fileAccess.Open(dataFile);
+            MRUList.Instance.Add(_fileAccess.Filename);
+            ApplySettings();
             return container;
         }
 
         /// <summary>Releases the open data file.</summary>
         public static void Close()
         {
-            DataProviderContainer.DefaultUnitOfWork?.Dispose();
-            DataProviderContainer.DefaultUnitOfWork = null;
-            DataProviderContainer.UnitOfWorkProvider = null;
+            _fileAccess?.Close();
             DataProviderContainer.Container?.Dispose();
             DataProviderContainer.Container = null;
+        }
+
+        /// <summary>
+        /// Once per program: the settings store with the settings file and recent-files list, the file access,
+        /// and the settings' sync with the data file (Configuration hears the file events).
+        /// </summary>
+        private static void CreateSettings()
+        {
+            if (_fileAccess != null)
+            {
+                return;
+            }
+            UserConfig.CreateInstance();
+            Config.CreateInstance();
+            Config.Load(ConfigFile);
+            _fileAccess = new FileAccessService();
+            FileAccessContainer.FileAccess = _fileAccess;
+            Configuration.Instance.UpdateFileAccessEvent();
+        }
+
+        /// <summary>Hands the read settings on to those that only the setters tell.</summary>
+        private static void ApplySettings()
+        {
+            ProgrammEinstellungen.UpdateLogParameterDefault();
+            ConfigurationProvider.Instance.ProgrammEinstellungenOnlineCenterSaveEmpfaenger = ProgrammEinstellungen.OnlineCenterSaveEmpfaenger;
+            ConfigurationProvider.Instance.ProgrammEinstellungenLoggingLog = ProgrammEinstellungen.LoggingLog;
+            ConfigurationProvider.Instance.KlassischeDatumsansicht = ProgrammEinstellungen.KlassischeDatumsansicht;
+            LetsTradeApp.Instance.GetAdapter().SetFeature("CreateMultiDebit", ProgrammEinstellungen.AutomatischSammlerVersenden);
+            LetsTradeApp.Instance.GetAdapter().SetFeature("ExecuteKernelRecipientRule", ProgrammEinstellungen.EmpfaengerregelAktivieren);
         }
     }
 }

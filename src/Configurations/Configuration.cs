@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Rendazo.DalraNex.DatabaseAccess.RepositoryInterfaces;
 using Rendazo.DalraNex.DatabaseAccess.UnitOfWorkInterfaces;
+using Rendazo.DalraNex.Services.Configurations.Data;
 using Rendazo.DalraNex.Services.FileAccess;
 using Rendazo.DalraNex.Services.FileAccess.Interfaces;
 using Rendazo.DalraNex.Services.PocoEntities;
@@ -94,7 +95,16 @@ namespace Rendazo.DalraNex.Services.Configurations
                                 osUserdaten.Wert = ud.Wert;
                             }
                         }
+                        // Rows of removed settings are deleted, unless the setting was set again.
+                        foreach (var removed in UserConfig.Instance.RemovedDBItems.Where(r => !userdaten.Any(ud => ud.Gruppe == r.Module && ud.Eintrag == r.Key)))
+                        {
+                            foreach (var row in udList.Where(u => u.Gruppe == removed.Module && u.Eintrag == removed.Key))
+                            {
+                                userDatenRepository.Delete(row);
+                            }
+                        }
                         unitOfWork.Save();
+                        UserConfig.Instance.RemovedDBItems.Clear();
                     }
                 }
 

@@ -48,10 +48,16 @@ namespace Rendazo.DalraNex.Services.Configurations.Data
       public Collection<ConfigItem> Items => _items;
 
       /// <summary>
+      /// Database items removed since the data file was read; their rows are deleted when the settings are written.
+      /// </summary>
+      public Collection<ConfigItem> RemovedDBItems { get; } = new Collection<ConfigItem>();
+
+      /// <summary>
       /// Iterates backwards so RemoveAt does not shift the items still to be checked.
       /// </summary>
       public void DeleteDBItems()
       {
+         RemovedDBItems.Clear();
          for (int i = _items.Count - 1; i >= 0; i--)
          {
             if (_items[i].Scope == Config.Scope.Database)
@@ -85,6 +91,10 @@ namespace Rendazo.DalraNex.Services.Configurations.Data
          if (item != null)
          {
             Items.Remove(item);
+            if (item.Scope == Config.Scope.Database)
+            {
+               RemovedDBItems.Add(item);
+            }
          }
       }
 

@@ -724,7 +724,7 @@ namespace Rendazo.DalraNex.Services.Configurations.Einstellungen
                     return DateTime.MinValue;
                 }
             }
-            set { Config.SetProperty(Config.Scope.Database, "User", "LastTimedOrOnOpenBackup", value); }
+            set { Config.SetProperty(Config.Scope.Database, "User", "LastTimedOrOnOpenBackup", value.ToString()); }
         }
         #endregion
 
@@ -1066,8 +1066,8 @@ namespace Rendazo.DalraNex.Services.Configurations.Einstellungen
             get 
             {
                 // Rounds down to two decimals: a stored 1.256 reads as 1.25, and a stored 0.004
-                // reads as 0.
-                var v = Math.Floor(Config.GetDoubleProperty("ShellViewModel", "ScaleFactor", 1.0) * 100) / 100;
+                // reads as 0. The small addend keeps 1.15 (114.99999... after * 100) at 1.15.
+                var v = Math.Floor(Config.GetDoubleProperty("ShellViewModel", "ScaleFactor", 1.0) * 100 + 1e-9) / 100;
                 // A stored 0, or a value that rounds down to 0, reads as 1.0, so callers never get
                 // a zero scale.
                 return !v.EqualsWithDelta(0.0) ? v : 1.0;
