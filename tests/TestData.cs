@@ -9,6 +9,12 @@ namespace Rendazo.DalraNex.Services.Tests
     /// <summary>A fresh data file in its own folder, opened through the start.</summary>
     public sealed class TestData : IDisposable
     {
+        static TestData()
+        {
+            // The settings files of the start go to a folder of this run, not to the user's own.
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Path.GetTempPath(), "dalranex-tests", "appdata-" + Guid.NewGuid().ToString("N")));
+        }
+
         public TestData()
         {
             Folder = Path.Combine(Path.GetTempPath(), "dalranex-tests", Guid.NewGuid().ToString("N"));
