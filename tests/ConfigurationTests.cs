@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -28,6 +29,8 @@ namespace Rendazo.DalraNex.Services.Tests
                 Config.SetProperty(Config.Scope.Machine, "Test", "Zahl", 42);
                 Config.SetProperty(Config.Scope.LocalDir, "Test", "Text", "abc");
                 Config.SetProperty(Config.Scope.Database, "Test", "Wahr", "True");
+                Config.SetProperty(Config.Scope.Machine, "Test", "Wahr", "True");
+                Config.SetProperty(Config.Scope.Machine, "Test", "Liste", new ObservableCollection<string> { "a", "b" });
                 ProgrammEinstellungen.ScaleFactor = 1.15;
                 ProgrammEinstellungen.DayCounterDate = new DateTime(2024, 2, 29);
                 IList<Userdaten> rows = new List<Userdaten>();
@@ -41,6 +44,7 @@ namespace Rendazo.DalraNex.Services.Tests
                 Assert.Equal("abc", Config.GetStringProperty("Test", "Text", ""));
                 Assert.Equal(1.15, ProgrammEinstellungen.ScaleFactor);
                 Assert.Equal(new DateTime(2024, 2, 29), ProgrammEinstellungen.DayCounterDate);
+                Assert.Equal(new[] { "a", "b" }, Config.GetProperty<ObservableCollection<string>>("Test", "Liste", null));
                 Assert.False(Config.GetBoolProperty("Test", "Wahr", false));
             }
         }
@@ -118,6 +122,26 @@ namespace Rendazo.DalraNex.Services.Tests
                 }
                 Assert.StartsWith(data.Folder + "\\Backup", copy);
                 Assert.Equal(File.ReadAllText(data.DataFile), File.ReadAllText(copy));
+            }
+        }
+
+        [Fact]
+        public void FileEventsComeInOrderAndAFailingListenerStopsNoOther()
+        {
+            using (var data = new TestData())
+            {
+                var reasons = new List<FileEventReason>();
+                EventHandler<FileEventArgs> failing = (s, e) => throw new InvalidOperationException();
+                EventHandler<FileEventArgs> listener = (s, e) => reasons.Add(e.Reason);
+                var fileAccess = FileAccessContainer.FileAccess;
+                fileAccess.FileEvent += failing;
+                fileAccess.FileEvent += listener;
+                data.Reopen();
+                fileAccess.FileEvent -= failing;
+                fileAccess.FileEvent -= listener;
+                Assert.Equal(new List<FileEventReason> { FileEventReason.DatenbankSchreiben, FileEventReason.BeforeClose, FileEventReason.DatenbankKonfigurieren,
+                    FileEventReason.DatenbankLesen, FileEventReason.AfterOpen }, reasons);
+                Assert.Equal(data.DataFile, fileAccess.Filename);
             }
         }
 
