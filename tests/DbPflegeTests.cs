@@ -185,6 +185,55 @@ namespace Rendazo.DalraNex.Services.Tests
         }
 
         [Fact]
+        public void SplitBookingsAndOrdersAreRepaired()
+        {
+            using (new TestData())
+            {
+                var konto = Neu<Konto>(k => k.Kontoname = "Giro");
+                var miete = Neu<Kategorie>(k => { k.KategorieID = 9; k.BaumID = 1; k.Kategoriename = "Miete"; });
+                var ohneKonto = Neu<Buchung>(b => { b.KategorieID1 = 1; b.KategorieID2 = 7; b.Betrag = 100; b.BuchungstypEnum = BuchungsTyp.Terminbuchung; });
+                var teil1 = Neu<Buchung>(b => { b.Konto = konto; b.Betrag = 60; b.SplittHauptBuchung = ohneKonto; });
+                Neu<Buchung>(b => { b.Konto = konto; b.Betrag = 30; b.SplittHauptBuchung = ohneKonto; });
+                var ohneTeile = Neu<Buchung>(b => { b.Konto = konto; b.KategorieID1 = 1; });
+                var unmarkiert = Neu<Buchung>(b => { b.Konto = konto; b.KategorieID1 = miete.KategorieID; b.Betrag = 5; });
+                var teil = Neu<Buchung>(b => { b.Konto = konto; b.KategorieID1 = 4; b.Betrag = 5; b.SplittHauptBuchung = unmarkiert; });
+                var termin = Neu<Termin>(t => { t.KategorieID1 = 1; t.Betrag = 100; t.Empfaenger = "Vermieter"; t.KontoID = konto.KontoID; });
+                var terminTeil = Neu<Termin>(t => { t.KategorieID1 = 5; t.Betrag = 70; t.Empfaenger = "x"; t.Location = 2; t.LiquidActive = true; t.HauptSplittTermin = termin; });
+                var terminUnmarkiert = Neu<Termin>(t => t.KategorieID1 = miete.KategorieID);
+                var terminTeil2 = Neu<Termin>(t => { t.KategorieID1 = 4; t.HauptSplittTermin = terminUnmarkiert; });
+
+                using (var args = NeueArgs())
+                {
+                    Assert.Contains("11 Splitbuchungen/Änderungen", Ausfuehren(new DbPflegeSplitts(args)));
+                }
+
+                var uow = DataProviderContainer.UnitOfWorkProvider.GetUnitOfWork("Pruefung", NotificationMethod.None);
+                var haupt = uow.GetRepository<Buchung>().GetById(ohneKonto.BuchungID);
+                Assert.Equal(new int?[] { konto.KontoID, 1, 0 }, new[] { haupt.KontoID, haupt.KategorieID1, haupt.KategorieID2 });
+                Assert.Equal(BuchungsTyp.Konto, haupt.BuchungstypEnum);
+                Assert.Equal(100, haupt.SplittBuchungSet.Sum(b => b.Betrag));
+                Assert.Equal(10, haupt.SplittBuchungSet.Single(b => b.Verwendungszweck == DalraNexKonstanten.SplitausgleichsbuchungsVwz).Betrag);
+                Assert.Equal(BuchungsTyp.Konto, uow.GetRepository<Buchung>().GetById(teil1.BuchungID).BuchungstypEnum);
+                Assert.Equal(0, uow.GetRepository<Buchung>().GetById(ohneTeile.BuchungID).KategorieID1);
+                Assert.Equal(1, uow.GetRepository<Buchung>().GetById(unmarkiert.BuchungID).KategorieID1);
+                Assert.Equal(4, uow.GetRepository<Buchung>().GetById(teil.BuchungID).KategorieID1);
+
+                var terminHaupt = uow.GetRepository<Termin>().GetById(termin.TerminID);
+                var ausgleich = terminHaupt.SplittTerminSet.Single(t => t.TerminID != terminTeil.TerminID);
+                Assert.Equal(new object[] { 30m, DalraNexKonstanten.SplitausgleichsbuchungsVwz, 0, "Vermieter" },
+                    new object[] { ausgleich.Betrag, ausgleich.Verwendungszweck, ausgleich.KategorieID1, ausgleich.Empfaenger });
+                var teilTermin = uow.GetRepository<Termin>().GetById(terminTeil.TerminID);
+                Assert.Equal(new object[] { "Vermieter", konto.KontoID, null, null, 5 },
+                    new object[] { teilTermin.Empfaenger, teilTermin.KontoID, teilTermin.Location, teilTermin.LiquidActive, teilTermin.KategorieID1 });
+                Assert.Equal(1, uow.GetRepository<Termin>().GetById(terminUnmarkiert.TerminID).KategorieID1);
+                Assert.Equal(4, uow.GetRepository<Termin>().GetById(terminTeil2.TerminID).KategorieID1);
+                var protokoll = Protokoll();
+                Assert.Contains(unmarkiert.BuchungID, protokoll[LogDBPflegeTyp.Buchung]);
+                Assert.Contains(terminUnmarkiert.TerminID, protokoll[LogDBPflegeTyp.Termin]);
+            }
+        }
+
+        [Fact]
         public void OrphanBookingsGoBalancesAreRecalculatedAndSplitPartsGetHomeAmounts()
         {
             using (new TestData())
