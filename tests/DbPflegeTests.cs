@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Rendazo.DalraNex.DatabaseAccess.UnitOfWorkInterfaces;
 using Rendazo.DalraNex.Services.Base.Enums;
+using Rendazo.DalraNex.Services.Configurations;
 using Rendazo.DalraNex.Services.Datenbankpflege;
 using Rendazo.DalraNex.Services.Interfaces;
 using Rendazo.DalraNex.Services.Interfaces.Prognose;
@@ -91,11 +92,15 @@ namespace Rendazo.DalraNex.Services.Tests
                 var ohneAdresse = Neu<VDAutoBenzin>(v => v.AdresseID = 998);
                 var termin = Neu<Termin>(t => { t.EmpfAdresseID = adresse.AdresseID; t.Empfaenger = "alt"; });
 
+                Config.SetProperty(Config.Scope.Database, "Buchungsverwaltung", "UpdateEmpfaenger", 5);
                 using (var args = NeueArgs())
                 {
                     var log = Ausfuehren(new DbPflegeEmpfaenger(args));
                     Assert.Contains("1 Adressen \"Als Empfänger verwenden\"", log);
                     Assert.Contains("6 Empfängerzuordnungen", log);
+                    Assert.Equal(5, Config.GetIntProperty("Buchungsverwaltung", "UpdateEmpfaenger", 0));
+                    args.Utils.ResetUserDaten();
+                    Assert.Equal(0, Config.GetIntProperty("Buchungsverwaltung", "UpdateEmpfaenger", 0));
                 }
 
                 Assert.True(Gespeichert<Adresse>(adresse.AdresseID).AlsEmpfaengerVerwenden);
