@@ -273,7 +273,7 @@ namespace Rendazo.DalraNex.Services.Tests
             }
         }
 
-        private class Caches : IPrognoseCache, IDepotBuchungenCache
+        private class Caches : IDepotBuchungenCache
         {
             public string Aufrufe = "";
 
@@ -295,13 +295,17 @@ namespace Rendazo.DalraNex.Services.Tests
                 }
 
                 var caches = new Caches();
-                data.Container.RegisterInstance<IPrognoseCache>(caches);
                 data.Container.RegisterInstance<IDepotBuchungenCache>(caches);
+                var prognose = new System.Collections.Generic.List<PrognoseBuchungType>();
+                PrognoseDataChanged handler = (s, t) => prognose.Add(t);
+                DataProviderContainer.Resolve<IPrognoseCache>().PrognoseDataChanged += handler;
                 using (var args = NeueArgs())
                 {
                     Assert.Contains("Caches für Depot und Prognose wurden zurückgesetzt", Ausfuehren(new DbPflegeCache(args)));
                 }
-                Assert.Equal("Reset;Stop;Reset;Start;", caches.Aufrufe);
+                Assert.Equal("Stop;Reset;Start;", caches.Aufrufe);
+                Assert.Contains(PrognoseBuchungType.BudgetPrognose, prognose);
+                GC.KeepAlive(handler);
             }
         }
 

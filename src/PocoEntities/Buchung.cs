@@ -7,9 +7,15 @@ using Rendazo.DalraNex.Services.PocoEntities.Interface;
 
 namespace Rendazo.DalraNex.Services.PocoEntities
 {
-    public class Buchung : PocoBase, ISplitablePoco
+    public class Buchung : PocoBase, IAuswertungBuchung, ISplitablePoco
     {
+        /// <summary>The id of the split category: a main row of a split booking carries it.</summary>
+        public const int SplitKategorieID = 1;
+
         private Konto _konto;
+        private Konto _gegenKonto;
+        private Termin _termin;
+        private DateTime? _auswertungsdatum;
         private Adresse _adresse;
         private Buchung _splittHauptBuchung;
         private readonly Kategorie[] _kategorien = new Kategorie[5];
@@ -24,6 +30,7 @@ namespace Rendazo.DalraNex.Services.PocoEntities
 
         public decimal? Kurs { get; set; }
 
+        /// <summary>The kind of row: 0 booked, 1 outbox order, 2 expected, 3 future, 4 scheduled (vorgemerkt).</summary>
         public int Buchungstyp { get; set; }
 
         public int? Art { get; set; }
@@ -33,6 +40,25 @@ namespace Rendazo.DalraNex.Services.PocoEntities
         public DateTime Valuta { get; set; }
 
         public DateTime Buchungsdatum { get; set; }
+
+        /// <summary>The date the booking is evaluated at; the Valuta unless set.</summary>
+        public DateTime Auswertungsdatum
+        {
+            get => _auswertungsdatum ?? Valuta;
+            set => _auswertungsdatum = value;
+        }
+
+        public decimal? MWSTSatz { get; set; }
+
+        public decimal? NettoHauswaehrung { get; set; }
+
+        public decimal? MWSTHauswaehrung { get; set; }
+
+        public string Notiz { get; set; }
+
+        public int SteuerRelevanz { get; set; }
+
+        public int? TerminID { get; set; }
 
         public string Empfaenger { get; set; }
 
@@ -82,6 +108,27 @@ namespace Rendazo.DalraNex.Services.PocoEntities
             {
                 _adresse = value;
                 AdresseID = value?.AdresseID;
+            }
+        }
+
+        public Konto GegenKonto
+        {
+            get => GetEntity(GegenkontoID, _gegenKonto);
+            set
+            {
+                _gegenKonto = value;
+                GegenkontoID = value?.KontoID;
+            }
+        }
+
+        /// <summary>The order the row came from, or null.</summary>
+        public Termin Termin
+        {
+            get => GetEntity(TerminID, _termin);
+            set
+            {
+                _termin = value;
+                TerminID = value?.TerminID;
             }
         }
 
@@ -159,6 +206,22 @@ namespace Rendazo.DalraNex.Services.PocoEntities
         }
 
         public IEnumerable<ISplitablePoco> SplitSet => SplittBuchungSet;
+
+        public bool IsSplitKategorie => KategorieID1 == SplitKategorieID;
+
+        public bool IsUmbuchung => GegenkontoID.HasValue;
+
+        public string Kontoname => Konto?.Kontoname;
+
+        public string GegenbuchungKontoName => GegenKonto?.Kontoname;
+
+        public string KategorienameWithUmbuchung => IsUmbuchung ? "Umbuchung " + GegenbuchungKontoName : Kategoriename;
+
+        /// <summary>A stored booking is never a mirrored counter row.</summary>
+        public bool IstAutomatischeGegenbuchung => false;
+
+        /// <summary>A stored booking belongs to no forecast kind.</summary>
+        public PrognoseBuchungType PrognoseType => PrognoseBuchungType.None;
 
         public static void PreloadDataAndAllNavigationSets(IUnitOfWork uow)
         {

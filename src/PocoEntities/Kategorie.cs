@@ -14,6 +14,8 @@ namespace Rendazo.DalraNex.Services.PocoEntities
 
         public string Kategoriename { get; set; }
 
+        public bool? Fixkosten { get; set; }
+
         public int? Ident { get; set; }
 
         public int? SortierID { get; set; }

@@ -10,6 +10,9 @@ namespace Rendazo.DalraNex.Services.Base.Enums
         Terminbuchung = 1,
 
         /// <summary>A booking of a securities depot.</summary>
-        Depotbuchung = 3
+        Depotbuchung = 3,
+
+        /// <summary>Left out of budget sums.</summary>
+        Buchung = 9
     }
 }
