@@ -8,6 +8,8 @@ using Rendazo.DalraNex.Services.Datenbankpflege;
 using Rendazo.DalraNex.Services.Interfaces;
 using Rendazo.DalraNex.Services.Interfaces.Prognose;
 using Rendazo.DalraNex.Services.PocoEntities;
+using Rendazo.Utils.Classes;
+using Rendazo.Utils.Interfaces;
 using Unity;
 using Xunit;
 
@@ -74,6 +76,35 @@ namespace Rendazo.DalraNex.Services.Tests
                 Assert.True(File.Exists(args.BackupFileName));
                 Assert.Contains(args.BackupFileName, args.Utils.LogMessage);
                 File.Delete(args.BackupFileName);
+            }
+        }
+
+        [Fact]
+        public void StepsTickTheProgressAsOftenAsTheyReport()
+        {
+            using (var data = new TestData())
+            {
+                var logFile = DefaultLogging.LogFile;
+                var logLevel = DefaultLogging.LogLevel;
+                DefaultLogging.LogFile = Path.Combine(data.Folder, "Log.txt");
+                DefaultLogging.LogLevel = RendazoLogLevel.Debug;
+                try
+                {
+                    using (var args = new DbPflegeArgs(false, DataProviderContainer.UnitOfWorkProvider.GetUnitOfWork("Datenbankpflege")))
+                    {
+                        foreach (var item in new DbPflegeItem[] { new DbPflegeSplitts(args), new DbPflegeDepotBuchungen(args), new DbPflegeUmbuchungen(args) })
+                        {
+                            args.Utils.InitProgress(item.Name, item.Steps);
+                            item.Execute();
+                            Assert.EndsWith("Fortschritt 100%", File.ReadAllLines(DefaultLogging.LogFile).Last());
+                        }
+                    }
+                }
+                finally
+                {
+                    DefaultLogging.LogFile = logFile;
+                    DefaultLogging.LogLevel = logLevel;
+                }
             }
         }
 
