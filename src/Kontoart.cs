@@ -98,7 +98,8 @@ namespace Rendazo.DalraNex.Services
             // Nur die Typen, die lizensiert sind
             foreach (AccountTypes id in (AccountTypes[])System.Enum.GetValues(typeof(AccountTypes)))
             {
-                if (LicenseService.ProduktConfig.Features.IsAllowed(id))
+                // An account kind named twice in the enum is listed once.
+                if (LicenseService.ProduktConfig.Features.IsAllowed(id) && !_list.Exists(k => k.AccountType == id))
                 {
                     var k = new Kontoart
                                 {

@@ -1,5 +1,6 @@
 namespace Rendazo.DalraNex.Services.LicenseAccess
 {
+    /// <summary>The account kinds a licence can include; Punkte, Sachwert and Versicherung name three of them again.</summary>
     public enum AccountTypes
     {
         Giro,
@@ -17,6 +18,9 @@ namespace Rendazo.DalraNex.Services.LicenseAccess
         Sachwertdepot,
         Versicherungsdepot,
         PayPal,
-        Punktekonto
+        Punktekonto,
+        Punkte = Punktekonto,
+        Sachwert = Sachwertdepot,
+        Versicherung = Versicherungsdepot
     }
 }
