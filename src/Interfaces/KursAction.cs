@@ -1,0 +1,9 @@
+namespace Rendazo.DalraNex.Services.Interfaces
+{
+    public enum KursAction
+    {
+        Add,
+        Delete,
+        Change
+    }
+}

@@ -1,0 +1,10 @@
+namespace Rendazo.DalraNex.LetsTrade.Constanten
+{
+    /// <summary>The kinds of accounts.</summary>
+    public enum AccountType
+    {
+        Giro,
+        AktienDepot,
+        Sachwert
+    }
+}

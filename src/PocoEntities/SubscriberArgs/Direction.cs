@@ -1,0 +1,8 @@
+namespace Rendazo.DalraNex.Services.PocoEntities.SubscriberArgs
+{
+    public enum Direction
+    {
+        FremdZuHaus,
+        HausZuFremd
+    }
+}
