@@ -1,5 +1,10 @@
+using System.Threading;
+using System.Windows.Threading;
 using Rendazo.DalraNex.DatabaseAccess;
 using Rendazo.DalraNex.DatabaseAccess.UnitOfWorkInterfaces;
+using Rendazo.DalraNex.Services.Interfaces;
+using Rendazo.DalraNex.Services.WaehrungsHelper;
+using Rendazo.DalraNex.Services.WertpapierHelper;
 using Unity;
 
 namespace Rendazo.DalraNex.Services
@@ -11,6 +16,9 @@ namespace Rendazo.DalraNex.Services
     /// </summary>
     public static class DalraNexStart
     {
+        private static DepotBuchungenCache _depotBuchungenCache;
+        private static Dispatcher _depotDispatcher;
+
         public static IUnityContainer Open(string dataFile)
         {
             Close();
@@ -19,17 +27,58 @@ namespace Rendazo.DalraNex.Services
             DataProviderContainer.Container = container;
             DataProviderContainer.UnitOfWorkProvider = provider;
             DataProviderContainer.DefaultUnitOfWork = provider.GetUnitOfWork("Default");
+
+            var waehrungsCache = new WaehrungsCache { UnitOfWork = DataProviderContainer.DefaultUnitOfWork };
+            var waehrungsCalculator = new WaehrungsCalculator { Cache = waehrungsCache };
+            Money.WaehrungsInfo = waehrungsCache;
+            Money.WaehrungsConverter = waehrungsCalculator;
+            container.RegisterInstance<IWaehrungsCache>(waehrungsCache);
+            container.RegisterInstance<IWaehrungsCalculator>(waehrungsCalculator);
+            _depotBuchungenCache = new DepotBuchungenCache();
+            container.RegisterInstance<IDepotBuchungenCache>(_depotBuchungenCache);
+            StartDepotBuchungenCache(_depotBuchungenCache);
             return container;
         }
 
         /// <summary>Releases the open data file.</summary>
         public static void Close()
         {
+            if (_depotBuchungenCache != null)
+            {
+                _depotBuchungenCache.ResetCache();
+                _depotBuchungenCache.Dispose();
+                _depotBuchungenCache = null;
+                _depotDispatcher.InvokeShutdown();
+                _depotDispatcher = null;
+            }
             DataProviderContainer.DefaultUnitOfWork?.Dispose();
             DataProviderContainer.DefaultUnitOfWork = null;
             DataProviderContainer.UnitOfWorkProvider = null;
             DataProviderContainer.Container?.Dispose();
             DataProviderContainer.Container = null;
+        }
+
+        /// <summary>Starts the depot booking cache on its own thread, which runs a dispatcher loop for it.</summary>
+        private static void StartDepotBuchungenCache(DepotBuchungenCache cache)
+        {
+            using (var gestartet = new ManualResetEventSlim())
+            {
+                var thread = new Thread(() =>
+                {
+                    _depotDispatcher = Dispatcher.CurrentDispatcher;
+                    try
+                    {
+                        cache.InitCache();
+                    }
+                    finally
+                    {
+                        gestartet.Set();
+                    }
+                    Dispatcher.Run();
+                }) { IsBackground = true, Name = "DepotBuchungenCache" };
+                thread.Start();
+                gestartet.Wait();
+            }
         }
     }
 }

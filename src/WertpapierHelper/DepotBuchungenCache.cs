@@ -302,6 +302,10 @@ namespace Rendazo.DalraNex.Services.WertpapierHelper
                 _cts = new CancellationTokenSource();
                 CancellationToken token = _cts.Token;
                 await CalcDepotBuchungenAsync(token).ConfigureAwait(false);
+                if (token.IsCancellationRequested)
+                {
+                    return;
+                }
                 // Cleared only after a completed run. If the run throws, the recalculation stays
                 // pending.
                 _recalcCache = false;
