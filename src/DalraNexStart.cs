@@ -1,3 +1,4 @@
+using System;
 using System.Threading;
 using System.Windows.Threading;
 using Rendazo.DalraNex.DatabaseAccess;
@@ -18,6 +19,7 @@ namespace Rendazo.DalraNex.Services
     {
         private static DepotBuchungenCache _depotBuchungenCache;
         private static Dispatcher _depotDispatcher;
+        private static DispatcherFrame _depotFrame;
 
         public static IUnityContainer Open(string dataFile)
         {
@@ -48,7 +50,8 @@ namespace Rendazo.DalraNex.Services
                 _depotBuchungenCache.ResetCache();
                 _depotBuchungenCache.Dispose();
                 _depotBuchungenCache = null;
-                _depotDispatcher.InvokeShutdown();
+                _depotFrame.Continue = false;
+                _depotDispatcher.BeginInvoke(DispatcherPriority.Send, (Action)(() => { }));
                 _depotDispatcher = null;
             }
             DataProviderContainer.DefaultUnitOfWork?.Dispose();
@@ -58,9 +61,14 @@ namespace Rendazo.DalraNex.Services
             DataProviderContainer.Container = null;
         }
 
-        /// <summary>Starts the depot booking cache on its own thread, which runs a dispatcher loop for it.</summary>
+        /// <summary>
+        /// Starts the depot booking cache on its own thread, which runs a dispatcher loop for it. The loop runs in a
+        /// frame of its own: Mono's Dispatcher.Run shares one frame among all threads, so it works only once.
+        /// </summary>
         private static void StartDepotBuchungenCache(DepotBuchungenCache cache)
         {
+            _depotFrame = new DispatcherFrame();
+            var frame = _depotFrame;
             using (var gestartet = new ManualResetEventSlim())
             {
                 var thread = new Thread(() =>
@@ -74,7 +82,7 @@ namespace Rendazo.DalraNex.Services
                     {
                         gestartet.Set();
                     }
-                    Dispatcher.Run();
+                    Dispatcher.PushFrame(frame);
                 }) { IsBackground = true, Name = "DepotBuchungenCache" };
                 thread.Start();
                 gestartet.Wait();

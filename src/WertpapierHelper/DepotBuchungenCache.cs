@@ -232,7 +232,7 @@ namespace Rendazo.DalraNex.Services.WertpapierHelper
             }
             else
             {
-                _dispatcher.BeginInvoke((Action)CheckRecalcCache);
+                _dispatcher.BeginInvoke(DispatcherPriority.Normal, (Action)CheckRecalcCache);
             }
         }
 
