@@ -12,9 +12,14 @@ namespace Rendazo.DalraNex.LetsTrade.Contracts
 {
     public class LetsTradeApp
     {
-        private static readonly LetsTradeApp TheInstance = new LetsTradeApp();
+        private static LetsTradeApp _instance;
 
-        public static LetsTradeApp Instance => TheInstance;
+        private readonly LetsTradeAdapter _adapter = new LetsTradeAdapter();
+
+        public static LetsTradeApp Instance
+        {
+            get { return _instance ?? (_instance = new LetsTradeApp()); }
+        }
 
         /// <summary>
         /// The rates file (setting "LetsTrade.Kursdatei"). Its first line is "Basis;&lt;code&gt;", each further
@@ -24,28 +29,23 @@ namespace Rendazo.DalraNex.LetsTrade.Contracts
 
         public LetsTradeAdapter GetAdapter()
         {
-            return new LetsTradeAdapter(Kursdatei);
+            return _adapter;
         }
     }
 
     public class LetsTradeAdapter
     {
-        private readonly string _kursdatei;
-
-        public LetsTradeAdapter(string kursdatei)
-        {
-            _kursdatei = kursdatei;
-        }
 
         /// <summary>The rates of the last <paramref name="days"/> days: units of the target per unit of the base,
         /// crossed over the file's base currency.</summary>
         public ExchangeRateResult GetExchangeRate(string baseCode, string targetCode, int days)
         {
-            if (string.IsNullOrEmpty(_kursdatei) || !File.Exists(_kursdatei))
+            var kursdatei = LetsTradeApp.Instance.Kursdatei;
+            if (string.IsNullOrEmpty(kursdatei) || !File.Exists(kursdatei))
             {
-                return new ExchangeRateResult { ErrorCode = 1, Message = "Kursdatei nicht gefunden: " + _kursdatei };
+                return new ExchangeRateResult { ErrorCode = 1, Message = "Kursdatei nicht gefunden: " + kursdatei };
             }
-            var zeilen = File.ReadAllLines(_kursdatei).Where(z => !string.IsNullOrWhiteSpace(z)).Select(z => z.Split(';')).ToList();
+            var zeilen = File.ReadAllLines(kursdatei).Where(z => !string.IsNullOrWhiteSpace(z)).Select(z => z.Split(';')).ToList();
             var dateiBasis = zeilen.First()[1].Trim();
             var tage = new Dictionary<DateTime, Dictionary<string, decimal>>();
             foreach (var teile in zeilen.Skip(1))
