@@ -4,7 +4,7 @@ using System;
 
 namespace Rendazo.Utils.Classes.Extensions
 {
-    public static class DecimalExtensions
+    public static class Extensions
     {
         public static decimal DoRound(this decimal value, int digits)
         {
