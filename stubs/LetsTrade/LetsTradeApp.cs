@@ -1,5 +1,6 @@
-// Stand-in for the banking engine LetsTrade (the application object and its adapter), which cannot be had. It
-// reaches no bank: exchange rates are read from a local rates file whose path is a setting.
+// Stand-in for the banking engine LetsTrade (the program's bridge to LT5), which cannot be had: its adapter keeps
+// the kernel switches it is given, answers from the contacts given to the LT5 stand-in and reads exchange rates
+// from a local rates file whose path is a setting. No bank is reached.
 using System;
 using System.Collections.Generic;
 using System.Configuration;
@@ -35,6 +36,22 @@ namespace Rendazo.DalraNex.LetsTrade.Contracts
 
     public class LetsTradeAdapter
     {
+        private readonly Dictionary<string, bool> _features = new Dictionary<string, bool>();
+
+        /// <summary>Switches a feature of the banking kernel on or off.</summary>
+        public void SetFeature(string feature, bool enabled)
+        {
+            lock (_features)
+            {
+                _features[feature] = enabled;
+            }
+        }
+
+        /// <summary>The name of the contact's active TAN procedure, or null.</summary>
+        public string GetActiveTanMethod(LtContact contact, object account)
+        {
+            return contact?.ActiveTanMethod;
+        }
 
         /// <summary>The rates of the last <paramref name="days"/> days: units of the target per unit of the base,
         /// crossed over the file's base currency.</summary>
