@@ -1,3 +1,6 @@
+using System;
+using System.Threading;
+using System.Windows.Threading;
 using Rendazo.DalraNex.DatabaseAccess.UnitOfWorkInterfaces;
 using Rendazo.DalraNex.LetsTrade.Contracts;
 using Rendazo.DalraNex.Services.Base;
@@ -8,6 +11,9 @@ using Rendazo.DalraNex.Services.FileAccess;
 using Rendazo.DalraNex.Services.FileAccess.Interfaces;
 using Rendazo.DalraNex.Services.Interfaces.Prognose;
 using Rendazo.DalraNex.Services.Prognose;
+using Rendazo.DalraNex.Services.Interfaces;
+using Rendazo.DalraNex.Services.WaehrungsHelper;
+using Rendazo.DalraNex.Services.WertpapierHelper;
 using Unity;
 
 namespace Rendazo.DalraNex.Services
@@ -24,6 +30,10 @@ namespace Rendazo.DalraNex.Services
 
         private static FileAccessService _fileAccess;
 
+        private static DepotBuchungenCache _depotBuchungenCache;
+        private static Dispatcher _depotDispatcher;
+        private static DispatcherFrame _depotFrame;
+
         public static IUnityContainer Open(string dataFile)
         {
             Close();
@@ -35,6 +45,16 @@ namespace Rendazo.DalraNex.Services
             MRUList.Instance.Add(_fileAccess.Filename);
             ApplySettings();
             container.RegisterInstance<IPrognoseCache>(CreatePrognoseCache(DataProviderContainer.DefaultUnitOfWork));
+
+            var waehrungsCache = new WaehrungsCache { UnitOfWork = DataProviderContainer.DefaultUnitOfWork };
+            var waehrungsCalculator = new WaehrungsCalculator { Cache = waehrungsCache };
+            Money.WaehrungsInfo = waehrungsCache;
+            Money.WaehrungsConverter = waehrungsCalculator;
+            container.RegisterInstance<IWaehrungsCache>(waehrungsCache);
+            container.RegisterInstance<IWaehrungsCalculator>(waehrungsCalculator);
+            _depotBuchungenCache = new DepotBuchungenCache();
+            container.RegisterInstance<IDepotBuchungenCache>(_depotBuchungenCache);
+            StartDepotBuchungenCache(_depotBuchungenCache);
             return container;
         }
 
@@ -60,6 +80,15 @@ namespace Rendazo.DalraNex.Services
         /// <summary>Releases the open data file.</summary>
         public static void Close()
         {
+            if (_depotBuchungenCache != null)
+            {
+                _depotBuchungenCache.ResetCache();
+                _depotBuchungenCache.Dispose();
+                _depotBuchungenCache = null;
+                _depotFrame.Continue = false;
+                _depotDispatcher.BeginInvoke(DispatcherPriority.Send, (Action)(() => { }));
+                _depotDispatcher = null;
+            }
             _fileAccess?.Close();
             DataProviderContainer.Container?.Dispose();
             DataProviderContainer.Container = null;
@@ -92,6 +121,34 @@ namespace Rendazo.DalraNex.Services
             ConfigurationProvider.Instance.KlassischeDatumsansicht = ProgrammEinstellungen.KlassischeDatumsansicht;
             LetsTradeApp.Instance.GetAdapter().SetFeature("CreateMultiDebit", ProgrammEinstellungen.AutomatischSammlerVersenden);
             LetsTradeApp.Instance.GetAdapter().SetFeature("ExecuteKernelRecipientRule", ProgrammEinstellungen.EmpfaengerregelAktivieren);
+        }
+
+        /// <summary>
+        /// Starts the depot booking cache on its own thread, which runs a dispatcher loop for it. The loop runs in a
+        /// frame of its own: Mono's Dispatcher.Run shares one frame among all threads, so it works only once.
+        /// </summary>
+        private static void StartDepotBuchungenCache(DepotBuchungenCache cache)
+        {
+            _depotFrame = new DispatcherFrame();
+            var frame = _depotFrame;
+            using (var gestartet = new ManualResetEventSlim())
+            {
+                var thread = new Thread(() =>
+                {
+                    _depotDispatcher = Dispatcher.CurrentDispatcher;
+                    try
+                    {
+                        cache.InitCache();
+                    }
+                    finally
+                    {
+                        gestartet.Set();
+                    }
+                    Dispatcher.PushFrame(frame);
+                }) { IsBackground = true, Name = "DepotBuchungenCache" };
+                thread.Start();
+                gestartet.Wait();
+            }
         }
     }
 }

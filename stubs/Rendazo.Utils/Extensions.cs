@@ -15,5 +15,16 @@ namespace Rendazo.Utils.Classes.Extensions
         {
             return Math.Abs(a - b) < delta;
         }
+
+        /// <summary>Rounds to the given digits, midpoints away from zero.</summary>
+        public static decimal DoRound(this decimal value, int digits)
+        {
+            return Math.Round(value, digits, MidpointRounding.AwayFromZero);
+        }
+
+        public static decimal? DoRound(this decimal? value, int digits)
+        {
+            return value?.DoRound(digits);
+        }
     }
 }

@@ -40,6 +40,7 @@ namespace Rendazo.DalraNex.LetsTrade.Constanten
         BankenuebergreifendeSepaEmpfangUeberweisungBearbeiten,
         BankenuebergreifendeSepaSofortUeberweisungAnlegen,
         BankenuebergreifendeSepaSofortUeberweisungBearbeiten,
-        BankenuebergreifendeSepaSofortUeberweisungLoeschen
+        BankenuebergreifendeSepaSofortUeberweisungLoeschen,
+        Devisen
     }
 }
