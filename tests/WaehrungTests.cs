@@ -193,6 +193,20 @@ namespace Rendazo.DalraNex.Services.Tests
         }
 
         [Fact]
+        public void DevisenkontoIstEinUngespeichertesPlatzhalterkonto()
+        {
+            using (Erstellen())
+            {
+                var konto = new WaehrungUtils().CreateDummyDevisenKonto();
+                Assert.Equal("Devisen", konto.Kontoname);
+                Assert.Equal("-222222_DevisenKurse", konto.KontaktID);
+                Assert.Equal(DalraNexKonstanten.DEVISEN_FAKEACCOUNT_ID, konto.KontoID);
+                Assert.Equal(0, konto.OnlineZugang);
+                Assert.Empty(DataProviderContainer.DefaultUnitOfWork.GetRepository<Konto>());
+            }
+        }
+
+        [Fact]
         public void RechnerRechnetZwischenHausUndFremdwaehrungen()
         {
             using (Erstellen())
