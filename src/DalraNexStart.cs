@@ -1,5 +1,9 @@
 using Rendazo.DalraNex.DatabaseAccess;
 using Rendazo.DalraNex.DatabaseAccess.UnitOfWorkInterfaces;
+using Rendazo.DalraNex.Services.Configurations;
+using Rendazo.DalraNex.Services.Configurations.Data;
+using Rendazo.DalraNex.Services.Infocenter;
+using Rendazo.DalraNex.Services.Interfaces;
 using Unity;
 
 namespace Rendazo.DalraNex.Services
@@ -19,6 +23,10 @@ namespace Rendazo.DalraNex.Services
             DataProviderContainer.Container = container;
             DataProviderContainer.UnitOfWorkProvider = provider;
             DataProviderContainer.DefaultUnitOfWork = provider.GetUnitOfWork("Default");
+            UserConfig.CreateInstance();
+            Config.CreateInstance();
+            container.RegisterInstance<IPerformanceTracker>(new PerformanceTracker());
+            container.RegisterInstance<IInfocenterDataManager>(new InfocenterDataManager(DataProviderContainer.DefaultUnitOfWork));
             return container;
         }
 

@@ -79,7 +79,7 @@ namespace Rendazo.DalraNex.Services.Classes
             // The built-in browser is used only when the setting is on, the license allows the
             // feature and the caller did not ask for the external browser; otherwise the system
             // browser is opened.
-            if (Einstellungen.ProgrammEinstellungen.UseBrowser &&
+            if (Configurations.Einstellungen.ProgrammEinstellungen.UseBrowser &&
                 LicenseService.ProduktConfig.Features.IsAllowed(BasicFeatures.MenuAnsichtBrowser) && !useExtern)
             {
                 MainCommands.OpenWebPageCommand.Execute(url);

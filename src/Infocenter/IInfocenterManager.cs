@@ -1,7 +1,6 @@
 using System;
 
 using Rendazo.DalraNex.Services.PocoEntities;
-using Rendazo.DalraNex.Services.NewsCenterService;
 
 namespace Rendazo.DalraNex.Services.Infocenter
 {
@@ -19,7 +18,7 @@ namespace Rendazo.DalraNex.Services.Infocenter
         /// vorhanden zurück.
         /// </summary>
         /// <returns>QueryResult, die Auskunft über den Status der Anfrage gibt.</returns>
-		InfocenterManager.QueryResult Query(bool queryAll, string testFile, bool saveNewInfos, BankParameter bankParameter, Action checkCancellation);
+		InfocenterManager.QueryResult Query(bool queryAll, string testFile, bool saveNewInfos, NewsCenterService.BankParameter bankParameter, Action checkCancellation);
         #endregion
     }
 

@@ -181,7 +181,7 @@ namespace Rendazo.DalraNex.Services.Infocenter
                 string letstradeVersion = Assembly.GetEntryAssembly().GetName().Version.ToString();
 
 
-                var fileInfo = new FileInfo(Utils.GetExecuting());
+                var fileInfo = new FileInfo(Rendazo.Utils.Classes.Utils.GetExecuting());
                 var dirInfo = fileInfo.Directory;
                 FileVersionInfo letsTradeVersionInfo = null;
                 FileVersionInfo ddbaVersionInfo = null;
@@ -294,7 +294,7 @@ namespace Rendazo.DalraNex.Services.Infocenter
                                 t,
                                 "",
                                 LicenseService.LtGuid,
-                                Einstellungen.ProgrammEinstellungen.DBGuid,
+                                ProgrammEinstellungen.DBGuid,
                                 activationDuration,
                                 testDateiname ?? string.Empty,
                                 isBankingAllowed,

@@ -1,0 +1,10 @@
+using Rendazo.DalraNex.DatabaseAccess.UnitOfWorkInterfaces;
+
+namespace Rendazo.DalraNex.Services.PocoEntities
+{
+    /// <summary>A stored document.</summary>
+    public class Dokument : PocoBase
+    {
+        public int DokumentID { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+using Rendazo.DalraNex.DatabaseAccess.UnitOfWorkInterfaces;
+
+namespace Rendazo.DalraNex.Services.PocoEntities
+{
+    /// <summary>A booking category.</summary>
+    public class Kategorie : PocoBase
+    {
+        public int KategorieID { get; set; }
+    }
+}

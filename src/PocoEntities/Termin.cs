@@ -1,0 +1,14 @@
+using Rendazo.DalraNex.DatabaseAccess.UnitOfWorkInterfaces;
+
+namespace Rendazo.DalraNex.Services.PocoEntities
+{
+    /// <summary>A scheduled payment or standing order.</summary>
+    public class Termin : PocoBase
+    {
+        public int TerminID { get; set; }
+
+        public int? Location { get; set; }
+
+        public int? Turnus { get; set; }
+    }
+}
