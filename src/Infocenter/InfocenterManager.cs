@@ -103,7 +103,7 @@ namespace Rendazo.DalraNex.Services.Infocenter
                                 // raw, so encoded messages are rewritten on every query.
                                 if (String.Compare(info.MessageText, tempMessage.MessageText, StringComparison.OrdinalIgnoreCase) != 0)
                                 {
-                                    info.MessageText = System.Web.HttpUtility.HtmlDecode(tempMessage.MessageText);
+                                    info.MessageText = System.Net.WebUtility.HtmlDecode(tempMessage.MessageText);
                                 }
                                 // Missing values from the server never clear stored values; only
                                 // present and differing ones overwrite them.
@@ -161,6 +161,11 @@ namespace Rendazo.DalraNex.Services.Infocenter
                             }
                             infoRep.Add(info);
                             ++newones;
+                        }
+                        else if (!isInInfoTable)
+                        {
+                            // Without saving, new messages are handed back detached.
+                            queryResult.ReceivedMessages.Add(new Info { MessageID = tempMessage.MessageId, MessageText = tempMessage.MessageText, DateFrom = tempMessage.DateFrom, DateTo = tempMessage.DateTo, DaysToShow = tempMessage.DaysToShow, Priority = tempMessage.Priority, Show = 1, Hideable = 1 });
                         }
                     }
 

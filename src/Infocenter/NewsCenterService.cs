@@ -178,7 +178,7 @@ namespace Rendazo.DalraNex.Services.Infocenter
                 // Order is MajorRevision, Major, Minor, Build, joined with commas.
                 string osversion = Environment.OSVersion.Version.MajorRevision + "," + Environment.OSVersion.Version.Major + "," +
                                    Environment.OSVersion.Version.Minor + "," + Environment.OSVersion.Version.Build;
-                string letstradeVersion = Assembly.GetEntryAssembly().GetName().Version.ToString();
+                string letstradeVersion = (Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()).GetName().Version.ToString();
 
 
                 var fileInfo = new FileInfo(Rendazo.Utils.Classes.Utils.GetExecuting());

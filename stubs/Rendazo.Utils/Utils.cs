@@ -8,10 +8,11 @@ namespace Rendazo.Utils.Classes
 {
     public static class Utils
     {
-        /// <summary>The full path of the running program file.</summary>
+        /// <summary>The full path of the running program file (of this library where no program file runs, e.g. under a test host).</summary>
         public static string GetExecuting()
         {
-            return (Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()).Location;
+            Assembly entry = Assembly.GetEntryAssembly();
+            return entry != null ? entry.Location : new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath;
         }
 
         /// <summary>The folder of the running program.</summary>

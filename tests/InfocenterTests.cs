@@ -1,0 +1,120 @@
+using System;
+using System.Configuration;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.ServiceModel.Configuration;
+using Rendazo.DalraNex.DatabaseAccess.UnitOfWorkInterfaces;
+using Rendazo.DalraNex.LetsTrade.Constanten;
+using Rendazo.DalraNex.Services.Infocenter;
+using Rendazo.DalraNex.Services.NewsCenter;
+using Rendazo.DalraNex.Services.PocoEntities;
+using Xunit;
+
+namespace Rendazo.DalraNex.Services.Tests
+{
+    /// <summary>The news service stand-in, started on the port of the configured endpoint with a messages file.</summary>
+    public sealed class NewsServer : IDisposable
+    {
+        private readonly Process _process;
+
+        public NewsServer(string messagesFile)
+        {
+            var client = (ClientSection)ConfigurationManager.GetSection("system.serviceModel/client");
+            int port = client.Endpoints[0].Address.Port;
+            string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "NewsServer.exe");
+            bool mono = Type.GetType("Mono.Runtime") != null;
+            _process = Process.Start(new ProcessStartInfo(mono ? "mono" : exe, (mono ? "\"" + exe + "\" " : "") + port + " \"" + messagesFile + "\"")
+            {
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true
+            });
+            Assert.StartsWith("listening on http://127.0.0.1:" + port, _process.StandardOutput.ReadLine());
+        }
+
+        public void Dispose()
+        {
+            _process.StandardInput.Close();
+            if (!_process.WaitForExit(10000))
+            {
+                _process.Kill();
+            }
+            _process.Dispose();
+        }
+    }
+
+    [Collection("Start")]
+    public class InfocenterTests
+    {
+        private const string Bekannt = "0f7c2a52-6a4e-4d0f-9d55-1a2b3c4d5e01";
+        private const string Neu1 = "0f7c2a52-6a4e-4d0f-9d55-1a2b3c4d5e02";
+        private const string Neu2 = "0f7c2a52-6a4e-4d0f-9d55-1a2b3c4d5e03";
+        private const string Bank = "0f7c2a52-6a4e-4d0f-9d55-1a2b3c4d5e04";
+
+        private static string WriteMessages(TestData data)
+        {
+            string file = Path.Combine(data.Folder, "Nachrichten.xml");
+            File.WriteAllText(file, $@"<Nachrichten>
+  <Status Produkt=""DalraNex"">{InfocenterStatus.Working}</Status>
+  <Nachricht ID=""{Bekannt}"" Von=""2026-01-01T00:00:00"" Prioritaet=""2"">Neuer Text</Nachricht>
+  <Nachricht ID=""{Neu1}"" Von=""2026-02-01T00:00:00"" Bis=""2099-12-31T00:00:00"" TageAnzeigen=""7"" Prioritaet=""1"">Willkommen bei %Produkt%</Nachricht>
+  <Nachricht ID=""{Neu2}"">Zweite Nachricht</Nachricht>
+  <Nachricht ID=""{Bank}"" BLZ=""12345678"">Hinweis Ihrer Bank</Nachricht>
+  <Nachricht ID=""0f7c2a52-6a4e-4d0f-9d55-1a2b3c4d5e05"" Produkt=""Anderes"">Nicht fuer uns</Nachricht>
+</Nachrichten>");
+            return file;
+        }
+
+        [Fact]
+        public void RefreshStoresNewMessagesUpdatesKnownOnesAndSurvivesAnUnreachableServer()
+        {
+            using (var data = new TestData())
+            {
+                var uow = DataProviderContainer.DefaultUnitOfWork;
+                uow.GetRepository<Info>().Add(new Info { MessageID = Bekannt, MessageText = "Alter Text", Priority = 5, Show = 1 });
+                uow.Save();
+                var manager = new InfocenterManager();
+
+                using (new NewsServer(WriteMessages(data)))
+                {
+                    // Known messages are left out by the server unless all are asked for.
+                    Assert.Equal(2, manager.Query(false, null, true, null, null).NewOne);
+                    var result = manager.Query(true, null, true, null, null);
+                    Assert.Equal(0, result.NewOne);
+                    Assert.Equal(new[] { Bekannt, Neu1, Neu2 }, result.ReceivedMessages.Select(i => i.MessageID));
+                }
+
+                var infos = DataProviderContainer.UnitOfWorkProvider.GetUnitOfWork("Pruefen").GetRepository<Info>().GetAll().ToDictionary(i => i.MessageID);
+                Assert.Equal(3, infos.Count);
+                Assert.Equal("Neuer Text", infos[Bekannt].MessageText);
+                Assert.Equal(2, infos[Bekannt].Priority);
+                Assert.Equal(new DateTime(2026, 1, 1), infos[Bekannt].DateFrom);
+                Assert.Equal("Willkommen bei DalraNex", infos[Neu1].MessageText);
+                // The end date is shortened to the days to show.
+                Assert.Equal(DateTime.Today.AddDays(7), infos[Neu1].DateTo);
+                Assert.Equal(1, infos[Neu2].Show);
+
+                // The server is gone: an empty result, no throw.
+                var leer = manager.Query(true, null, true, null, null);
+                Assert.Empty(leer.ReceivedMessages);
+                Assert.Equal(0, leer.NewOne);
+            }
+        }
+
+        [Fact]
+        public void BankQueryReturnsTheBanksNewsWithoutSaving()
+        {
+            using (var data = new TestData())
+            using (new NewsServer(WriteMessages(data)))
+            using (var wrapper = new InfocenterTaskWrapper(new InfocenterManager()))
+            {
+                var bankParameter = new NewsCenterService.BankParameter { BankCode = "12345678", AccountType = AccountType.Giro, Kontoeinrichtung = true };
+                var infos = wrapper.QueryAsync(bankParameter).Result.ToList();
+                Assert.Contains(infos, i => i.MessageID == Bank && i.MessageText == "Hinweis Ihrer Bank");
+                Assert.Equal(4, infos.Count);
+                Assert.Empty(DataProviderContainer.DefaultUnitOfWork.GetRepository<Info>().GetAll());
+            }
+        }
+    }
+}
