@@ -4,8 +4,11 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.ServiceModel.Configuration;
+using LT5Banking.Interface;
+using Newtonsoft.Json.Linq;
 using Rendazo.DalraNex.DatabaseAccess.UnitOfWorkInterfaces;
 using Rendazo.DalraNex.LetsTrade.Constanten;
+using Rendazo.DalraNex.Services.Configurations.Einstellungen;
 using Rendazo.DalraNex.Services.Infocenter;
 using Rendazo.DalraNex.Services.NewsCenter;
 using Rendazo.DalraNex.Services.PocoEntities;
@@ -114,6 +117,57 @@ namespace Rendazo.DalraNex.Services.Tests
                 Assert.Contains(infos, i => i.MessageID == Bank && i.MessageText == "Hinweis Ihrer Bank");
                 Assert.Equal(4, infos.Count);
                 Assert.Empty(DataProviderContainer.DefaultUnitOfWork.GetRepository<Info>().GetAll());
+            }
+        }
+
+        [Fact]
+        public void CollectDataGathersClientAndBankAccessData()
+        {
+            using (var data = new TestData())
+            {
+                var uow = DataProviderContainer.DefaultUnitOfWork;
+                var contact = new LtContact { BankCode = "12345678", CommAdress = "https://fints.bank.example/", HBCIVersion = "300", AccessTypeName = "FinTS", AccessTypeCode = "HBCI" };
+                contact.Transactions.Add("Ueberweisung", true);
+                contact.Transactions.Add("Dauerauftrag", false);
+                LtContacts.Add(contact);
+                try
+                {
+                    var giro = new Kontotyp { Bezeichnung = "Girokonto", AccountType = AccountType.Giro };
+                    uow.GetRepository<Kontotyp>().Add(giro);
+                    uow.GetRepository<Konto>().Add(new Konto { Kontoname = "Giro", BLZ = "12345678", BIC = "BANKDEFFXXX", Kontotyp = giro, TANMedium = "pushTAN" });
+                    uow.GetRepository<Konto>().Add(new Konto { Kontoname = "Bar", Kontotyp = giro });
+                    uow.GetRepository<ErrorReport>().Add(new ErrorReport { TrackingID = Neu1 });
+                    uow.GetRepository<ErrorReport>().Add(new ErrorReport { TrackingID = "keine GUID" });
+                    uow.GetRepository<Info>().Add(new Info { MessageID = Bekannt });
+                    uow.Save();
+                    var manager = DataProviderContainer.Resolve<IInfocenterDataManager>();
+
+                    // The host sets the user's GUID; without it there is no client data.
+                    ProgrammEinstellungen.UserGuid = string.Empty;
+                    Assert.Throws<FormatException>(() => manager.CollectData());
+                    ProgrammEinstellungen.UserGuid = Neu2;
+                    manager.CollectData();
+
+                    Assert.Equal(new Guid(Neu2), manager.ClientInfo_UserId);
+                    Assert.Equal(new[] { new Guid(Bekannt) }, manager.ClientInfo_ReceivedMessages);
+                    Assert.Equal("AG", manager.RendazoDrm_SubscriptionStatus);
+                    Assert.Equal("Standard", manager.ProductInfo_Edition);
+                    var lt = JObject.Parse(manager.InfoCenterPlugins[0]);
+                    Assert.Equal(new[] { Neu1 }, lt["ErrorReportingIds"].Select(t => (string)t));
+                    var banken = lt["BankAccessItems"];
+                    Assert.Equal("https://fints.bank.example/", (string)banken[0]["Url"]);
+                    Assert.Equal("FinTS", (string)banken[0]["AccessType"]);
+                    Assert.Equal(new[] { "Ueberweisung" }, banken[0]["SupportedGvs"].Select(t => (string)t));
+                    Assert.True(contact.Disposed);
+                    // An account without a bank contact is sent offline, without address or transactions.
+                    Assert.Null((string)banken[1]["Url"]);
+                    Assert.Equal("Offline", (string)banken[1]["AccessType"]);
+                    Assert.Empty(banken[1]["SupportedGvs"]);
+                }
+                finally
+                {
+                    LtContacts.Clear();
+                }
             }
         }
     }

@@ -278,7 +278,7 @@ namespace Rendazo.DalraNex.Services.Infocenter
                 Waehrung hauswaehrung = DataProviderContainer.Resolve<Interfaces.IWaehrungsCache>().Hauswaehrung;
                 // Any account whose currency differs from the home currency counts as
                 // foreign-currency use.
-                plugin.NutztFremdwaehrung = _unitOfWork.GetRepository<Konto>().Any(k => k.Waehrung != hauswaehrung);
+                plugin.NutztFremdwaehrung = _unitOfWork.GetRepository<Konto>().Any(k => k.WaehrungID != hauswaehrung?.WaehrungID);
                 plugin.NutztAltersvorsorge = ModuleTracker.ModuleIsUsed(TrackType.Altersvorsorge);
                 plugin.UpdatesAutomatischInstallieren = ProgrammEinstellungen.UpdatesAutomatischInstallieren;
                 plugin.BankingUpdatesEigeneBanken = ProgrammEinstellungen.BankingUpdatesEigeneBanken;
