@@ -1,8 +1,10 @@
 using System;
+using System.Collections;
 using System.Configuration;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.ServiceModel.Configuration;
 using LT5Banking.Interface;
 using Newtonsoft.Json.Linq;
@@ -20,6 +22,23 @@ namespace Rendazo.DalraNex.Services.Tests
     public sealed class NewsServer : IDisposable
     {
         private readonly Process _process;
+
+        static NewsServer()
+        {
+            // Mono's WCF finds the configured contract by scanning the types of every loaded assembly, which fails on
+            // those holding WPF types (Mono has no PresentationFramework); it is handed the contract in its cache.
+            Type configUtil = typeof(System.ServiceModel.ChannelFactory).Assembly.GetType("System.ServiceModel.Configuration.ConfigUtil");
+            var cache = configUtil?.GetField("cached_named_config_types", BindingFlags.Static | BindingFlags.NonPublic)?.GetValue(null) as IList;
+            if (cache != null)
+            {
+                Type named = configUtil.Assembly.GetType("System.ServiceModel.Configuration.NamedConfigType");
+                object entry = Activator.CreateInstance(named, true);
+                named.GetProperty("Category").SetValue(entry, Enum.Parse(named.GetProperty("Category").PropertyType, "Contract"));
+                named.GetProperty("Name").SetValue(entry, "NewsCenter.NachrichtenSoap");
+                named.GetProperty("Type").SetValue(entry, typeof(NachrichtenSoap));
+                cache.Add(entry);
+            }
+        }
 
         public NewsServer(string messagesFile)
         {
