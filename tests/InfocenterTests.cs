@@ -95,20 +95,22 @@ namespace Rendazo.DalraNex.Services.Tests
             {
                 var uow = DataProviderContainer.DefaultUnitOfWork;
                 uow.GetRepository<Info>().Add(new Info { MessageID = Bekannt, MessageText = "Alter Text", Priority = 5, Show = 1 });
+                // The stored accounts' banks are sent along, so the news of their bank come too.
+                uow.GetRepository<Konto>().Add(new Konto { Kontoname = "Giro", BLZ = "12345678" });
                 uow.Save();
                 var manager = new InfocenterManager();
 
                 using (new NewsServer(WriteMessages(data)))
                 {
                     // Known messages are left out by the server unless all are asked for.
-                    Assert.Equal(2, manager.Query(false, null, true, null, null).NewOne);
+                    Assert.Equal(3, manager.Query(false, null, true, null, null).NewOne);
                     var result = manager.Query(true, null, true, null, null);
                     Assert.Equal(0, result.NewOne);
-                    Assert.Equal(new[] { Bekannt, Neu1, Neu2 }, result.ReceivedMessages.Select(i => i.MessageID));
+                    Assert.Equal(new[] { Bekannt, Neu1, Neu2, Bank }, result.ReceivedMessages.Select(i => i.MessageID));
                 }
 
                 var infos = DataProviderContainer.UnitOfWorkProvider.GetUnitOfWork("Pruefen").GetRepository<Info>().GetAll().ToDictionary(i => i.MessageID);
-                Assert.Equal(3, infos.Count);
+                Assert.Equal(4, infos.Count);
                 Assert.Equal("Neuer Text", infos[Bekannt].MessageText);
                 Assert.Equal(2, infos[Bekannt].Priority);
                 Assert.Equal(new DateTime(2026, 1, 1), infos[Bekannt].DateFrom);
