@@ -1,7 +1,12 @@
 using System;
+using System.Collections;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Rendazo.DalraNex.DatabaseAccess.UnitOfWorkInterfaces;
+using Rendazo.DalraNex.Services.Infocenter;
+using Rendazo.DalraNex.Services.NewsCenter;
 using Rendazo.DalraNex.Services.PocoEntities;
 
 namespace Rendazo.DalraNex.Services.Example
@@ -30,7 +35,52 @@ namespace Rendazo.DalraNex.Services.Example
             {
                 Console.WriteLine($"{konto.Kontoname}: {konto.BuchungKontoIDSet.Count} Buchungen, Summe {konto.BuchungKontoIDSet.Sum(b => b.Betrag)}");
             }
+            Infocenter(folder);
             DalraNexStart.Close();
+        }
+
+        /// <summary>Starts the news service stand-in with a messages file, refreshes the info centre and prints its messages.</summary>
+        private static void Infocenter(string folder)
+        {
+            var messages = Path.Combine(folder, "Nachrichten.xml");
+            File.WriteAllText(messages, "<Nachrichten><Status Produkt=\"DalraNex\">" + InfocenterStatus.Working + "</Status>"
+                + "<Nachricht ID=\"" + Guid.NewGuid() + "\" Prioritaet=\"1\">Willkommen bei %Produkt%</Nachricht></Nachrichten>");
+            HandContractToMonoWcf();
+            var server = Process.Start(new ProcessStartInfo("mono", "NewsServer.exe 18731 \"" + messages + "\"")
+            {
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory
+            });
+            Console.WriteLine("Nachrichtendienst: " + server.StandardOutput.ReadLine());
+            var result = new InfocenterManager().Query(false, null, true, null, null);
+            server.StandardInput.Close();
+            server.WaitForExit();
+            Console.WriteLine("Neue Nachrichten: " + result.NewOne);
+            foreach (var info in DataProviderContainer.DefaultUnitOfWork.GetRepository<Info>())
+            {
+                Console.WriteLine($"  [{info.Priority}] {info.MessageText}");
+            }
+        }
+
+        /// <summary>
+        /// Mono's WCF finds the configured contract by scanning the types of every loaded assembly, which fails on
+        /// those holding WPF types (Mono has no PresentationFramework); it is handed the contract in its cache.
+        /// </summary>
+        private static void HandContractToMonoWcf()
+        {
+            Type configUtil = typeof(System.ServiceModel.ChannelFactory).Assembly.GetType("System.ServiceModel.Configuration.ConfigUtil");
+            var cache = configUtil?.GetField("cached_named_config_types", BindingFlags.Static | BindingFlags.NonPublic)?.GetValue(null) as IList;
+            if (cache != null)
+            {
+                Type named = configUtil.Assembly.GetType("System.ServiceModel.Configuration.NamedConfigType");
+                object entry = Activator.CreateInstance(named, true);
+                named.GetProperty("Category").SetValue(entry, Enum.Parse(named.GetProperty("Category").PropertyType, "Contract"));
+                named.GetProperty("Name").SetValue(entry, "NewsCenter.NachrichtenSoap");
+                named.GetProperty("Type").SetValue(entry, typeof(NachrichtenSoap));
+                cache.Add(entry);
+            }
         }
     }
 }
