@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.ServiceModel.Configuration;
+using System.Threading.Tasks;
 using LT5Banking.Interface;
 using Newtonsoft.Json.Linq;
 using Rendazo.DalraNex.DatabaseAccess.UnitOfWorkInterfaces;
@@ -127,14 +128,14 @@ namespace Rendazo.DalraNex.Services.Tests
         }
 
         [Fact]
-        public void BankQueryReturnsTheBanksNewsWithoutSaving()
+        public async Task BankQueryReturnsTheBanksNewsWithoutSaving()
         {
             using (var data = new TestData())
             using (new NewsServer(WriteMessages(data)))
             using (var wrapper = new InfocenterTaskWrapper(new InfocenterManager()))
             {
                 var bankParameter = new NewsCenterService.BankParameter { BankCode = "12345678", AccountType = AccountType.Giro, Kontoeinrichtung = true };
-                var infos = wrapper.QueryAsync(bankParameter).Result.ToList();
+                var infos = (await wrapper.QueryAsync(bankParameter)).ToList();
                 Assert.Contains(infos, i => i.MessageID == Bank && i.MessageText == "Hinweis Ihrer Bank");
                 Assert.Equal(4, infos.Count);
                 Assert.Empty(DataProviderContainer.DefaultUnitOfWork.GetRepository<Info>().GetAll());
