@@ -13,7 +13,7 @@ namespace Rendazo.DalraNex.Services.Tests
         public void CallUrlRefusesAnEmptyUrlAndReportsErrorsUnlessSilent()
         {
             var shown = new List<int>();
-            HinweisProvider.ShowDialog = (id, text) =>
+            HinweisProvider.Anzeige = (id, text) =>
             {
                 shown.Add(id);
                 return 0;
@@ -36,7 +36,7 @@ namespace Rendazo.DalraNex.Services.Tests
             }
             finally
             {
-                HinweisProvider.ShowDialog = null;
+                HinweisProvider.Anzeige = null;
             }
         }
     }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Rendazo.DalraNex.DatabaseAccess.UnitOfWorkInterfaces;
 
 namespace Rendazo.DalraNex.Services.PocoEntities
@@ -6,5 +7,7 @@ namespace Rendazo.DalraNex.Services.PocoEntities
     public class Dokument : PocoBase
     {
         public int DokumentID { get; set; }
+
+        public ICollection<DokumentInOrdner> DokumentInOrdners => GetSet<DokumentInOrdner>(d => d.DokumentID == DokumentID);
     }
 }

@@ -6,6 +6,9 @@ namespace Rendazo.DalraNex.Services.PocoEntities
     /// <summary>An account type (Kontoart).</summary>
     public class Kontotyp : PocoBase
     {
+        /// <summary>The id of the securities depot type.</summary>
+        public const int Wertpapier = 501;
+
         public int KontotypID { get; set; }
 
         public string Bezeichnung { get; set; }

@@ -2,11 +2,13 @@ using Rendazo.DalraNex.DatabaseAccess.UnitOfWorkInterfaces;
 
 namespace Rendazo.DalraNex.Services.PocoEntities
 {
-    /// <summary>A currency.</summary>
     public class Waehrung : PocoBase
     {
         public int WaehrungID { get; set; }
 
+        /// <summary>The ISO code.</summary>
         public string Kuerzel { get; set; }
+
+        public bool? HausWaehrung { get; set; }
     }
 }

@@ -20,6 +20,7 @@ namespace Rendazo.DalraNex.LetsTrade.Constanten
         AktienDepot,
         FestzinsDepot,
         Punktekonto,
-        Zahlungsdienstekonto
+        Zahlungsdienstekonto,
+        Covervalue
     }
 }
