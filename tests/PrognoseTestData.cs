@@ -24,22 +24,20 @@ namespace Rendazo.DalraNex.Services.Tests
 
         public PrognoseTestData()
         {
-            Uow = DataProviderContainer.DefaultUnitOfWork;
-            var splitKategorie = new Kategorie { KategorieID = Buchung.SplitKategorieID, Kategoriename = "Splittbuchung" };
-            Uow.GetRepository<Kategorie>().Add(splitKategorie);
-            Uow.Save();
+            // Currencies and rates are read when the data file is opened, so they go in first.
+            var uow = DataProviderContainer.DefaultUnitOfWork;
+            uow.GetRepository<Kategorie>().Add(new Kategorie { KategorieID = Buchung.SplitKategorieID, Kategoriename = "Splittbuchung" });
+            uow.GetRepository<Waehrung>().Add(new Waehrung { Kuerzel = "EUR", HausWaehrung = true, Kurs = 1m, Faktor = 100 });
+            var dollar = new Waehrung { Kuerzel = "USD", HausWaehrung = false, Kurs = 1.25m, Faktor = 100 };
+            uow.GetRepository<Waehrung>().Add(dollar);
+            uow.GetRepository<WaehrungKur>().Add(new WaehrungKur { Waehrung = dollar, Datum = Heute.AddYears(-2), Kurs = 1.25m });
+            uow.Save();
+            _data.Reopen();
 
-            Euro = Add(new Waehrung { Kuerzel = "EUR", HausWaehrung = true });
-            Dollar = Add(new Waehrung { Kuerzel = "USD", HausWaehrung = false });
-            Waehrungen = new TestWaehrungen(Euro);
-            if (DataProviderContainer.Resolve<IWaehrungsCache>() == null)
-            {
-                _data.Container.RegisterInstance<IWaehrungsCache>(Waehrungen);
-            }
-            if (DataProviderContainer.Resolve<IWaehrungsCalculator>() == null)
-            {
-                _data.Container.RegisterInstance<IWaehrungsCalculator>(Waehrungen);
-            }
+            Uow = DataProviderContainer.DefaultUnitOfWork;
+            var splitKategorie = Uow.GetRepository<Kategorie>().GetById(Buchung.SplitKategorieID);
+            Euro = Uow.GetRepository<Waehrung>().Single(w => w.Kuerzel == "EUR");
+            Dollar = Uow.GetRepository<Waehrung>().Single(w => w.Kuerzel == "USD");
 
             Giro = Add(new Konto { Kontoname = "Giro", KontoAktiv = true, KontotypID = 101, Waehrung = Euro, LUAbfrage = Heute.AddDays(-2) });
             DollarKonto = Add(new Konto { Kontoname = "Dollar", KontoAktiv = true, KontotypID = 101, Waehrung = Dollar });
@@ -76,8 +74,6 @@ namespace Rendazo.DalraNex.Services.Tests
         public IUnitOfWork Uow { get; }
 
         public IUnityContainer Container => _data.Container;
-
-        public TestWaehrungen Waehrungen { get; }
 
         public Waehrung Euro { get; }
 
@@ -127,22 +123,6 @@ namespace Rendazo.DalraNex.Services.Tests
         public void Dispose()
         {
             _data.Dispose();
-        }
-    }
-
-    /// <summary>Home currency EUR; 1 EUR = 1.25 of any other currency.</summary>
-    public class TestWaehrungen : IWaehrungsCache, IWaehrungsCalculator
-    {
-        public TestWaehrungen(Waehrung hauswaehrung)
-        {
-            Hauswaehrung = hauswaehrung;
-        }
-
-        public Waehrung Hauswaehrung { get; }
-
-        public decimal ConvertFremdwaehrungToHauswaehrung(decimal betrag, DateTime datum, Waehrung waehrung, bool runden = true)
-        {
-            return Math.Round(betrag / 1.25m, 2);
         }
     }
 }

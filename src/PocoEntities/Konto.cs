@@ -7,6 +7,7 @@ using LT5Common;
 using Rendazo.Banking.Adapter.Interfaces;
 using Rendazo.DalraNex.DatabaseAccess.UnitOfWorkInterfaces;
 using Rendazo.DalraNex.Services.Base.Enums;
+using Rendazo.DalraNex.Services.Interfaces;
 using Rendazo.DalraNex.Services.PocoEntities.Interface;
 
 namespace Rendazo.DalraNex.Services.PocoEntities
@@ -22,6 +23,8 @@ namespace Rendazo.DalraNex.Services.PocoEntities
         public string Kontoname { get; set; }
 
         public bool? KontoAktiv { get; set; }
+
+        public string KontaktID { get; set; }
 
         /// <summary>The account type (Kontoart ids: 101.. cash, 401/402/501 depots, 601 points).</summary>
         public int KontotypID { get; set; }
@@ -106,6 +109,13 @@ namespace Rendazo.DalraNex.Services.PocoEntities
         /// <summary>The bookings of this account.</summary>
         public IList<Buchung> BuchungKontoIDSet => GetSet<Buchung>(b => b.KontoID == KontoID);
 
+        /// <summary>The orders of this depot account.</summary>
+        public IList<DepotOrder> DepotOrderSet => GetSet<DepotOrder>(d => d.KontoID == KontoID);
+
+        public string KontotypBezeichnung => Kontotyp?.Bezeichnung;
+
+        public string Waehrungskuerzel => Waehrung?.Kuerzel;
+
         /// <summary>The bookings that have this account as counter account.</summary>
         public IList<Buchung> BuchungGegenKontoIDSet => GetSet<Buchung>(b => b.GegenkontoID == KontoID);
 
@@ -158,5 +168,34 @@ namespace Rendazo.DalraNex.Services.PocoEntities
             Kontostand = BuchungKontoIDSet.Where(b => b.BuchungstypEnum == BuchungsTyp.Konto && b.SplittID == null)
                 .Sum(b => b.Betrag.GetValueOrDefault());
         }
+
+        /// <summary>
+        /// Sets the balance of a depot account: for each security the holding after its last order times its
+        /// latest price (else the order's price) divided by the price divisor, in the account's currency.
+        /// </summary>
+        public void CalculateDepotAccountBalance(IEnumerable<DepotOrder> orders)
+        {
+            var cache = DataProviderContainer.Resolve<IWaehrungsCache>();
+            var heute = DateTime.Today;
+            var summe = 0m;
+            foreach (var gruppe in orders.Where(o => o.OrderDatum.Date <= heute).GroupBy(o => o.WertpapierID))
+            {
+                var letzte = gruppe.OrderBy(o => o.OrderDatum).ThenBy(o => o.DepotOrderID).Last();
+                var wertpapier = letzte.Wertpapier;
+                var kurs = GetSet<Kur>(k => k.WertpapierID == gruppe.Key && k.Datum <= heute)
+                    .OrderBy(k => k.Datum).LastOrDefault()?.Kurs ?? letzte.Kurs ?? 0;
+                var kursfaktor = wertpapier?.Kursfaktor ?? 1;
+                var wert = (letzte.Bestand ?? 0) * kurs / (kursfaktor < 1 ? 1 : kursfaktor);
+                if (cache != null && wertpapier != null)
+                {
+                    var kursVon = cache.GetKursValueByDate(cache.WaehrungByKuerzel(wertpapier.Waehrung), heute);
+                    var kursZu = Waehrung == null ? 1 : cache.GetKursValueByDate(Waehrung, heute);
+                    wert = kursVon == 0 ? wert : wert / kursVon * kursZu;
+                }
+                summe += wert;
+            }
+            Kontostand = Math.Round(summe, 2, MidpointRounding.AwayFromZero);
+        }
     }
 }
+
