@@ -14,6 +14,7 @@ using Rendazo.DalraNex.Services.Prognose;
 using Rendazo.DalraNex.Services.Interfaces;
 using Rendazo.DalraNex.Services.WaehrungsHelper;
 using Rendazo.DalraNex.Services.WertpapierHelper;
+using Rendazo.DalraNex.Services.Infocenter;
 using Unity;
 
 namespace Rendazo.DalraNex.Services
@@ -55,6 +56,8 @@ namespace Rendazo.DalraNex.Services
             _depotBuchungenCache = new DepotBuchungenCache();
             container.RegisterInstance<IDepotBuchungenCache>(_depotBuchungenCache);
             StartDepotBuchungenCache(_depotBuchungenCache);
+            container.RegisterInstance<IPerformanceTracker>(new PerformanceTracker());
+            container.RegisterInstance<IInfocenterDataManager>(new InfocenterDataManager(DataProviderContainer.DefaultUnitOfWork));
             return container;
         }
 

@@ -26,5 +26,11 @@ namespace Rendazo.DalraNex.Services.Hinweise
 
         /// <summary>The file could not be opened (file name as text).</summary>
         public const int HFehlerDateiOeffnen = 24;
+
+        /// <summary>No internet connection could be made.</summary>
+        public const int HKeineInternetVerbindungHergestellt = 101;
+
+        /// <summary>An error message with its text.</summary>
+        public const int HFehlermeldung = 102;
     }
 }

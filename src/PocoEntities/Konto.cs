@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations.Schema;
 using System.Linq;
+using LT5Banking.Interface;
+using LT5Common;
+using Rendazo.Banking.Adapter.Interfaces;
 using Rendazo.DalraNex.DatabaseAccess.UnitOfWorkInterfaces;
 using Rendazo.DalraNex.Services.Base.Enums;
 using Rendazo.DalraNex.Services.Interfaces;
@@ -9,10 +12,11 @@ using Rendazo.DalraNex.Services.PocoEntities.Interface;
 
 namespace Rendazo.DalraNex.Services.PocoEntities
 {
-    public class Konto : PocoBase, IPrognoseKonto
+    public class Konto : PocoBase, IPrognoseKonto, IBankAccount
     {
         private Kontotyp _kontotyp;
         private Waehrung _waehrung;
+        private Bank _bank;
 
         public int KontoID { get; set; }
 
@@ -26,6 +30,19 @@ namespace Rendazo.DalraNex.Services.PocoEntities
         public int KontotypID { get; set; }
 
         public int? WaehrungID { get; set; }
+
+        public string BLZ { get; set; }
+
+        public string BIC { get; set; }
+
+        public int? BankID { get; set; }
+
+        /// <summary>The TAN medium of the account's bank access.</summary>
+        public string TANMedium { get; set; }
+
+        public string HBCIVersion { get; set; }
+
+        public bool KontotickerAktivAsBool { get; set; }
 
         /// <summary>The stored program balance.</summary>
         public decimal? Kontostand { get; set; }
@@ -65,6 +82,16 @@ namespace Rendazo.DalraNex.Services.PocoEntities
             {
                 _waehrung = value;
                 WaehrungID = value?.WaehrungID;
+            }
+        }
+
+        public Bank Bank
+        {
+            get => GetEntity(BankID, _bank);
+            set
+            {
+                _bank = value;
+                BankID = value?.BankID;
             }
         }
 
@@ -111,6 +138,25 @@ namespace Rendazo.DalraNex.Services.PocoEntities
         public static void PreloadDataAndAllNavigationSets(IUnitOfWork uow)
         {
             uow.GetRepository<Konto>().GetAll();
+        }
+
+        /// <summary>The bank code, or "" when there is none.</summary>
+        public string GetBlzSafe()
+        {
+            return BLZ ?? string.Empty;
+        }
+
+        /// <summary>The banking engine's contact of the account's bank, or null for an account without online access.</summary>
+        public LtContact GetLtContact()
+        {
+            return LtContacts.Find(BLZ);
+        }
+
+        /// <summary>How the account is reached; offline without a bank contact.</summary>
+        public LtAccessType GetLtAccessType()
+        {
+            LtContact contact = GetLtContact();
+            return contact == null ? LtAccessType.Offline : new LtAccessType(contact.AccessTypeName, contact.AccessTypeCode);
         }
 
         /// <summary>
