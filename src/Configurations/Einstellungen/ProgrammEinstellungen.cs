@@ -7,7 +7,7 @@ using Rendazo.DalraNex.Services.LicenseAccess;
 using Rendazo.Utils.Classes;
 using Rendazo.Utils.Classes.BaseClasses;
 using Rendazo.Utils.Classes.Extensions;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Linq;
 using System.Reflection;

@@ -1,0 +1,8 @@
+namespace Rendazo.DalraNex.Services.Base.Enums
+{
+    /// <summary>The kind of a booking row.</summary>
+    public enum Buchungsart
+    {
+        SplitAusgleich
+    }
+}

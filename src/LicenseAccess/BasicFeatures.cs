@@ -1,0 +1,10 @@
+namespace Rendazo.DalraNex.Services.LicenseAccess
+{
+    public enum BasicFeatures
+    {
+        DockAnsichtKategorien,
+        ZahlungserinnerungBhv,
+        SteuerVorauszExtern,
+        MenuAnsichtBrowser
+    }
+}

@@ -1,0 +1,7 @@
+namespace Rendazo.DalraNex.Services.LicenseAccess
+{
+    public enum BookingFeatures
+    {
+        Auswertungsdatum
+    }
+}

@@ -1,0 +1,16 @@
+namespace Rendazo.DalraNex.Services.LicenseAccess
+{
+    /// <summary>The licence check of the features: without a licence nothing is allowed.</summary>
+    public class Features
+    {
+        public bool IsAllowed(BasicFeatures feature)
+        {
+            return false;
+        }
+
+        public bool IsAllowed(BookingFeatures feature)
+        {
+            return false;
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Rendazo.DalraNex.Services.LicenseAccess
+{
+    /// <summary>The payload of the active licence.</summary>
+    public enum LicensePayload
+    {
+        None
+    }
+}
