@@ -1,5 +1,11 @@
+using Microsoft.Practices.Prism.PubSubEvents;
 using Rendazo.DalraNex.DatabaseAccess;
 using Rendazo.DalraNex.DatabaseAccess.UnitOfWorkInterfaces;
+using Rendazo.DalraNex.Services.Configurations;
+using Rendazo.DalraNex.Services.Configurations.Data;
+using Rendazo.DalraNex.Services.FileAccess;
+using Rendazo.DalraNex.Services.FileAccess.Interfaces;
+using Rendazo.DalraNex.Services.Interfaces;
 using Unity;
 
 namespace Rendazo.DalraNex.Services
@@ -11,6 +17,9 @@ namespace Rendazo.DalraNex.Services
     /// </summary>
     public static class DalraNexStart
     {
+        /// <summary>The program's one file access; it tells its listeners of each data file opened and closed.</summary>
+        private static readonly DataFileAccess DataFileAccess = new DataFileAccess();
+
         public static IUnityContainer Open(string dataFile)
         {
             Close();
@@ -19,12 +28,23 @@ namespace Rendazo.DalraNex.Services
             DataProviderContainer.Container = container;
             DataProviderContainer.UnitOfWorkProvider = provider;
             DataProviderContainer.DefaultUnitOfWork = provider.GetUnitOfWork("Default");
+            UserConfig.CreateInstance();
+            Config.CreateInstance();
+            container.RegisterInstance<IEventAggregator>(new EventAggregator());
+            container.RegisterInstance<IFileAccess>(DataFileAccess);
+            FileAccessContainer.FileAccess = DataFileAccess;
+            StatusbarProvider.CreateStatusbarProvider(container);
+            var baumManager = new BaumManager();
+            baumManager.Init(DataProviderContainer.DefaultUnitOfWork);
+            container.RegisterInstance<IBaumManager>(baumManager);
+            DataFileAccess.Open(dataFile);
             return container;
         }
 
         /// <summary>Releases the open data file.</summary>
         public static void Close()
         {
+            DataFileAccess.Close();
             DataProviderContainer.DefaultUnitOfWork?.Dispose();
             DataProviderContainer.DefaultUnitOfWork = null;
             DataProviderContainer.UnitOfWorkProvider = null;

@@ -979,7 +979,7 @@ namespace Rendazo.DalraNex.Services
             if (item.Favorit != null)
             {
                 item.OpenOnStart = item.Favorit.AutoFavorit.GetValueOrDefault();
-                if (string.IsNullOrEmpty(item.Favorit.Caption))
+                if (!string.IsNullOrEmpty(item.Favorit.Caption))
                 {
                     item.Header = item.Favorit.Caption;
                 }

@@ -7,11 +7,6 @@ namespace Rendazo.DalraNex.Services
 	using Rendazo.DalraNex.Services.PocoEntities;
 	using Rendazo.Utils.Classes;
 
-	/// <summary>
-	/// Raised with the item whose expanded state has just changed.
-	/// </summary>
-	public delegate void ItemExpandedChanged(ProgrammBereichItem item);
-
 	public class ProgrammBereichItem: CustomizableBaseItem
 	{
 		#region private members

@@ -15,7 +15,7 @@ using Rendazo.UI.Controls.Commands;
 using Rendazo.Utils.Classes;
 using Rendazo.Utils.Classes.BaseClasses;
 using Rendazo.Utils.Interfaces;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Threading;
@@ -681,7 +681,7 @@ namespace Rendazo.DalraNex.Services
         /// <summary>
         /// Erstellt eine Meldung
         /// </summary>
-        private static ProgrammMeldung CreateMeldung(string header, HistoryMessageType messageType, int? kontoId)
+        private static ProgrammMeldung CreateMeldung(string header, HistoryMessageType messageType, int? kontoId = null)
         {
             ProgrammMeldung programmMeldung;
             // With no open file the message is created detached and will not be stored by

@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using Rendazo.UI.Controls.Classes;
 using Rendazo.Utils.Classes;
-using System.Linq.Dynamic;
+using System.Linq.Dynamic.Core;
 using System.Text;
 
 namespace Rendazo.DalraNex.Services.BaseClasses {

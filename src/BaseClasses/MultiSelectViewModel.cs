@@ -1,6 +1,6 @@
 using System.ComponentModel;
 using Rendazo.DalraNex.Services.FileAccess;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 

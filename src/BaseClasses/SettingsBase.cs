@@ -10,12 +10,12 @@ namespace Rendazo.DalraNex.Services.BaseClasses {
         public string Module { get; set; }
 
         /// <summary>Liste mit den Einstellungen für die einzelnen Spalten.</summary>
-        public List<GridSettingItem> Columns { get; }
+        public List<GridSettingItemV2> Columns { get; }
 
         /// <summary>Konstruktor mit allen Parametern.</summary>
         public SettingsBase(string module) {
             Module = module;
-            Columns = new List<GridSettingItem>();
+            Columns = new List<GridSettingItemV2>();
         }
     }
 }

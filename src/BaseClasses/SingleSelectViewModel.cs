@@ -1,5 +1,5 @@
 using Rendazo.DalraNex.Services.BaseClasses;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Rendazo.DalraNex.Services.BaseClasses
 {

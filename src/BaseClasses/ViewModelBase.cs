@@ -16,7 +16,7 @@ namespace Rendazo.DalraNex.Services.BaseClasses
     using Microsoft.Practices.Prism;
     using Microsoft.Practices.Prism.Commands;
     using Microsoft.Practices.Prism.PubSubEvents;
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     using DispatcherPriority = System.Windows.Threading.DispatcherPriority;
     using System.Collections.Concurrent;
@@ -150,8 +150,16 @@ namespace Rendazo.DalraNex.Services.BaseClasses
                 var act = this._actionSet.FirstOrDefault(a => a.Delegate.Method.Name == actionInfo.Delegate.Method.Name);
                 if (act != null)
                 {
-                    this._actionSet.TryDequeue(out act);
-
+                    // Takes out only the matching action; the others keep their order.
+                    var rest = new List<StoreActionInfo>();
+                    while (this._actionSet.TryDequeue(out var queued))
+                    {
+                        if (queued != act)
+                        {
+                            rest.Add(queued);
+                        }
+                    }
+                    rest.ForEach(this._actionSet.Enqueue);
                 }
             }
 

@@ -75,7 +75,7 @@ namespace Rendazo.DalraNex.Services.Events
                     StringBuilder fileNameBuilder = new StringBuilder();
                     const int dataOffset = 76;
                     // Reads the name byte by byte up to a zero byte, one byte per character.
-                    for (int i = dataOffset; fileGroupDescriptorBytes[i] != 0 && i < size; i++)
+                    for (int i = dataOffset; i < size && fileGroupDescriptorBytes[i] != 0; i++)
                     {
                         fileNameBuilder.Append(Convert.ToChar(fileGroupDescriptorBytes[i]));
                     }

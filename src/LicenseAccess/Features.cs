@@ -12,5 +12,20 @@ namespace Rendazo.DalraNex.Services.LicenseAccess
         {
             return false;
         }
+
+        public bool IsAllowed(AccountTypes feature)
+        {
+            return false;
+        }
+
+        public bool IsAllowed(TransactionTypes feature)
+        {
+            return false;
+        }
+
+        public bool IsAllowed(CategoryFeatures feature)
+        {
+            return false;
+        }
     }
 }

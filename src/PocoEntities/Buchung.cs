@@ -1,4 +1,5 @@
 using Rendazo.DalraNex.DatabaseAccess.UnitOfWorkInterfaces;
+using Rendazo.DalraNex.Services.Base.Enums;
 
 namespace Rendazo.DalraNex.Services.PocoEntities
 {
@@ -20,6 +21,15 @@ namespace Rendazo.DalraNex.Services.PocoEntities
                 _konto = value;
                 KontoID = value?.KontoID;
             }
+        }
+
+        /// <summary>The category tree that holds the tax categories of the bookings; None when there is none.
+        /// The classes here keep no derived values, so <paramref name="force"/> changes nothing.</summary>
+        public static CategoryTrees Steuerbaum { get; private set; }
+
+        public static void InitSteuerkategorie(CategoryTrees steuerBaum, bool force)
+        {
+            Steuerbaum = steuerBaum;
         }
     }
 }

@@ -24,15 +24,24 @@ namespace Rendazo.DalraNex.Services.Configurations.Einstellungen
   private VerlaufsEinstellungen()
   {
   }
-  public int VerlaufLoeschen
+  /// <summary>
+  /// How old messages are deleted; stored as a number (0 = by count, 1 = by time).
+  /// </summary>
+  public enum LoeschModus
+  {
+   NachAnzahl = 0,
+   NachZeit = 1
+  }
+
+  public LoeschModus VerlaufLoeschen
   {
    get
    {
-    return Config.GetIntProperty(Module, "VerlaufLoeschen", 0);
+    return (LoeschModus)Config.GetIntProperty(Module, "VerlaufLoeschen", 0);
    }
    set
    {
-    Config.SetProperty(Config.Scope.Database, Module, "VerlaufLoeschen", value);
+    Config.SetProperty(Config.Scope.Database, Module, "VerlaufLoeschen", (int)value);
     OnPropertyChanged();
    }
   }

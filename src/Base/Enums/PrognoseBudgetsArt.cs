@@ -1,0 +1,7 @@
+namespace Rendazo.DalraNex.Services.Base.Enums
+{
+    /// <summary>How budgets enter a forecast.</summary>
+    public enum PrognoseBudgetsArt
+    {
+    }
+}

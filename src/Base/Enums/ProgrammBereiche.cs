@@ -1,0 +1,39 @@
+namespace Rendazo.DalraNex.Services.Base.Enums
+{
+    /// <summary>The sections of the program; stored in favourites.</summary>
+    public enum ProgrammBereiche
+    {
+        Unbekannt,
+        Startseite,
+        Buchungen,
+        Konten,
+        Wertpapierdepot,
+        Onlinecenter,
+        Onlineprotokoll,
+        Adressen,
+        Kategorien,
+        Regeln,
+        Dokumente,
+        Budget,
+        Zahlungsverwaltung,
+        Finanzprognose,
+        Finanzierung,
+        Auswertungen,
+        Fahrzeugkosten,
+        Wohnnebenkosten,
+        Zahlungskalender,
+        Zahlungsverkehr,
+        Altersvorsorge,
+        Devisen,
+        Haushaltsplan,
+        Termine,
+        Punkteübersicht,
+        Sachwertdepot,
+        Versicherungsdepot,
+        Ersteinrichtung,
+        Steuervorschau,
+        Webbrowser,
+        Vertraege,
+        Module
+    }
+}

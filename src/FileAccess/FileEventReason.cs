@@ -1,0 +1,8 @@
+namespace Rendazo.DalraNex.Services.FileAccess
+{
+    public enum FileEventReason
+    {
+        AfterOpen,
+        BeforeClose
+    }
+}

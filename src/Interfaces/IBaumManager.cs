@@ -1,0 +1,37 @@
+using System;
+using System.Collections.Generic;
+using Rendazo.DalraNex.DatabaseAccess.UnitOfWorkInterfaces;
+using Rendazo.DalraNex.Services.Base.Enums;
+
+namespace Rendazo.DalraNex.Services.Interfaces
+{
+    /// <summary>The category trees of the open data file.</summary>
+    public interface IBaumManager
+    {
+        bool CanChangeFilter { get; }
+
+        event EventHandler<EventArgs> CategoriesChanged;
+
+        void Init(IUnitOfWork unitOfWork);
+
+        void Reset(IUnitOfWork unitOfWork);
+
+        IEnumerable<IBaumItem> Items { get; }
+
+        IBaumItem GetBaumItem(CategoryTrees tree);
+
+        IEnumerable<IBaumItem> GetBaumItems(CategoryTreeType baumTyp);
+
+        IBaumItem Baum1 { get; }
+
+        IBaumItem Baum2 { get; }
+
+        IBaumItem Baum3 { get; }
+
+        IBaumItem Baum4 { get; }
+
+        IBaumItem Baum5 { get; }
+
+        IBaumItem KategorieBaum { get; }
+    }
+}

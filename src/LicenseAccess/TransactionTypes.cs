@@ -1,0 +1,13 @@
+namespace Rendazo.DalraNex.Services.LicenseAccess
+{
+    /// <summary>The payment kinds a licence can include.</summary>
+    public enum TransactionTypes
+    {
+        InternetueberweisungListe,
+        Dauerauftrag,
+        Terminauftrag,
+        Ausgabe,
+        Beleg,
+        Prepaidhandy
+    }
+}

@@ -1,0 +1,10 @@
+using Rendazo.DalraNex.DatabaseAccess.UnitOfWorkInterfaces;
+
+namespace Rendazo.DalraNex.Services.PocoEntities
+{
+    /// <summary>A bank connection of an address.</summary>
+    public class Bankverbindung : PocoBase
+    {
+        public int BankverbindungID { get; set; }
+    }
+}
