@@ -25,7 +25,7 @@ namespace Rendazo.DalraNex.Services.Configurations.Einstellungen
   {
   }
   /// <summary>
-  /// How old messages are deleted; stored as a number (0 = by count, 1 = by time).
+  /// How old messages are deleted: keeping the newest Tage messages, or those of the Intervall.
   /// </summary>
   public enum LoeschModus
   {
