@@ -20,7 +20,7 @@ namespace Rendazo.DalraNex.Services.Tests
                 var namen = new[] { "Familie", "Firma", "Steuer", "Projekte", "Vorgänge", "Extra" };
                 for (int i = 0; i < namen.Length; i++)
                 {
-                    uow.GetRepository<Baum>().Add(new Baum { BaumID = i + 1, Baumbezeichnung = namen[i], IstSteuer = i == 2 });
+                    uow.GetRepository<Baum>().Add(new Baum { BaumID = i + 1, Baumbezeichnung = namen[i], Typ = i == 2 ? (int)CategoryTreeType.Steuer : 0 });
                 }
                 uow.GetRepository<Kategorie>().Add(new Kategorie { KategorieID = 10, BaumID = 2 });
                 uow.Save();

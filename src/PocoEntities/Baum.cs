@@ -1,6 +1,6 @@
 using System.Collections.Generic;
-using Rendazo.DalraNex.DatabaseAccess.UnitOfWorkInterfaces;
 using Rendazo.DalraNex.Services.Base.Enums;
+using Rendazo.DalraNex.DatabaseAccess.UnitOfWorkInterfaces;
 
 namespace Rendazo.DalraNex.Services.PocoEntities
 {
@@ -11,15 +11,25 @@ namespace Rendazo.DalraNex.Services.PocoEntities
 
         public string Baumbezeichnung { get; set; }
 
-        public CategoryTreeType BaumTyp { get; set; }
+        /// <summary>The kind of the tree, the same as the Typ of its category templates.</summary>
+        public int? Typ { get; set; }
 
-        /// <summary>The tree holds the tax categories.</summary>
-        public bool IstSteuer { get; set; }
-
-        /// <summary>The five trees have the ids of their <see cref="CategoryTrees"/> values.</summary>
         public CategoryTrees TreeEnum => (CategoryTrees)BaumID;
+
+        public CategoryTreeType BaumTyp => (CategoryTreeType)Typ.GetValueOrDefault();
+
+        public bool IstSteuer => BaumTyp == CategoryTreeType.Steuer;
+
+        public bool IstUmsatzsteuer => BaumTyp == CategoryTreeType.Umsatzsteuer;
+
+        public bool IstUeberschuss => BaumTyp == CategoryTreeType.Ueberschuss;
 
         /// <summary>The categories of this tree.</summary>
         public IEnumerable<Kategorie> KategorieSet => GetSet<Kategorie>(k => k.BaumID == BaumID);
+
+        public static void PreloadDataAndAllNavigationSets(IUnitOfWork uow)
+        {
+            uow.GetRepository<Baum>().GetAll();
+        }
     }
 }
