@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Threading;
 using Rendazo.DalraNex.Services.BaseClasses;
 using Rendazo.DalraNex.Services.FileAccess;
@@ -61,7 +62,7 @@ namespace Rendazo.DalraNex.Services.Tests
                 Assert.Equal(2, modell.Ablauf.Count);
 
                 data.Reopen();
-                Assert.Equal(new[] { "andere", "ersetzt", "BeforeClose", "AfterOpen" }, modell.Ablauf);
+                Assert.Equal(new[] { "DatenbankSchreiben", "BeforeClose", "DatenbankKonfigurieren", "DatenbankLesen", "AfterOpen" }, modell.Ablauf.Skip(2));
 
                 bool fertig = false;
                 modell.InitComplete += (s, e) => fertig = modell.IsInit;
@@ -74,7 +75,7 @@ namespace Rendazo.DalraNex.Services.Tests
                 modell.IsActive = true;
                 data.Reopen();
                 Abarbeiten();
-                Assert.Equal(4, modell.Ablauf.Count);
+                Assert.Equal(7, modell.Ablauf.Count);
             }
         }
     }
