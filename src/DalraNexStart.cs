@@ -8,6 +8,8 @@ using Rendazo.DalraNex.Services.Configurations.Einstellungen;
 using Rendazo.DalraNex.Services.FileAccess;
 using Rendazo.DalraNex.Services.FileAccess.Interfaces;
 using Rendazo.DalraNex.Services.Interfaces;
+using Rendazo.DalraNex.Services.Interfaces.Prognose;
+using Rendazo.DalraNex.Services.Prognose;
 using Unity;
 
 namespace Rendazo.DalraNex.Services
@@ -39,7 +41,27 @@ namespace Rendazo.DalraNex.Services
             container.RegisterInstance<IBaumManager>(baumManager);
             MRUList.Instance.Add(_fileAccess.Filename);
             ApplySettings();
+            container.RegisterInstance<IPrognoseCache>(CreatePrognoseCache(DataProviderContainer.DefaultUnitOfWork));
             return container;
+        }
+
+        /// <summary>The forecast with all its workers; they get the unit of work after they are added.</summary>
+        private static PrognoseCache CreatePrognoseCache(IUnitOfWork unitOfWork)
+        {
+            var prognoseCache = new PrognoseCache();
+            prognoseCache.AddWorker(new PrognoseWorkerKontostaende());
+            prognoseCache.AddWorker(new PrognoseWorkerErwartet());
+            prognoseCache.AddWorker(new PrognoseWorkerErwartetUeberfaellig());
+            prognoseCache.AddWorker(new PrognoseWorkerVorgemerkt());
+            prognoseCache.AddWorker(new PrognoseWorkerVorgemerktZukuenftig());
+            prognoseCache.AddWorker(new PrognoseWorkerAnstehend());
+            prognoseCache.AddWorker(new PrognoseWorkerZukuenftig());
+            prognoseCache.AddWorker(new PrognoseWorkerTerminUndDauerauftrag());
+            prognoseCache.AddWorker(new PrognoseWorkerStatischePrognose());
+            prognoseCache.AddWorker(new PrognoseWorkerSteuervorschau());
+            prognoseCache.AddWorker(new PrognoseWorkerBudgetPrognose());
+            prognoseCache.SetUnitOfWork(unitOfWork);
+            return prognoseCache;
         }
 
         /// <summary>Releases the open data file.</summary>

@@ -1,12 +1,18 @@
+using System;
+using System.Collections.Generic;
+
 namespace Rendazo.DalraNex.Services.Interfaces
 {
-    /// <summary>The tax preview module, handed in by the program.</summary>
+    /// <summary>The tax-preview module of the program, handed in by the host.</summary>
     public interface ISteuervorschauExtern
     {
-        /// <summary>The id of the current tax year.</summary>
-        int GetCurrentSteuerjahr();
-
-        /// <summary>True when the tax preview can run now.</summary>
         bool Enabled { get; }
+
+        IEnumerable<ISteuervorschauExternData> Jahre { get; }
+
+        /// <summary>Computes the given tax year; it then raises <see cref="DataChangedForExtern"/>.</summary>
+        void Calculate(int jahr, bool imHintergrund);
+
+        event EventHandler<SteuervorschauExternDataEventArgs> DataChangedForExtern;
     }
 }

@@ -13,12 +13,22 @@ namespace Rendazo.DalraNex.Services.LicenseAccess
             return false;
         }
 
-        public bool IsAllowed(AccountTypes feature)
+        public bool IsAllowed(TransactionTypes feature)
         {
             return false;
         }
 
-        public bool IsAllowed(TransactionTypes feature)
+        public bool IsAllowed(DashboardFeatures feature)
+        {
+            return false;
+        }
+
+        public bool IsAllowed(BSEFeatures feature)
+        {
+            return false;
+        }
+
+        public bool IsAllowed(AccountTypes feature)
         {
             return false;
         }

@@ -1,8 +1,8 @@
 namespace Rendazo.DalraNex.Services.LicenseAccess
 {
-    /// <summary>The payment kinds a licence can include.</summary>
     public enum TransactionTypes
     {
+        Online,
         InternetueberweisungListe,
         Dauerauftrag,
         Terminauftrag,

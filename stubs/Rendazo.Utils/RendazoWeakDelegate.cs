@@ -1,21 +1,19 @@
-// Stand-in for the maker's general library Rendazo.Utils (weak event delegate part), which cannot be had: keeps the
-// subscribers of an event by a weak reference to their targets (static ones strongly) and gives the combined
-// delegate of those still alive.
+// Stand-in for the maker's general library Rendazo.Utils (RendazoWeakDelegate), which cannot be had: an event
+// store that holds its subscribers weakly.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace Rendazo.Utils.Classes
 {
+    /// <summary>
+    /// Holds delegates of type <typeparamref name="T"/> by a weak reference to their targets (static handlers
+    /// strongly), so a subscriber can be collected without unsubscribing.
+    /// </summary>
     public class RendazoWeakDelegate<T> where T : class
     {
-        private class Eintrag
-        {
-            public WeakReference Ziel;
-            public MethodInfo Methode;
-        }
-
-        private readonly List<Eintrag> _eintraege = new List<Eintrag>();
+        private readonly List<Tuple<WeakReference, MethodInfo>> _handlers = new List<Tuple<WeakReference, MethodInfo>>();
 
         public void Add(T handler)
         {
@@ -23,11 +21,11 @@ namespace Rendazo.Utils.Classes
             {
                 return;
             }
-            lock (_eintraege)
+            lock (_handlers)
             {
-                foreach (var einzeln in d.GetInvocationList())
+                foreach (var single in d.GetInvocationList())
                 {
-                    _eintraege.Add(new Eintrag { Ziel = einzeln.Target == null ? null : new WeakReference(einzeln.Target), Methode = einzeln.Method });
+                    _handlers.Add(Tuple.Create(single.Target == null ? null : new WeakReference(single.Target), single.Method));
                 }
             }
         }
@@ -38,45 +36,35 @@ namespace Rendazo.Utils.Classes
             {
                 return;
             }
-            lock (_eintraege)
+            lock (_handlers)
             {
-                foreach (var einzeln in d.GetInvocationList())
+                foreach (var single in d.GetInvocationList())
                 {
-                    var idx = _eintraege.FindLastIndex(e => e.Methode == einzeln.Method && ReferenceEquals(e.Ziel?.Target, einzeln.Target));
-                    if (idx >= 0)
+                    var index = _handlers.FindLastIndex(h => h.Item2 == single.Method && ReferenceEquals(h.Item1?.Target, single.Target));
+                    if (index >= 0)
                     {
-                        _eintraege.RemoveAt(idx);
+                        _handlers.RemoveAt(index);
                     }
                 }
             }
         }
 
-        /// <summary>The combined delegate of the subscribers still alive, or null when there are none.</summary>
+        /// <summary>The combined delegate of the handlers still alive, or null when there is none.</summary>
         public T Target
         {
             get
             {
-                var delegates = new List<Delegate>();
-                lock (_eintraege)
+                lock (_handlers)
                 {
-                    for (var i = _eintraege.Count - 1; i >= 0; i--)
-                    {
-                        var eintrag = _eintraege[i];
-                        if (eintrag.Ziel == null)
-                        {
-                            delegates.Insert(0, Delegate.CreateDelegate(typeof(T), eintrag.Methode));
-                            continue;
-                        }
-                        var ziel = eintrag.Ziel.Target;
-                        if (ziel == null)
-                        {
-                            _eintraege.RemoveAt(i);
-                            continue;
-                        }
-                        delegates.Insert(0, Delegate.CreateDelegate(typeof(T), ziel, eintrag.Methode));
-                    }
+                    _handlers.RemoveAll(h => h.Item1 != null && !h.Item1.IsAlive);
+                    var delegates = _handlers
+                        .Select(h => h.Item1 == null
+                            ? Delegate.CreateDelegate(typeof(T), h.Item2)
+                            : h.Item1.Target is object target ? Delegate.CreateDelegate(typeof(T), target, h.Item2) : null)
+                        .Where(x => x != null)
+                        .ToArray();
+                    return Delegate.Combine(delegates) as T;
                 }
-                return (T)(object)Delegate.Combine(delegates.ToArray());
             }
         }
     }

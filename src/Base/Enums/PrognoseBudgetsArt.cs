@@ -1,7 +1,13 @@
+using System;
+
 namespace Rendazo.DalraNex.Services.Base.Enums
 {
-    /// <summary>How budgets enter a forecast.</summary>
+    /// <summary>Which budget and order rows the forecast shows.</summary>
+    [Flags]
     public enum PrognoseBudgetsArt
     {
+        Faellige = 1,
+        Erwartete = 2,
+        Geplante = 4
     }
 }

@@ -21,6 +21,7 @@ namespace Rendazo.DalraNex.LetsTrade.Constanten
         FestzinsDepot,
         Punktekonto,
         Zahlungsdienstekonto,
+        Covervalue,
         Tagesgeld,
         Festgeld,
         Kapitalanlage,
