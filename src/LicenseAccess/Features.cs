@@ -32,5 +32,10 @@ namespace Rendazo.DalraNex.Services.LicenseAccess
         {
             return false;
         }
+
+        public bool IsAllowed(CategoryFeatures feature)
+        {
+            return false;
+        }
     }
 }

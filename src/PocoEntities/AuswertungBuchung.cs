@@ -96,5 +96,14 @@ namespace Rendazo.DalraNex.Services.PocoEntities
         public string KategorienameWithUmbuchung => IsUmbuchung ? "Umbuchung " + GegenbuchungKontoName : Kategoriename;
 
         public bool IsSplitKategorie => Kategorie1?.KategorieID == Buchung.SplitKategorieID;
+
+        /// <summary>The category tree that holds the tax categories of the bookings; None when there is none.
+        /// The classes here keep no derived values, so <paramref name="force"/> changes nothing.</summary>
+        public static CategoryTrees Steuerbaum { get; private set; }
+
+        public static void InitSteuerkategorie(CategoryTrees steuerBaum, bool force)
+        {
+            Steuerbaum = steuerBaum;
+        }
     }
 }

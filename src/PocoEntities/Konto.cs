@@ -26,6 +26,9 @@ namespace Rendazo.DalraNex.Services.PocoEntities
 
         public string KontaktID { get; set; }
 
+        /// <summary>The account is a favourite of the navigation bar.</summary>
+        public bool? Favorit { get; set; }
+
         /// <summary>The account type (Kontoart ids: 101.. cash, 401/402/501 depots, 601 points).</summary>
         public int KontotypID { get; set; }
 
