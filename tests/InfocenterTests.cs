@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.ServiceModel.Configuration;
+using System.Threading;
 using System.Threading.Tasks;
 using LT5Banking.Interface;
 using Newtonsoft.Json.Linq;
@@ -124,6 +125,23 @@ namespace Rendazo.DalraNex.Services.Tests
                 var leer = manager.Query(true, null, true, null, null);
                 Assert.Empty(leer.ReceivedMessages);
                 Assert.Equal(0, leer.NewOne);
+            }
+        }
+
+        [Fact]
+        public void BackgroundQueryStoresTheNewMessages()
+        {
+            using (var data = new TestData())
+            using (new NewsServer(WriteMessages(data)))
+            using (var wrapper = new InfocenterBackgroundworkerWrapper(new InfocenterManager()))
+            {
+                // Raised when the run starts and again when it has ended (the status-bar notice needs WPF).
+                var fertig = new CountdownEvent(2);
+                wrapper.IsBusyChanged += (s, e) => fertig.Signal();
+                wrapper.QueryAsync(false, null);
+                Assert.True(fertig.Wait(30000));
+                var infos = DataProviderContainer.UnitOfWorkProvider.GetUnitOfWork("Pruefen").GetRepository<Info>().GetAll();
+                Assert.Equal(new[] { Bekannt, Neu1, Neu2 }, infos.Select(i => i.MessageID).OrderBy(i => i));
             }
         }
 
