@@ -1,6 +1,7 @@
 using System;
 using System.Threading;
 using System.Windows.Threading;
+using Microsoft.Practices.Prism.PubSubEvents;
 using Rendazo.DalraNex.DatabaseAccess.UnitOfWorkInterfaces;
 using Rendazo.DalraNex.LetsTrade.Contracts;
 using Rendazo.DalraNex.Services.Base;
@@ -9,11 +10,12 @@ using Rendazo.DalraNex.Services.Configurations.Data;
 using Rendazo.DalraNex.Services.Configurations.Einstellungen;
 using Rendazo.DalraNex.Services.FileAccess;
 using Rendazo.DalraNex.Services.FileAccess.Interfaces;
+using Rendazo.DalraNex.Services.Interfaces;
 using Rendazo.DalraNex.Services.Interfaces.Prognose;
 using Rendazo.DalraNex.Services.Prognose;
-using Rendazo.DalraNex.Services.Interfaces;
 using Rendazo.DalraNex.Services.WaehrungsHelper;
 using Rendazo.DalraNex.Services.WertpapierHelper;
+using Rendazo.DalraNex.Services.Infocenter;
 using Unity;
 
 namespace Rendazo.DalraNex.Services
@@ -41,7 +43,12 @@ namespace Rendazo.DalraNex.Services
             var container = new UnityContainer();
             DataProviderContainer.Container = container;
             container.RegisterInstance<IFileAccess>(_fileAccess);
+            container.RegisterInstance<IEventAggregator>(new EventAggregator());
+            StatusbarProvider.CreateStatusbarProvider(container);
             _fileAccess.Open(dataFile);
+            var baumManager = new BaumManager();
+            baumManager.Init(DataProviderContainer.DefaultUnitOfWork);
+            container.RegisterInstance<IBaumManager>(baumManager);
             MRUList.Instance.Add(_fileAccess.Filename);
             ApplySettings();
             container.RegisterInstance<IPrognoseCache>(CreatePrognoseCache(DataProviderContainer.DefaultUnitOfWork));
@@ -55,6 +62,8 @@ namespace Rendazo.DalraNex.Services
             _depotBuchungenCache = new DepotBuchungenCache();
             container.RegisterInstance<IDepotBuchungenCache>(_depotBuchungenCache);
             StartDepotBuchungenCache(_depotBuchungenCache);
+            container.RegisterInstance<IPerformanceTracker>(new PerformanceTracker());
+            container.RegisterInstance<IInfocenterDataManager>(new InfocenterDataManager(DataProviderContainer.DefaultUnitOfWork));
             return container;
         }
 

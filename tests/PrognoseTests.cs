@@ -214,6 +214,11 @@ namespace Rendazo.DalraNex.Services.Tests
                 daten.NichtBerechnet = false;
             }
 
+            public int GetCurrentSteuerjahr()
+            {
+                return Jahre.Max(j => j.Jahr);
+            }
+
             /// <summary>The computation in the background is done.</summary>
             public void Fertig()
             {

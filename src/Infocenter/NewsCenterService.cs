@@ -178,10 +178,10 @@ namespace Rendazo.DalraNex.Services.Infocenter
                 // Order is MajorRevision, Major, Minor, Build, joined with commas.
                 string osversion = Environment.OSVersion.Version.MajorRevision + "," + Environment.OSVersion.Version.Major + "," +
                                    Environment.OSVersion.Version.Minor + "," + Environment.OSVersion.Version.Build;
-                string letstradeVersion = Assembly.GetEntryAssembly().GetName().Version.ToString();
+                string letstradeVersion = (Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()).GetName().Version.ToString();
 
 
-                var fileInfo = new FileInfo(Utils.GetExecuting());
+                var fileInfo = new FileInfo(Rendazo.Utils.Classes.Utils.GetExecuting());
                 var dirInfo = fileInfo.Directory;
                 FileVersionInfo letsTradeVersionInfo = null;
                 FileVersionInfo ddbaVersionInfo = null;
@@ -294,7 +294,7 @@ namespace Rendazo.DalraNex.Services.Infocenter
                                 t,
                                 "",
                                 LicenseService.LtGuid,
-                                Einstellungen.ProgrammEinstellungen.DBGuid,
+                                ProgrammEinstellungen.DBGuid,
                                 activationDuration,
                                 testDateiname ?? string.Empty,
                                 isBankingAllowed,

@@ -14,5 +14,8 @@ namespace Rendazo.DalraNex.Services.Interfaces
         void Calculate(int jahr, bool imHintergrund);
 
         event EventHandler<SteuervorschauExternDataEventArgs> DataChangedForExtern;
+
+        /// <summary>The id of the current tax year.</summary>
+        int GetCurrentSteuerjahr();
     }
 }

@@ -2,6 +2,12 @@ namespace Rendazo.DalraNex.Services.LicenseAccess
 {
     public enum TransactionTypes
     {
-        Online
+        Online,
+        InternetueberweisungListe,
+        Dauerauftrag,
+        Terminauftrag,
+        Ausgabe,
+        Beleg,
+        Prepaidhandy
     }
 }

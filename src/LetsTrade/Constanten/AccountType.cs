@@ -21,6 +21,18 @@ namespace Rendazo.DalraNex.LetsTrade.Constanten
         FestzinsDepot,
         Punktekonto,
         Zahlungsdienstekonto,
-        Covervalue
+        Covervalue,
+        Tagesgeld,
+        Festgeld,
+        Kapitalanlage,
+        Privatkredit,
+        Baufinanzierung,
+        Ratenkredit,
+        KreditkarteDirect,
+        Bauspar,
+        Sonstige_Anlage,
+        Versicherung,
+        Depot,
+        Sammler
     }
 }

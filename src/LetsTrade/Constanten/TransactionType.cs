@@ -41,6 +41,11 @@ namespace Rendazo.DalraNex.LetsTrade.Constanten
         BankenuebergreifendeSepaSofortUeberweisungAnlegen,
         BankenuebergreifendeSepaSofortUeberweisungBearbeiten,
         BankenuebergreifendeSepaSofortUeberweisungLoeschen,
-        Devisen
+        Devisen,
+        Debet,
+        Credit,
+        UEB,
+        DAU,
+        TER
     }
 }
