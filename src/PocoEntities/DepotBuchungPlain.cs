@@ -1,5 +1,4 @@
 using Rendazo.DalraNex.LetsTrade.Constanten;
-using Rendazo.DalraNex.Services.Base.Enums;
 using Rendazo.DalraNex.Services.PocoEntities.Interface;
 
 namespace Rendazo.DalraNex.Services.PocoEntities
@@ -7,10 +6,6 @@ namespace Rendazo.DalraNex.Services.PocoEntities
     /// <summary>A computed, unsaved booking of a depot.</summary>
     public class DepotBuchungPlain : AuswertungBuchung, IAuswertungBuchung
     {
-        /// <summary>The category tree that holds the tax categories of the bookings; None when there is none.
-        /// The classes here keep no derived values, so <paramref name="force"/> changes nothing.</summary>
-        public static CategoryTrees Steuerbaum { get; private set; }
-
         /// <summary>The amount in the home currency; none counts as 0.</summary>
         public new decimal? BetragHauswaehrung
         {
@@ -25,10 +20,5 @@ namespace Rendazo.DalraNex.Services.PocoEntities
         public string Kontotyp { get; set; }
 
         public string WaehrungKuerzel { get; set; }
-
-        public static void InitSteuerkategorie(CategoryTrees steuerBaum, bool force)
-        {
-            Steuerbaum = steuerBaum;
-        }
     }
 }
