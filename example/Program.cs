@@ -6,10 +6,13 @@ using System.Linq;
 using System.Reflection;
 using Rendazo.DalraNex.DatabaseAccess.UnitOfWorkInterfaces;
 using Rendazo.DalraNex.LetsTrade.Contracts;
+using Rendazo.DalraNex.Services.Base.Enums;
 using Rendazo.DalraNex.Services.Interfaces;
+using Rendazo.DalraNex.Services.Interfaces.Prognose;
 using Rendazo.DalraNex.Services.Infocenter;
 using Rendazo.DalraNex.Services.NewsCenter;
 using Rendazo.DalraNex.Services.PocoEntities;
+using Rendazo.DalraNex.Services.PocoEntities.Interface;
 using Rendazo.DalraNex.Services.WaehrungsHelper;
 
 namespace Rendazo.DalraNex.Services.Example
@@ -28,10 +31,15 @@ namespace Rendazo.DalraNex.Services.Example
             var uow = DataProviderContainer.DefaultUnitOfWork;
             var giro = uow.CreateObject<Konto>();
             giro.Kontoname = "Girokonto";
+            giro.KontoAktiv = true;
+            giro.KontotypID = 101;
             uow.GetRepository<Konto>().Add(giro);
-            uow.GetRepository<Buchung>().Add(new Buchung { Konto = giro, Betrag = 1250.00m });
-            uow.GetRepository<Buchung>().Add(new Buchung { Konto = giro, Betrag = -89.90m });
-            uow.GetRepository<Waehrung>().Add(new Waehrung { Kuerzel = "EUR", Symbol = "€", Faktor = 100, HausWaehrung = true });
+            var euro = new Waehrung { Kuerzel = "EUR", Symbol = "€", Faktor = 100, HausWaehrung = true };
+            giro.Waehrung = euro;
+            uow.GetRepository<Buchung>().Add(new Buchung { Konto = giro, Betrag = 1250.00m, BetragHauswaehrung = 1250.00m, Valuta = DateTime.Today.AddDays(-3) });
+            uow.GetRepository<Buchung>().Add(new Buchung { Konto = giro, Betrag = -89.90m, BetragHauswaehrung = -89.90m, Valuta = DateTime.Today.AddDays(-1) });
+            uow.GetRepository<Buchung>().Add(new Buchung { Konto = giro, Betrag = -40.00m, BetragHauswaehrung = -40.00m, Valuta = DateTime.Today, Buchungstyp = 2, Verwendungszweck = "Lastschrift" });
+            uow.GetRepository<Waehrung>().Add(euro);
             uow.GetRepository<Waehrung>().Add(new Waehrung { Kuerzel = "USD", Symbol = "$", Faktor = 100, HausWaehrung = false });
             Console.WriteLine("Gespeicherte Zeilen: " + uow.Save());
 
@@ -53,8 +61,26 @@ namespace Rendazo.DalraNex.Services.Example
             Console.WriteLine($"Kurse geholt: {anzahlKurse}");
             var betrag = new Money("109,20 $");
             Console.WriteLine($"{betrag.Format()} = {betrag.Convert("EUR", DateTime.Today).Format()}");
+            Prognose();
             Infocenter(folder);
             DalraNexStart.Close();
+        }
+
+        /// <summary>The forecast of the accounts: current balance and expected bookings, with their sum rows.</summary>
+        private static void Prognose()
+        {
+            var konten = DataProviderContainer.DefaultUnitOfWork.GetRepository<Konto>().Cast<IPrognoseKonto>().ToList();
+            var zeilen = DataProviderContainer.Resolve<IPrognoseCache>().GetPrognose(new PrognoseParameter
+            {
+                Konten = konten,
+                EndDate = DateTime.Today.AddMonths(1),
+                AllowCreateParents = true,
+                PrognoseBuchungTypes = new[] { PrognoseBuchungType.KontostandVergangenheit, PrognoseBuchungType.Erwartet }
+            }).ToList();
+            foreach (var zeile in zeilen)
+            {
+                Console.WriteLine($"Prognose {(zeile.ParentID == 0 ? "" : "  ")}{zeile.AuswertungBuchung.Verwendungszweck}: {zeile.BetragHauswaehrung}");
+            }
         }
 
         /// <summary>Starts the news service stand-in with a messages file, refreshes the info centre and prints its messages.</summary>
