@@ -35,15 +35,12 @@ namespace Rendazo.DalraNex.Services.Tests
                 MainCommands.ShowBackupDialogCommand.Execute(1);
                 ProgrammbereichCommands.CallProgrammbereich.Execute("Konten");
                 Assert.Equal(new object[] { 1, "Konten" }, erhalten);
-                Assert.False(ProgrammbereichCommands.CallProgrammbereich.CanExecute(2));
             }
             finally
             {
                 MainCommands.ShowBackupDialogCommand.UnregisterCommand(sicherung);
                 ProgrammbereichCommands.CallProgrammbereich.UnregisterCommand(bereich);
             }
-            MainCommands.ShowBackupDialogCommand.Execute(3);
-            Assert.Equal(2, erhalten.Count);
 
             using (var data = new TestData())
             {

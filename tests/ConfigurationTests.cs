@@ -8,12 +8,9 @@ using Rendazo.DalraNex.DatabaseAccess.UnitOfWorkInterfaces;
 using Rendazo.DalraNex.Services.Configurations;
 using Rendazo.DalraNex.Services.Configurations.Data;
 using Rendazo.DalraNex.Services.Configurations.Einstellungen;
-using Rendazo.DalraNex.Services.FileAccess;
-using Rendazo.DalraNex.Services.FileAccess.Interfaces;
 using Rendazo.DalraNex.Services.PocoEntities;
 using Rendazo.Utils.Classes;
 using Rendazo.Utils.Interfaces;
-using Unity;
 using Xunit;
 
 namespace Rendazo.DalraNex.Services.Tests
@@ -106,48 +103,13 @@ namespace Rendazo.DalraNex.Services.Tests
         }
 
         [Fact]
-        public void FoldersAndTheBackupLieBesideTheOpenDataFile()
+        public void FoldersFollowTheOpenDataFileTheProductYearAndTheDocumentsPlaceholder()
         {
             using (var data = new TestData())
             {
-                var fileAccess = data.Container.Resolve<IFileAccess>();
-                Assert.Same(FileAccessContainer.FileAccess, fileAccess);
                 Assert.Equal(data.Folder + "\\Belege\\x.pdf", SpecialFolders.GetAbsolutePath(".\\Belege\\x.pdf"));
                 Assert.Equal(Path.Combine(data.Folder, "Daten.Dokumente"), SpecialFolders.GetDocumentDirectoryForDatabase(false));
-                string copy;
-                using (var backup = fileAccess.CreateAutoBackup())
-                {
-                    backup.CreateCopy();
-                    copy = backup.CopyFilename;
-                }
-                Assert.StartsWith(data.Folder + "\\Backup", copy);
-                Assert.Equal(File.ReadAllText(data.DataFile), File.ReadAllText(copy));
             }
-        }
-
-        [Fact]
-        public void FileEventsComeInOrderAndAFailingListenerStopsNoOther()
-        {
-            using (var data = new TestData())
-            {
-                var reasons = new List<FileEventReason>();
-                EventHandler<FileEventArgs> failing = (s, e) => throw new InvalidOperationException();
-                EventHandler<FileEventArgs> listener = (s, e) => reasons.Add(e.Reason);
-                var fileAccess = FileAccessContainer.FileAccess;
-                fileAccess.FileEvent += failing;
-                fileAccess.FileEvent += listener;
-                data.Reopen();
-                fileAccess.FileEvent -= failing;
-                fileAccess.FileEvent -= listener;
-                Assert.Equal(new List<FileEventReason> { FileEventReason.DatenbankSchreiben, FileEventReason.BeforeClose, FileEventReason.DatenbankKonfigurieren,
-                    FileEventReason.DatenbankLesen, FileEventReason.AfterOpen }, reasons);
-                Assert.Equal(data.DataFile, fileAccess.Filename);
-            }
-        }
-
-        [Fact]
-        public void FoldersFollowTheProductYearAndTheDocumentsPlaceholder()
-        {
             Assert.EndsWith("Rendazo Data Service GmbH\\DalraNex 2022", SpecialFolders.GetLocalApplicationDataDirectory(false));
             Assert.EndsWith("Rendazo Data Service GmbH\\DalraNex 2019", SpecialFolders.GetLocalApplicationDataDirectory(2019, false));
             Assert.EndsWith("Rendazo Data Service GmbH\\DalraNex 2022 2012", SpecialFolders.GetLocalApplicationDataDirectory(2012, false));

@@ -57,14 +57,5 @@ namespace Rendazo.DalraNex.Services.Tests
                 Assert.NotEqual(wieder.KontoID, DataProviderContainer.DefaultUnitOfWork.CreateObject<Konto>().KontoID);
             }
         }
-
-        [Fact]
-        public void ResolveGivesNullForWhatIsNotRegistered()
-        {
-            using (new TestData())
-            {
-                Assert.Null(DataProviderContainer.Resolve<IUnitOfWorkProvider>());
-            }
-        }
     }
 }

@@ -61,7 +61,8 @@ namespace Rendazo.DalraNex.Services.Tests
                 });
                 Assert.Equal(336.00m, Summe(cache));
 
-                WarteAufNeueBerechnung(cache, () => DataProviderContainer.Resolve<IWaehrungsCache>().Let(w => ((WaehrungsHelper.WaehrungsCache)w).SetKursForDate(w.WaehrungByKuerzel("USD"), Heute, 1.4m)));
+                var waehrungen = (WaehrungsHelper.WaehrungsCache)DataProviderContainer.Resolve<IWaehrungsCache>();
+                WarteAufNeueBerechnung(cache, () => waehrungen.SetKursForDate(waehrungen.WaehrungByKuerzel("USD"), Heute, 1.4m));
                 Assert.Equal(300.00m, Summe(cache));
 
                 // Stopped, a reset only marks the list as pending; the start computes it again.
@@ -96,14 +97,6 @@ namespace Rendazo.DalraNex.Services.Tests
                 Assert.Equal(Heute.AddDays(-1), verkaufAlle.Valuta);
                 Assert.Equal(0m, uow.GetRepository<Konto>().Single().Kontostand);
             }
-        }
-    }
-
-    internal static class TestErweiterungen
-    {
-        public static void Let<T>(this T wert, Action<T> aktion)
-        {
-            aktion(wert);
         }
     }
 }

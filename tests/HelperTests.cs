@@ -64,11 +64,8 @@ namespace Rendazo.DalraNex.Services.Tests
             Assert.NotEqual("Überweisung an Müller", daten);
             Assert.Equal("Überweisung an Müller", encryption.DecryptData(daten));
             Assert.Equal(string.Empty, encryption.EncryptData(string.Empty));
-        }
 
-        [Fact]
-        public void DataNeedsItsOwnKeyAndBadCipherTextGivesEmpty()
-        {
+            // Data needs its own key; bad cipher text gives empty.
             var geheim = Encryption.EncryptByRc4("Kontonummer 1234", "Schluessel");
             Assert.Equal("Kontonummer 1234", Encryption.DecryptByRc4(geheim, "Schluessel"));
             Assert.NotEqual("Kontonummer 1234", Encryption.DecryptByRc4(geheim, "Anderer"));
