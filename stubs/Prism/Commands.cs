@@ -17,11 +17,10 @@ namespace Microsoft.Practices.Prism
 
 namespace Microsoft.Practices.Prism.Commands
 {
-    public abstract class DelegateCommandBase : ICommand, IActiveAware
+    public abstract class DelegateCommandBase : ICommand
     {
         private readonly Action<object> _execute;
         private readonly Func<object, bool> _canExecute;
-        private bool _isActive;
 
         protected DelegateCommandBase(Action<object> execute, Func<object, bool> canExecute)
         {
@@ -30,21 +29,6 @@ namespace Microsoft.Practices.Prism.Commands
         }
 
         public event EventHandler CanExecuteChanged;
-
-        public event EventHandler IsActiveChanged;
-
-        public bool IsActive
-        {
-            get => _isActive;
-            set
-            {
-                if (_isActive != value)
-                {
-                    _isActive = value;
-                    IsActiveChanged?.Invoke(this, EventArgs.Empty);
-                }
-            }
-        }
 
         public bool CanExecute(object parameter) => _canExecute(parameter);
 
@@ -59,10 +43,6 @@ namespace Microsoft.Practices.Prism.Commands
             : base(o => executeMethod((T)o), o => canExecuteMethod == null || canExecuteMethod((T)o))
         {
         }
-
-        public bool CanExecute(T parameter) => base.CanExecute(parameter);
-
-        public void Execute(T parameter) => base.Execute(parameter);
     }
 
     /// <summary>Runs all registered child commands; it can run when every child can.</summary>
