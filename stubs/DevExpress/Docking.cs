@@ -22,8 +22,7 @@ namespace DevExpress.Xpf.Layout.Core
         Left,
         Top,
         Right,
-        Bottom,
-        Fill
+        Bottom
     }
 }
 

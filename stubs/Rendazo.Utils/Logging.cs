@@ -17,8 +17,7 @@ namespace Rendazo.Utils.Interfaces
     {
         TraceData,
         Normal,
-        Warning,
-        Error
+        Warning
     }
 }
 

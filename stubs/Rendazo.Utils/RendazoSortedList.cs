@@ -29,19 +29,16 @@ namespace Rendazo.Utils.Classes
 {
     public enum Duplicates
     {
-        None,
-        Allowed
+        None
     }
 
     public class RendazoSortedList<T> : IRendazoSortedList<T>
     {
         private readonly List<T> _items = new List<T>();
-        private readonly Duplicates _duplicates;
         private readonly IComparer<T> _comparer;
 
         public RendazoSortedList(Duplicates duplicates, IComparer<T> comparer)
         {
-            _duplicates = duplicates;
             _comparer = comparer ?? Comparer<T>.Default;
         }
 
@@ -54,26 +51,16 @@ namespace Rendazo.Utils.Classes
             return _items.BinarySearch(item, _comparer);
         }
 
-        /// <summary>Inserts the item at its sorted place and returns that index; with Duplicates.None an equal
-        /// item is not inserted again and its index is returned.</summary>
+        /// <summary>Inserts the item at its sorted place and returns that index; an equal item (Duplicates.None)
+        /// is not inserted again and its index is returned.</summary>
         public int Add(T item)
         {
             var idx = IndexOf(item);
             if (idx >= 0)
             {
-                if (_duplicates == Duplicates.None)
-                {
-                    return idx;
-                }
-                while (idx < _items.Count && _comparer.Compare(_items[idx], item) == 0)
-                {
-                    idx++;
-                }
+                return idx;
             }
-            else
-            {
-                idx = ~idx;
-            }
+            idx = ~idx;
             _items.Insert(idx, item);
             return idx;
         }
