@@ -40,13 +40,6 @@ namespace Rendazo.DalraNex.Services.FileAccess
             Raise(FileEventReason.AfterOpen);
         }
 
-        /// <summary>Saves the pending changes of the default unit of work and writes the settings (DatenbankSchreiben).</summary>
-        public void Save()
-        {
-            DataProviderContainer.DefaultUnitOfWork.Save();
-            Raise(FileEventReason.DatenbankSchreiben);
-        }
-
         /// <summary>Writes the settings (DatenbankSchreiben), raises BeforeClose and releases the units of work.</summary>
         public void Close()
         {

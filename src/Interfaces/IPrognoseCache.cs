@@ -23,10 +23,6 @@ namespace Rendazo.DalraNex.Services.Interfaces.Prognose
 
         void WorkerDataChanged(PrognoseBuchungType prognoseBuchungType);
 
-        PrognoseBuchungType AllPrognoseBuchungTypes { get; }
-
-        PrognoseBuchungType AllRegisteredPrognoseBuchungTypes { get; }
-
         void Reset();
     }
 }
