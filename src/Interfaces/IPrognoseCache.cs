@@ -13,12 +13,6 @@ namespace Rendazo.DalraNex.Services.Interfaces.Prognose
 
         void GetPrognoseAsync(PrognoseParameterAsync prognoseParameter);
 
-        bool AnyDataAvailable();
-
-        bool AnyDataAvailable(PrognoseBuchungType prognoseBuchungType);
-
-        void AddWorker(IPrognoseWorker worker);
-
         void SetUnitOfWork(IUnitOfWork unitOfWork);
 
         void WorkerDataChanged(PrognoseBuchungType prognoseBuchungType);
