@@ -9,9 +9,9 @@ namespace Rendazo.DalraNex.Services.Interfaces
 
         bool Enabled { get; }
 
-        bool Show { get; set; }
+        bool Show { get; }
 
-        string Bezeichnung { get; set; }
+        string Bezeichnung { get; }
 
         string MenuHeader { get; }
 

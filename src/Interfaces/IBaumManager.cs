@@ -12,25 +12,17 @@ namespace Rendazo.DalraNex.Services.Interfaces
 
         event EventHandler<EventArgs> CategoriesChanged;
 
-        void Init(IUnitOfWork unitOfWork);
-
         void Reset(IUnitOfWork unitOfWork);
 
         IEnumerable<IBaumItem> Items { get; }
 
         IBaumItem GetBaumItem(CategoryTrees tree);
 
-        IEnumerable<IBaumItem> GetBaumItems(CategoryTreeType baumTyp);
-
         IBaumItem Baum1 { get; }
 
         IBaumItem Baum2 { get; }
 
         IBaumItem Baum3 { get; }
-
-        IBaumItem Baum4 { get; }
-
-        IBaumItem Baum5 { get; }
 
         IBaumItem KategorieBaum { get; }
     }
