@@ -36,11 +36,19 @@ namespace Rendazo.DalraNex.Services
         private static Dispatcher _depotDispatcher;
         private static DispatcherFrame _depotFrame;
 
-        public static IUnityContainer Open(string dataFile)
+        /// <summary>Opens (or creates) the data file and registers the start's services into the program's container.</summary>
+        /// <param name="dataFile">The data file.</param>
+        /// <param name="container">
+        /// The program's container, with the modules it hands in already registered: tax preview
+        /// (<see cref="ISteuervorschauExtern"/>), rules (<see cref="IRuleManager"/>), reports
+        /// (<c>IAuswertungManager&lt;AuswertungNeu&gt;</c>), payment reminders (<see cref="IZeManager"/>) and quick entry
+        /// (<c>IBseManager</c>); a new container when none is given.
+        /// </param>
+        public static IUnityContainer Open(string dataFile, IUnityContainer container = null)
         {
             Close();
             CreateSettings();
-            var container = new UnityContainer();
+            container = container ?? new UnityContainer();
             DataProviderContainer.Container = container;
             container.RegisterInstance<IFileAccess>(_fileAccess);
             container.RegisterInstance<IEventAggregator>(new EventAggregator());

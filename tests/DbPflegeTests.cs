@@ -315,14 +315,28 @@ namespace Rendazo.DalraNex.Services.Tests
             public void Stop() => Aufrufe += "Stop;";
         }
 
-        [Fact]
-        public void RulesCountZeroWithoutRulesModuleAndCachesAreReset()
+        /// <summary>The program's rules module: it counts the system rules it checks with the step's args.</summary>
+        private class Regeln : IRuleManager
         {
-            using (var data = new TestData())
+            public DbPflegeArgs Geprueft;
+
+            public void CheckSystemRules(DbPflegeArgs args, out int count)
+            {
+                Geprueft = args;
+                count = 3;
+            }
+        }
+
+        [Fact]
+        public void RulesAreCountedByTheRulesModuleAndCachesAreReset()
+        {
+            var regeln = new Regeln();
+            using (var data = new TestData(c => c.RegisterInstance<IRuleManager>(regeln)))
             {
                 using (var args = NeueArgs())
                 {
-                    Assert.Contains("0 Regeln wurden geprüft", Ausfuehren(new DbPflegeRegeln(args)));
+                    Assert.Contains("3 Regeln wurden geprüft", Ausfuehren(new DbPflegeRegeln(args)));
+                    Assert.Same(args, regeln.Geprueft);
                 }
 
                 var caches = new Caches();

@@ -20,10 +20,11 @@ namespace Rendazo.DalraNex.Services.Tests
         public static readonly DateTime Monatsanfang = DateUtils.GetMonthStart(Heute);
         public static readonly DateTime NaechsterMonat = Monatsanfang.AddMonths(1);
 
-        private readonly TestData _data = new TestData();
+        private readonly TestData _data;
 
-        public PrognoseTestData()
+        public PrognoseTestData(Action<IUnityContainer> module = null)
         {
+            _data = new TestData(module);
             // Currencies and rates are read when the data file is opened, so they go in first.
             var uow = DataProviderContainer.DefaultUnitOfWork;
             uow.GetRepository<Kategorie>().Add(new Kategorie { KategorieID = Buchung.SplitKategorieID, Kategoriename = "Splittbuchung" });

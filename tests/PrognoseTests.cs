@@ -168,24 +168,22 @@ namespace Rendazo.DalraNex.Services.Tests
         [Fact]
         public void TaxPreviewGivesComputedYearsAndComputesTheOthers()
         {
-            using (var data = new PrognoseTestData())
+            // the program hands in its tax preview module before the data file is opened
+            var vorschau = new TestSteuervorschau();
+            using (var data = new PrognoseTestData(c => c.RegisterInstance<ISteuervorschauExtern>(vorschau)))
             {
-                var vorschau = new TestSteuervorschau();
                 vorschau.Jahre.Add(new TestSteuerjahr { Jahr = 2025, PrognoseAktiv = true, PrognoseDatum = PrognoseTestData.Heute.AddDays(10), KontoId = data.Giro.KontoID, Ergebnis = 500m, ErgebnisText = "Steuererstattung" });
                 vorschau.Jahre.Add(new TestSteuerjahr { Jahr = 2026, PrognoseAktiv = true, PrognoseDatum = PrognoseTestData.Heute.AddDays(15), NichtBerechnet = true, ErgebnisText = "Steuerzahlung" });
                 vorschau.Jahre.Add(new TestSteuerjahr { Jahr = 2024, PrognoseAktiv = true, PrognoseDatum = PrognoseTestData.Heute.AddDays(-1), Ergebnis = 9m });
                 var cache = DataProviderContainer.Resolve<IPrognoseCache>();
                 var parameter = Parameter(data);
                 parameter.PrognoseBuchungTypes = new[] { PrognoseBuchungType.Steuervorschau };
-                Assert.Empty(cache.GetPrognose(parameter));
-
-                data.Container.RegisterInstance<ISteuervorschauExtern>(vorschau);
-                cache.SetUnitOfWork(null);
-                cache.SetUnitOfWork(data.Uow);
                 var row = cache.GetPrognose(parameter).Single();
                 Assert.Equal("zu erwartende Steuererstattung 2025", row.AuswertungBuchung.Verwendungszweck);
                 Assert.Equal(500m, row.Betrag);
                 Assert.Equal(new[] { 2026 }, vorschau.Berechnet);
+
+                // the module tells that the year is computed: the next forecast shows it without a reset
                 vorschau.Fertig();
 
                 var rows = cache.GetPrognose(parameter).ToList();

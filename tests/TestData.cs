@@ -15,12 +15,16 @@ namespace Rendazo.DalraNex.Services.Tests
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Path.GetTempPath(), "dalranex-tests", "appdata-" + Guid.NewGuid().ToString("N")));
         }
 
-        public TestData()
+        private readonly Action<IUnityContainer> _module;
+
+        /// <param name="module">Registers the program's modules in its container before each open, as the program does.</param>
+        public TestData(Action<IUnityContainer> module = null)
         {
             Folder = Path.Combine(Path.GetTempPath(), "dalranex-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Folder);
             DataFile = Path.Combine(Folder, "Daten.xml");
-            Container = DalraNexStart.Open(DataFile);
+            _module = module;
+            Reopen();
         }
 
         public string Folder { get; }
@@ -32,7 +36,9 @@ namespace Rendazo.DalraNex.Services.Tests
         /// <summary>Closes the data file and opens it again through the start.</summary>
         public void Reopen()
         {
-            Container = DalraNexStart.Open(DataFile);
+            var container = new UnityContainer();
+            _module?.Invoke(container);
+            Container = DalraNexStart.Open(DataFile, container);
         }
 
         public void Dispose()
