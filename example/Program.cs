@@ -32,21 +32,20 @@ namespace Rendazo.DalraNex.Services.Example
             var giro = uow.CreateObject<Konto>();
             giro.Kontoname = "Girokonto";
             giro.KontoAktiv = true;
-            giro.KontotypID = 101;
+            // the account type and the home currency are rows of every new data file
+            giro.Kontotyp = uow.GetRepository<Kontotyp>().GetById(101);
+            giro.Waehrung = uow.GetRepository<Waehrung>().Single(w => w.HausWaehrung == true);
             uow.GetRepository<Konto>().Add(giro);
-            var euro = new Waehrung { Kuerzel = "EUR", Symbol = "€", Faktor = 100, HausWaehrung = true };
-            giro.Waehrung = euro;
             uow.GetRepository<Buchung>().Add(new Buchung { Konto = giro, Betrag = 1250.00m, BetragHauswaehrung = 1250.00m, Valuta = DateTime.Today.AddDays(-3) });
             uow.GetRepository<Buchung>().Add(new Buchung { Konto = giro, Betrag = -89.90m, BetragHauswaehrung = -89.90m, Valuta = DateTime.Today.AddDays(-1) });
             uow.GetRepository<Buchung>().Add(new Buchung { Konto = giro, Betrag = -40.00m, BetragHauswaehrung = -40.00m, Valuta = DateTime.Today, Buchungstyp = 2, Verwendungszweck = "Lastschrift" });
-            uow.GetRepository<Waehrung>().Add(euro);
             uow.GetRepository<Waehrung>().Add(new Waehrung { Kuerzel = "USD", Symbol = "$", Faktor = 100, HausWaehrung = false });
             Console.WriteLine("Gespeicherte Zeilen: " + uow.Save());
 
             DalraNexStart.Open(dataFile);
             foreach (var konto in DataProviderContainer.DefaultUnitOfWork.GetRepository<Konto>())
             {
-                Console.WriteLine($"{konto.Kontoname}: {konto.BuchungKontoIDSet.Count} Buchungen, Summe {konto.BuchungKontoIDSet.Sum(b => b.Betrag)}");
+                Console.WriteLine($"{konto.Kontoname} ({konto.Kontotyp.Bezeichnung}, {konto.Waehrung.Kuerzel}): {konto.BuchungKontoIDSet.Count} Buchungen, Summe {konto.BuchungKontoIDSet.Sum(b => b.Betrag)}");
             }
 
             // Exchange rates: the banking stand-in reads them from a rates file (units per 1 EUR).

@@ -1,6 +1,9 @@
+using System;
 using System.Linq;
 using Rendazo.DalraNex.DatabaseAccess.RepositoryInterfaces;
 using Rendazo.DalraNex.DatabaseAccess.UnitOfWorkInterfaces;
+using Rendazo.DalraNex.LetsTrade.Constanten;
+using Rendazo.DalraNex.Services.Interfaces;
 using Rendazo.DalraNex.Services.PocoEntities;
 using Xunit;
 
@@ -55,6 +58,25 @@ namespace Rendazo.DalraNex.Services.Tests
                 Assert.Equal("Girokonto", wieder.Kontoname);
                 Assert.Equal(12.5m, wieder.BuchungKontoIDSet.Single().Betrag);
                 Assert.NotEqual(wieder.KontoID, DataProviderContainer.DefaultUnitOfWork.CreateObject<Konto>().KontoID);
+            }
+        }
+
+        [Fact]
+        public void NewDataFileHoldsTheAccountTypesAndTheHomeCurrency()
+        {
+            using (new TestData())
+            {
+                var uow = DataProviderContainer.DefaultUnitOfWork;
+                var giro = uow.CreateObject<Konto>();
+                giro.KontotypID = 101;
+                uow.GetRepository<Konto>().Add(giro);
+                Assert.Equal(AccountType.Giro, giro.Kontotyp.AccountType);
+                // no licence holds the account kind, so the silent edition check cancels; it reads the account's type row
+                Assert.Throws<OperationCanceledException>(() => new DerivatCheck().Check(true));
+
+                var waehrungen = DataProviderContainer.Resolve<IWaehrungsCache>();
+                Assert.Equal("EUR", waehrungen.Hauswaehrung.Kuerzel);
+                Assert.Equal(2, waehrungen.GetDecimalDigits("EUR"));
             }
         }
     }

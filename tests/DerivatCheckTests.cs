@@ -23,10 +23,6 @@ namespace Rendazo.DalraNex.Services.Tests
             using (new TestData())
             {
                 var uow = DataProviderContainer.DefaultUnitOfWork;
-                var typ = uow.CreateObject<Kontotyp>();
-                typ.KontotypID = 101;
-                typ.AccountType = AccountType.Giro;
-                uow.GetRepository<Kontotyp>().Add(typ);
                 var konto = uow.CreateObject<Konto>();
                 konto.KontotypID = 101;
                 konto.OnlineZugang = 1;

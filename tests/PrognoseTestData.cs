@@ -28,7 +28,6 @@ namespace Rendazo.DalraNex.Services.Tests
             // Currencies and rates are read when the data file is opened, so they go in first.
             var uow = DataProviderContainer.DefaultUnitOfWork;
             uow.GetRepository<Kategorie>().Add(new Kategorie { KategorieID = Buchung.SplitKategorieID, Kategoriename = "Splittbuchung" });
-            uow.GetRepository<Waehrung>().Add(new Waehrung { Kuerzel = "EUR", HausWaehrung = true, Kurs = 1m, Faktor = 100 });
             var dollar = new Waehrung { Kuerzel = "USD", HausWaehrung = false, Kurs = 1.25m, Faktor = 100 };
             uow.GetRepository<Waehrung>().Add(dollar);
             uow.GetRepository<WaehrungKur>().Add(new WaehrungKur { Waehrung = dollar, Datum = Heute.AddYears(-2), Kurs = 1.25m });

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using Rendazo.DalraNex.DatabaseAccess.UnitOfWorkInterfaces;
-using Rendazo.DalraNex.LetsTrade.Constanten;
 using Rendazo.DalraNex.Services.Base.Enums;
 using Rendazo.DalraNex.Services.PocoEntities;
 
@@ -25,7 +24,7 @@ namespace Rendazo.DalraNex.Services.Tests
         {
             var data = new TestData();
             var uow = DataProviderContainer.DefaultUnitOfWork;
-            var eur = Waehrung(uow, "EUR", "€", 100, true);
+            var eur = uow.GetRepository<Waehrung>().Single(w => w.HausWaehrung == true);
             var usd = Waehrung(uow, "USD", "$", 100, false);
             var jpy = Waehrung(uow, "JPY", "¥", 1, false);
             var dem = Waehrung(uow, "DEM", "DM", 100, false);
@@ -40,7 +39,6 @@ namespace Rendazo.DalraNex.Services.Tests
 
             if (mitDepot)
             {
-                uow.GetRepository<Kontotyp>().Add(new Kontotyp { KontotypID = Kontotyp.Wertpapier, Bezeichnung = "Wertpapierdepot", AccountType = AccountType.AktienDepot });
                 var depot = uow.CreateObject<Konto>();
                 depot.Kontoname = "Depot";
                 depot.KontotypID = Kontotyp.Wertpapier;

@@ -112,28 +112,37 @@ namespace Rendazo.DalraNex.DatabaseAccess
 
         internal object SyncRoot { get; } = new object();
 
-        /// <summary>Reads the data file, or creates an empty one when there is none.</summary>
+        /// <summary>Reads the data file, or creates one with the reference rows of the template NeueDatei.xml when there is none.</summary>
         public static XmlDataStore Open(string fileName)
         {
             var store = new XmlDataStore(Path.GetFullPath(fileName));
             if (File.Exists(store.FileName))
             {
-                foreach (var table in XDocument.Load(store.FileName).Root.Elements("Tabelle"))
-                {
-                    var name = (string)table.Attribute("Name");
-                    store._lastIds[name] = (int)table.Attribute("LetzteId");
-                    var rows = store.GetTable(name);
-                    foreach (var row in table.Elements("Zeile"))
-                    {
-                        rows[(int)row.Attribute("Id")] = row.Elements().ToDictionary(c => c.Name.LocalName, c => c.Value);
-                    }
-                }
+                store.Read(XDocument.Load(store.FileName));
             }
             else
             {
+                using (var template = typeof(XmlDataStore).Assembly.GetManifestResourceStream(typeof(XmlDataStore), "NeueDatei.xml"))
+                {
+                    store.Read(XDocument.Load(template));
+                }
                 store.Write();
             }
             return store;
+        }
+
+        private void Read(XDocument document)
+        {
+            foreach (var table in document.Root.Elements("Tabelle"))
+            {
+                var name = (string)table.Attribute("Name");
+                _lastIds[name] = (int)table.Attribute("LetzteId");
+                var rows = GetTable(name);
+                foreach (var row in table.Elements("Zeile"))
+                {
+                    rows[(int)row.Attribute("Id")] = row.Elements().ToDictionary(c => c.Name.LocalName, c => c.Value);
+                }
+            }
         }
 
         internal List<Dictionary<string, string>> GetRows(string table)
