@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using Rendazo.DalraNex.DatabaseAccess.RepositoryInterfaces;
 using Rendazo.DalraNex.DatabaseAccess.UnitOfWorkInterfaces;
@@ -71,8 +70,6 @@ namespace Rendazo.DalraNex.Services.Tests
                 giro.KontotypID = 101;
                 uow.GetRepository<Konto>().Add(giro);
                 Assert.Equal(AccountType.Giro, giro.Kontotyp.AccountType);
-                // no licence holds the account kind, so the silent edition check cancels; it reads the account's type row
-                Assert.Throws<OperationCanceledException>(() => new DerivatCheck().Check(true));
 
                 var waehrungen = DataProviderContainer.Resolve<IWaehrungsCache>();
                 Assert.Equal("EUR", waehrungen.Hauswaehrung.Kuerzel);

@@ -25,9 +25,9 @@ namespace Rendazo.DalraNex.Services.Tests
             var data = new TestData();
             var uow = DataProviderContainer.DefaultUnitOfWork;
             var eur = uow.GetRepository<Waehrung>().Single(w => w.HausWaehrung == true);
-            var usd = Waehrung(uow, "USD", "$", 100, false);
-            var jpy = Waehrung(uow, "JPY", "¥", 1, false);
-            var dem = Waehrung(uow, "DEM", "DM", 100, false);
+            var usd = Waehrung(uow, "USD", "$", 100);
+            var jpy = Waehrung(uow, "JPY", "¥", 1);
+            var dem = Waehrung(uow, "DEM", "DM", 100);
             dem.EWU = true;
             dem.EWUSeit = EwuSeit;
             Kurs(uow, usd, Heute.AddDays(-10), 1.10m);
@@ -92,14 +92,14 @@ namespace Rendazo.DalraNex.Services.Tests
             }
         }
 
-        private static Waehrung Waehrung(IUnitOfWork uow, string kuerzel, string symbol, int faktor, bool haus)
+        private static Waehrung Waehrung(IUnitOfWork uow, string kuerzel, string symbol, int faktor)
         {
             var w = uow.CreateObject<Waehrung>();
             w.Kuerzel = kuerzel;
             w.Symbol = symbol;
             w.Bezeichnung = kuerzel;
             w.Faktor = faktor;
-            w.HausWaehrung = haus;
+            w.HausWaehrung = false;
             uow.GetRepository<Waehrung>().Add(w);
             return w;
         }
