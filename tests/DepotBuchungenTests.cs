@@ -1,11 +1,14 @@
 using System;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using Rendazo.DalraNex.DatabaseAccess.UnitOfWorkInterfaces;
 using Rendazo.DalraNex.Services.Base.Enums;
+using Rendazo.DalraNex.Services.Configurations;
 using Rendazo.DalraNex.Services.Interfaces;
 using Rendazo.DalraNex.Services.PocoEntities;
 using Rendazo.DalraNex.Services.WertpapierHelper;
+using Rendazo.Utils.Classes;
 using Xunit;
 using static Rendazo.DalraNex.Services.Tests.WaehrungTestDaten;
 
@@ -54,11 +57,17 @@ namespace Rendazo.DalraNex.Services.Tests
                 Assert.All(cache.DepotBuchungen.Cast<DepotBuchungPlain>(), b => Assert.Equal("EUR", b.WaehrungKuerzel));
 
                 var uow = DataProviderContainer.DefaultUnitOfWork;
-                WarteAufNeueBerechnung(cache, () =>
+                // A reader still enumerating the list while a recalculation fills it goes on over what it got.
+                using (var gelesen = cache.DepotBuchungen.GetEnumerator())
                 {
-                    Preis(uow, uow.GetRepository<Wertpapier>().Single(), Heute, 70m);
-                    uow.Save();
-                });
+                    Assert.True(gelesen.MoveNext());
+                    WarteAufNeueBerechnung(cache, () =>
+                    {
+                        Preis(uow, uow.GetRepository<Wertpapier>().Single(), Heute, 70m);
+                        uow.Save();
+                    });
+                    Assert.True(gelesen.MoveNext());
+                }
                 Assert.Equal(336.00m, Summe(cache));
 
                 var waehrungen = (WaehrungsHelper.WaehrungsCache)DataProviderContainer.Resolve<IWaehrungsCache>();
@@ -73,6 +82,44 @@ namespace Rendazo.DalraNex.Services.Tests
                 cache.Start();
                 WarteBis(() => cache.IsReady);
                 Assert.Equal(300.00m, Summe(cache));
+            }
+        }
+
+        [Fact]
+        public void FehlgeschlagenerLaufBleibtAusstehend()
+        {
+            using (var data = Erstellen(mitDepot: true))
+            {
+                var cache = DepotCache;
+                WarteBis(() => cache.IsReady);
+                var erwartet = Buchungen(cache);
+                var hauswaehrung = DataProviderContainer.Resolve<IWaehrungsCache>().Hauswaehrung;
+                var logFile = DefaultLogging.LogFile;
+                DefaultLogging.LogFile = Path.Combine(data.Folder, "Log.txt");
+                try
+                {
+                    // With no home currency marked the run fails: neither the list nor the stored request counts as done.
+                    Config.SetProperty(Config.Scope.Database, "DepotCache", "RecalcCache", true);
+                    hauswaehrung.HausWaehrung = false;
+                    cache.Reset();
+                    Assert.NotNull(cache.DepotBuchungen);
+                    // The run has ended once the run and its caller have both logged the error.
+                    WarteBis(() => cache.IsReady
+                                   || File.Exists(DefaultLogging.LogFile) && File.ReadAllLines(DefaultLogging.LogFile).Count(z => z.Contains("[Fehler]")) >= 2);
+                    hauswaehrung.HausWaehrung = true;
+                    Assert.False(cache.IsReady);
+                    Assert.True(Config.GetBoolProperty("DepotCache", "RecalcCache", false));
+
+                    // The next read computes it again.
+                    Assert.NotNull(cache.DepotBuchungen);
+                    WarteBis(() => cache.IsReady);
+                    Assert.Equal(erwartet, Buchungen(cache));
+                    Assert.False(Config.GetBoolProperty("DepotCache", "RecalcCache", false));
+                }
+                finally
+                {
+                    DefaultLogging.LogFile = logFile;
+                }
             }
         }
 

@@ -89,6 +89,11 @@ namespace Rendazo.DalraNex.Services.Tests
                 Assert.Equal(DateTime.MaxValue, cache.KursGueltigBis(kurse[2]));
                 Assert.Equal(2, cache.Kurse(usd, Heute.AddDays(-5)).Count());
                 Assert.Equal(6, cache.AnzahlKurse(null));
+
+                // A currency that joined the EWU on a day without a rate: a later day gets the latest rate before it.
+                usd.EWU = true;
+                usd.EWUSeit = Heute.AddDays(-7);
+                Assert.Equal(1.20m, cache.GetKursValueByDate(usd, Heute.AddDays(-3)));
             }
         }
 
@@ -178,6 +183,11 @@ namespace Rendazo.DalraNex.Services.Tests
                 Assert.All(cache.Waehrungen, w => Assert.Equal(1m, w.Kurs));
                 Assert.Equal(1, geaendert);
                 Assert.Throws<ArgumentNullException>(() => cache.ChangeHauswaehrung(null));
+
+                // With no currency marked yet, as on a first setup, the change sets the home currency all the same.
+                usd.HausWaehrung = false;
+                cache.ChangeHauswaehrung(cache.WaehrungByKuerzel("JPY"));
+                Assert.Equal("JPY", cache.HauswaehrungKuerzel);
             }
         }
 

@@ -260,14 +260,15 @@ namespace Rendazo.DalraNex.Services.WaehrungsHelper
                 return null;
             }
             // For a currency with an EWU date, a lookup after that date first tries the rate
-            // stored exactly on the EWU date before falling back to the latest earlier rate.
+            // stored exactly on the EWU date before falling back to the latest rate before the
+            // requested date.
             if (Waehrung.EWU == true && Waehrung.EWUSeit != null && datum > Waehrung.EWUSeit)
             {
                 suchkurs.Datum = Waehrung.EWUSeit.Value.Date;
-                idx = Kurse.IndexOf(suchkurs);
-                if (idx >= 0)
+                var ewuIdx = Kurse.IndexOf(suchkurs);
+                if (ewuIdx >= 0)
                 {
-                    return Kurse[idx];
+                    return Kurse[ewuIdx];
                 }
             }
             // IndexOf on the sorted list yields the bitwise complement of the insertion point when

@@ -294,9 +294,10 @@ namespace Rendazo.DalraNex.Services.WaehrungsHelper
           anzahlWaehrungen++;
           // A failure for one currency is logged and the loop continues with the next. Progress is
           // still reported for it.
+          ExchangeRateResult erg = null;
           try
           {
-            var erg = hbAdapter.GetExchangeRate(basis, waehrung.Kuerzel, 30);
+            erg = hbAdapter.GetExchangeRate(basis, waehrung.Kuerzel, 30);
             if (!string.IsNullOrEmpty(erg.Message))
               DefaultLogging.Log(RendazoLoggingCategory.Warning,
                 string.Format(CultureInfo.InvariantCulture, "GetExchangeRates für {0}: Code {1}, Message \"{2}\"",
@@ -311,20 +312,23 @@ namespace Rendazo.DalraNex.Services.WaehrungsHelper
               if (w != null)
               {
                 // With exactDate true, only days without a stored rate get one. Existing rates are
-                // never overwritten by the download.
+                // never overwritten by the download. Euro-zone rates after EWUSeit, which
+                // SetKursForDate refuses, are not counted.
                 if (GetKursByDate(w, ew.Date, true) == null)
                 {
-                  anzahlKurse++;
-                  SetKursForDate(w, ew.Date, ew.Rate);
+                  if (SetKursForDate(w, ew.Date, ew.Rate) != null)
+                    anzahlKurse++;
                 }
               }
             }
-
-            erg?.Dispose();
           }
           catch (Exception ex)
           {
             DefaultLogging.Log(ex);
+          }
+          finally
+          {
+            erg?.Dispose();
           }
           RaiseReportProgress();
         }
@@ -352,8 +356,9 @@ namespace Rendazo.DalraNex.Services.WaehrungsHelper
       if (basiswaehrung == null)
         throw new ArgumentNullException("basiswaehrung");
       // The old flag is cleared before the new one is set. If the same currency is passed, it
-      // therefore stays the home currency.
-      Hauswaehrung.HausWaehrung = false;
+      // therefore stays the home currency. With none marked yet there is no old flag to clear.
+      if (Hauswaehrung != null)
+        Hauswaehrung.HausWaehrung = false;
       basiswaehrung.HausWaehrung = true;
       // All stored rates are relative to the old home currency, so they are removed and the cache
       // is reloaded.

@@ -33,6 +33,7 @@ namespace Rendazo.DalraNex.Services.WertpapierHelper
         private NotificationBuffer<int> _recalcNotificationBuffer;
         private CancellationTokenSource _cts;
         private readonly List<IAuswertungBuchung> _depotBuchungen;
+        private readonly object _laufLock = new object();
 
         private readonly RendazoWeakDelegate<EventHandler<DepotBuchungsCacheDepotBuchungenChangedEventArgs>> _weakDepotBuchungenChanged =
             new RendazoWeakDelegate<EventHandler<DepotBuchungsCacheDepotBuchungenChangedEventArgs>>();
@@ -63,9 +64,13 @@ namespace Rendazo.DalraNex.Services.WertpapierHelper
             get
             {
                 // Starts a pending recalculation without waiting for it. Check IsReady before
-                // relying on the contents.
+                // relying on the contents. A run fills the list on a pool thread, so readers get a
+                // copy.
                 CheckRecalcCache();
-                return _depotBuchungen;
+                lock (_depotBuchungen)
+                {
+                    return _depotBuchungen.ToList();
+                }
             }
         }
         [NotNull]
@@ -119,15 +124,16 @@ namespace Rendazo.DalraNex.Services.WertpapierHelper
         {
             try
             {
+                // CurrentDispatcher belongs to the calling thread, so InitCache must run on the UI
+                // thread for the marshalling to reach it. Taken first, so change notifications
+                // find it even if the steps below fail.
+                _dispatcher = Dispatcher.CurrentDispatcher;
                 CreateKursCache();
                 // A recalculation is needed at start when the configuration asks for it or any
                 // securities or asset orders exist.
                 _recalcCache = CheckRecalcCacheConfig() ||
                                DataProviderContainer.DefaultUnitOfWork.GetRepository<DepotOrder>().Count() > 0 ||
                                DataProviderContainer.DefaultUnitOfWork.GetRepository<BestandsdepotOrder>().Count() > 0;
-                // CurrentDispatcher belongs to the calling thread, so InitCache must run on the UI
-                // thread for the marshalling to reach it.
-                _dispatcher = Dispatcher.CurrentDispatcher;
             }
             catch (Exception ex)
             {
@@ -168,7 +174,10 @@ namespace Rendazo.DalraNex.Services.WertpapierHelper
                 DataProviderContainer.DefaultUnitOfWork.GetRepository<DepotOrder>().ObjectSetChanged -= DepotOrderActiveEntityOnObjectSetChanged;
                 DataProviderContainer.DefaultUnitOfWork.GetRepository<Services.PocoEntities.Kur>().ObjectSetChanged -= KurseActiveEntityOnObjectSetChanged;
                 DataProviderContainer.DefaultUnitOfWork.GetRepository<BestandsdepotOrder>().ObjectSetChanged -= BestandsDepotOrderActiveEntityOnObjectSetChanged;
-                _depotBuchungen.Clear();
+                lock (_depotBuchungen)
+                {
+                    _depotBuchungen.Clear();
+                }
             }
             catch (Exception ex)
             {
@@ -264,7 +273,10 @@ namespace Rendazo.DalraNex.Services.WertpapierHelper
 
         private void Clear()
         {
-            _depotBuchungen.Clear();
+            lock (_depotBuchungen)
+            {
+                _depotBuchungen.Clear();
+            }
         }
 
         private async Task RecalcCache()
@@ -276,8 +288,12 @@ namespace Rendazo.DalraNex.Services.WertpapierHelper
                 return;
             }
             await GetDepotBuchungen().ConfigureAwait(false);
-            // Clears the request stored in the configuration once the run has finished.
-            ResetRecalcCacheConfig();
+            // Clears the request stored in the configuration once the run has finished. A
+            // cancelled or failed run leaves the recalculation pending, and the request with it.
+            if (_recalcCache == false)
+            {
+                ResetRecalcCacheConfig();
+            }
         }
 
         protected virtual void ResetRecalcCacheConfig()
@@ -293,9 +309,8 @@ namespace Rendazo.DalraNex.Services.WertpapierHelper
         {
             try
             {
-                // The list is emptied before the run. Readers see it empty or partly filled until
-                // NotifySaved.
-                InternalReset();
+                // The run empties the list when it starts. Readers see it old, empty or partly
+                // filled until NotifySaved.
                 _calculating = true;
                 // Cancels a run still in progress before starting the new one.
                 _cts?.Cancel();
@@ -326,7 +341,10 @@ namespace Rendazo.DalraNex.Services.WertpapierHelper
 
         private void InternalReset()
         {
-            _depotBuchungen.Clear();
+            lock (_depotBuchungen)
+            {
+                _depotBuchungen.Clear();
+            }
             WertpapierKursCache.Reset();
         }
 
@@ -344,7 +362,13 @@ namespace Rendazo.DalraNex.Services.WertpapierHelper
         {
             return Task.Run(() =>
             {
-                CalcDepotBuchungen(token);
+                // One run at a time: a new run waits until a cancelled one has stopped before it
+                // empties the list and the price cache, so the two never write at once.
+                lock (_laufLock)
+                {
+                    InternalReset();
+                    CalcDepotBuchungen(token);
+                }
             }, token);
         }
 
@@ -411,7 +435,9 @@ namespace Rendazo.DalraNex.Services.WertpapierHelper
                 }
                 catch (Exception aex)
                 {
+                    // Passed on, so the caller keeps the recalculation pending.
                     DefaultLogging.Log(aex);
+                    throw;
                 }
             }
         }
@@ -785,7 +811,10 @@ namespace Rendazo.DalraNex.Services.WertpapierHelper
                         buch.KontotypId = d.Konto.Kontotyp.AccountType;
                         buch.Kontotyp = d.Konto.KontotypBezeichnung;
                         buch.WaehrungKuerzel = d.Konto.Waehrungskuerzel;
-                        _depotBuchungen.Add(buch);
+                        lock (_depotBuchungen)
+                        {
+                            _depotBuchungen.Add(buch);
+                        }
 
                         last = d;
                     }
@@ -858,7 +887,10 @@ namespace Rendazo.DalraNex.Services.WertpapierHelper
                 buch.KategorieID1 = (int)KategorieEnumDepot.SachwertBuchung;
                 buch.KontotypId = depot.Kontotyp.AccountType;
                 buch.Kontotyp = depot.KontotypBezeichnung;
-                _depotBuchungen.Add(buch);
+                lock (_depotBuchungen)
+                {
+                    _depotBuchungen.Add(buch);
+                }
 
 
                 bestand -= kaufwert;
@@ -880,7 +912,10 @@ namespace Rendazo.DalraNex.Services.WertpapierHelper
                 buch.KategorieID1 = (int)KategorieEnumDepot.Gewinn;
                 buch.KontotypId = depot.Kontotyp.AccountType;
                 buch.Kontotyp = depot.KontotypBezeichnung;
-                _depotBuchungen.Add(buch);
+                lock (_depotBuchungen)
+                {
+                    _depotBuchungen.Add(buch);
+                }
 
                 gewinn -= summeGewinn;
             }
@@ -901,7 +936,10 @@ namespace Rendazo.DalraNex.Services.WertpapierHelper
                 buch.KategorieID1 = (int)KategorieEnumDepot.Verlust;
                 buch.Kontotyp = depot.KontotypBezeichnung;
                 buch.KontotypId = depot.Kontotyp.AccountType;
-                _depotBuchungen.Add(buch);
+                lock (_depotBuchungen)
+                {
+                    _depotBuchungen.Add(buch);
+                }
 
                 verlust -= summeVerlust;
             }
@@ -915,6 +953,8 @@ namespace Rendazo.DalraNex.Services.WertpapierHelper
             {
                 if (disposing)
                 {
+                    // Detaches the handlers too, so a disposed cache no longer reacts to changes.
+                    ResetCache();
                     _cts?.Dispose();
                     if (null != _recalcNotificationBuffer)
                     {
