@@ -308,7 +308,7 @@ namespace Rendazo.DalraNex.Services
         {
             // The stick ignores the year, so every year shares the program folder, unless
             // forceLocal is set.
-            if (IsStickVersion)
+            if (IsStickVersion && !forceLocal)
             {
                 return GetLocalApplicationDataDirectory(doCreate, forceLocal);
             }
@@ -326,7 +326,7 @@ namespace Rendazo.DalraNex.Services
             }
             else
             {
-                folderPath = GetLocalApplicationDataDirectory(false);
+                folderPath = GetLocalApplicationDataDirectory(false, forceLocal);
                 folderPath = folderPath.Replace(LicenseService.ProduktConfig.ProductYear.ToString(CultureInfo.InvariantCulture),
                     year.ToString(CultureInfo.InvariantCulture));
             }

@@ -43,6 +43,13 @@ namespace Rendazo.DalraNex.Services.Tests
                 Assert.Equal(new DateTime(2024, 2, 29), ProgrammEinstellungen.DayCounterDate);
                 Assert.Equal(new[] { "a", "b" }, Config.GetProperty<ObservableCollection<string>>("Test", "Liste", null));
                 Assert.False(Config.GetBoolProperty("Test", "Wahr", false));
+
+                // A value that cannot be written (a nested enum's type name is no XML name) keeps the file as saved.
+                Config.SetProperty(Config.Scope.Machine, "Test", "Zahl", ProgrammEinstellungen.YesNoAsk.Ask);
+                Config.Save(ref rows);
+                Config.Load(DalraNexStart.ConfigFile);
+                Assert.Equal(42, Config.GetIntProperty("Test", "Zahl", 0));
+                Assert.Equal("abc", Config.GetStringProperty("Test", "Text", ""));
             }
         }
 

@@ -1,6 +1,7 @@
 using Rendazo.DalraNex.DatabaseAccess.RepositoryInterfaces;
 using Rendazo.DalraNex.DatabaseAccess.UnitOfWorkInterfaces;
 using Rendazo.DalraNex.Services.Configurations;
+using Rendazo.DalraNex.Services.Configurations.Data;
 using Rendazo.DalraNex.Services.PocoEntities;
 using Rendazo.UI.Controls.Classes;
 using Rendazo.Utils.Classes;
@@ -382,8 +383,8 @@ namespace Rendazo.DalraNex.Services.BaseClasses
                 Config.RemoveProperty(Config.Scope.Database, Module, col.Header + "Visibility");
             }
             ReadOldSortSettings();
-            // This deletes every Userdaten row whose Gruppe equals Module, not only the grid
-            // entries.
+            // This deletes the Userdaten rows of Module whose settings are gone from the store, the
+            // old keys removed above; other entries of the module stay.
             SafeRemoveUserDatenSettings();
         }
 
@@ -403,7 +404,7 @@ namespace Rendazo.DalraNex.Services.BaseClasses
                 var usDaten = userDatenRepository
                     .Where(ud => ud.Gruppe == Module)
                     .ToList();
-                foreach (var userdaten in usDaten)
+                foreach (var userdaten in usDaten.Where(ud => UserConfig.Instance.GetConfigItem(ud.Gruppe, ud.Eintrag) == null))
                 {
                     userDatenRepository.Delete(userdaten);
                 }

@@ -258,16 +258,23 @@ namespace Rendazo.DalraNex.Services.Configurations.Data
                 }
                 finally
                 {
-                    if (File.Exists(xmlFile))
-                    {
-                        File.Delete(xmlFile);
-                    }
                     var directoryName = Path.GetDirectoryName(xmlFile);
                     if (!string.IsNullOrEmpty(directoryName) && !Directory.Exists(directoryName))
                     {
                         Directory.CreateDirectory(directoryName);
                     }
-                    xmlDocument.Save(xmlFile);
+                    // Written beside the old list and then put in its place, so a failed write
+                    // keeps the previous list.
+                    string tempFile = Path.ChangeExtension(xmlFile, ".tmp");
+                    xmlDocument.Save(tempFile);
+                    if (File.Exists(xmlFile))
+                    {
+                        File.Replace(tempFile, xmlFile, null);
+                    }
+                    else
+                    {
+                        File.Move(tempFile, xmlFile);
+                    }
                 }
             }
             catch (Exception)

@@ -258,23 +258,22 @@ namespace Rendazo.DalraNex.Services.Configurations.Data
             {
                item.SaveToXmlDocument(root);
             }
-         }
-         finally
-         {
-            // The old file is deleted before saving; if Save then fails the previous settings are
-            // lost.
+            // The document is written beside the old file and then put in its place, so an item
+            // that cannot be written or a failed write keeps the previous settings.
+            string tempFile = Path.ChangeExtension(xmlFile, ".tmp");
+            xmlDoc.Save(tempFile);
             if (File.Exists(xmlFile))
             {
-               File.Delete(xmlFile);
+               File.Replace(tempFile, xmlFile, null);
             }
-            try
+            else
             {
-               xmlDoc.Save(xmlFile);
+               File.Move(tempFile, xmlFile);
             }
-            catch (Exception exc)
-            {
-               Utils.Classes.DefaultLogging.Log(exc);
-            }
+         }
+         catch (Exception exc)
+         {
+            Utils.Classes.DefaultLogging.Log(exc);
          }
       }
    }
