@@ -112,6 +112,7 @@ namespace Rendazo.DalraNex.Services
                     dlg.FileName = PathInfo.RemoveIllegalCharacter(Path.GetFileName(filename));
                 }
 
+                dlg.DefaultExt = defaultExt;
                 dlg.Filter = filter;
 
                 if (dlg.ShowDialog() != true)

@@ -259,9 +259,9 @@ namespace Rendazo.DalraNex.Services
             if (String.IsNullOrEmpty(stringToCheck))
                 return false;
 
-            // Only the SEPA pattern is tested. Per the summary this covers the non-SEPA set too,
-            // because that set is stricter. A match of the SEPA removal pattern means at least one
-            // character would be stripped.
+            // Only the SEPA pattern is tested. The punctuation it lets through is the TPP set listed
+            // at the top of the class, the stricter set per the summary; the non-SEPA conversion
+            // uses another set. A match means at least one character would be stripped.
             if (Regex.IsMatch(stringToCheck, DalraNexKonstanten.SepaCharacterForTransactions))
                 return true;
 
