@@ -360,8 +360,10 @@ namespace Rendazo.DalraNex.Services.Tests
             using (new TestData())
             {
                 Neu<DokumentArt>(a => { a.SysID = 1; a.Name = "Auszüge"; a.SysFlags = 11; });
-                var ordner = Neu<DokumentOrdner>(o => { o.Name = "Dokumente"; o.LeftID = 1; o.RightID = 2; });
-                ordner.ParentFolder = ordner.DokumentOrdnerID;
+                var ablage = Neu<DokumentOrdner>(o => { o.Name = "Ablage"; o.LeftID = 1; o.RightID = 6; });
+                ablage.ParentFolder = ablage.DokumentOrdnerID;
+                var ordner = Neu<DokumentOrdner>(o => { o.Name = "Dokumente"; o.ParentFolder = ablage.DokumentOrdnerID; o.LeftID = 2; o.RightID = 3; });
+                var briefe = Neu<DokumentOrdner>(o => { o.Name = "Briefe"; o.ParentFolder = ablage.DokumentOrdnerID; o.LeftID = 4; o.RightID = 5; });
                 var abgelegt = Neu<Dokument>(d => { });
                 Neu<DokumentInOrdner>(d => { d.Dokument = abgelegt; d.DokumentOrdner = ordner; });
                 var dokument = Neu<Dokument>(d => { });
@@ -381,7 +383,10 @@ namespace Rendazo.DalraNex.Services.Tests
                     .Select(z => uow.GetRepository<DokumentArt>().GetById(z.DokumentArtID).SysID + "-" + uow.GetRepository<Keyword>().GetById(z.KeywordID).SysID)
                     .OrderBy(s => s));
                 var neu = uow.GetRepository<DokumentOrdner>().Single(o => o.Name == "Dokumente ohne Zuordnung");
-                Assert.Equal(new[] { ordner.DokumentOrdnerID, 3, 4, 4 }, new[] { neu.ParentFolder, neu.LeftID, neu.RightID, uow.GetRepository<DokumentOrdner>().GetById(ordner.DokumentOrdnerID).RightID });
+                // The new folder goes inside "Dokumente"; the root and the later sibling make room for it.
+                var bereiche = new[] { neu, ordner, briefe, ablage }.Select(o => uow.GetRepository<DokumentOrdner>().GetById(o.DokumentOrdnerID)).Select(o => o.LeftID + "-" + o.RightID);
+                Assert.Equal(ordner.DokumentOrdnerID, neu.ParentFolder);
+                Assert.Equal(new[] { "3-4", "2-5", "6-7", "1-8" }, bereiche);
                 Assert.Equal(neu.DokumentOrdnerID, uow.GetRepository<Dokument>().GetById(dokument.DokumentID).DokumentInOrdners.Single().DokumentOrdnerID);
                 var protokoll = Protokoll();
                 Assert.Equal(new[] { mandat.DokumentArtID }, protokoll[LogDBPflegeTyp.DokumentArtErstellt]);

@@ -282,13 +282,26 @@ namespace Rendazo.DalraNex.Services.Datenbankpflege
                 else
                 {
                     defOrdner.ParentFolder = parentFolder.DokumentOrdnerID;
-                    // Nested-set numbering: the new folder sits just past the parent's right
-                    // bound. For example, if the parent's RightID is 10, the new folder gets 11/12
-                    // and the parent's RightID becomes 12. Other folders' bounds are not shifted.
-                    defOrdner.LeftID = parentFolder.RightID + 1;
+                    // Nested-set numbering: the new folder takes the parent's right bound and the
+                    // one after it, and every other bound from the parent's right bound on moves up
+                    // by two. For example, if the parent's RightID is 10, the new folder gets 10/11
+                    // and the parent's RightID becomes 12; ancestors and later folders shift too.
+                    defOrdner.LeftID = parentFolder.RightID;
                     defOrdner.RightID = defOrdner.LeftID + 1;
 
-                    parentFolder.RightID = defOrdner.RightID;
+                    foreach(DokumentOrdner ordner in alleOrdner.Where(o => o != parentFolder))
+                    {
+                        if(ordner.LeftID >= defOrdner.LeftID)
+                        {
+                            ordner.LeftID += 2;
+                        }
+                        if(ordner.RightID >= defOrdner.LeftID)
+                        {
+                            ordner.RightID += 2;
+                        }
+                    }
+
+                    parentFolder.RightID = defOrdner.RightID + 1;
                 }
 
                 this._repDokumentOrdner.Add(defOrdner);

@@ -261,12 +261,12 @@ namespace Rendazo.DalraNex.Services.Datenbankpflege {
           if(ausgleich == null) {
             ausgleich = termin.SplittTerminSet.LastOrDefault(t => (t.KategorieID1.GetValueOrDefault() + t.KategorieID2.GetValueOrDefault() + t.KategorieID3.GetValueOrDefault() + t.KategorieID4.GetValueOrDefault() + t.KategorieID5.GetValueOrDefault()) == 0);
             if(ausgleich == null) {
-              // The new child starts at Betrag 0, so the += below sets it to exactly diff.
+              // The new child starts at Betrag 0, so the addition below sets it to exactly diff.
               ausgleich = CreateTerminAusgleich(termin);
             }
           }
 
-          ausgleich.Betrag += diff;
+          ausgleich.Betrag = (ausgleich.Betrag ?? 0) + diff;
           Args.Utils.LogDb(termin.TerminID, "Split-Ausgleichsbuchung erstellt oder angepasst", LogDBPflegeTyp.Termin);
           recheck = true;
         }
