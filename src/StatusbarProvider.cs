@@ -84,8 +84,8 @@ namespace Rendazo.DalraNex.Services
         /// </summary>
         public static StatusbarProvider CreateStatusbarProvider(IUnityContainer container)
         {
-            // Singleton: later calls ignore their container and return the first instance, whose
-            // file event subscription stays in place.
+            // Singleton: until it is disposed, later calls ignore their container and return the
+            // first instance, whose file event subscription stays in place.
             return _instance ?? (_instance = new StatusbarProvider(container));
         }
 
@@ -184,7 +184,7 @@ namespace Rendazo.DalraNex.Services
             }
 
             //UOW disposen
-            _unitOfWork.Dispose();
+            _unitOfWork?.Dispose();
             // Without a unit of work, CreateMeldung builds detached objects with new.
             _unitOfWork = null;
 
@@ -410,7 +410,7 @@ namespace Rendazo.DalraNex.Services
         /// </summary>
         public static void ShowMessage(HistoryMessageType messageType, int? kontoId, string header)
         {
-            var dispatcher = Application.Current.Dispatcher;
+            var dispatcher = Application.Current?.Dispatcher;
 
             if (dispatcher == null || dispatcher.CheckAccess())
             {
@@ -874,10 +874,21 @@ namespace Rendazo.DalraNex.Services
             {
                 if (disposing)
                 {
-                    // Disposing releases the unit of work without the handler removal that CloseDb
-                    // performs.
-                    _unitOfWork.Dispose();
-                    _unitOfWork = null;
+                    // Leaves the file events and closes as BeforeClose does, so a disposed provider
+                    // keeps no handler on a released unit of work; the next CreateStatusbarProvider
+                    // makes a new one.
+                    if (_fileAccess != null)
+                    {
+                        _fileAccess.FileEvent -= OnFileAccessFileEvent;
+                    }
+                    lock (PadLock)
+                    {
+                        CloseDb();
+                    }
+                    if (_instance == this)
+                    {
+                        _instance = null;
+                    }
                 }
 
                 _disposedValue = true;

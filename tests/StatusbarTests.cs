@@ -79,6 +79,32 @@ namespace Rendazo.DalraNex.Services.Tests
         }
 
         [Fact]
+        public void ADisposedProviderHearsNoMoreFileEventsAndTheNextOpenMakesANewOne()
+        {
+            using (var data = new TestData())
+            {
+                Meldung(DataProviderContainer.DefaultUnitOfWork, "erste", HistoryMessageType.Tip, DateTime.Today.AddSeconds(1));
+                DataProviderContainer.DefaultUnitOfWork.Save();
+                data.Reopen();
+                var provider = StatusbarProvider.CreateStatusbarProvider(data.Container);
+                Assert.Single(provider.Meldungen);
+
+                // Disposed while the file is open: closing and opening the file leave it alone.
+                provider.Dispose();
+                Meldung(DataProviderContainer.DefaultUnitOfWork, "zweite", HistoryMessageType.Tip, DateTime.Today.AddSeconds(2));
+                DataProviderContainer.DefaultUnitOfWork.Save();
+                data.Reopen();
+                Assert.Single(provider.Meldungen);
+                var neu = StatusbarProvider.CreateStatusbarProvider(data.Container);
+                Assert.Equal(new[] { "zweite", "erste" }, neu.Meldungen.Select(m => m.Header));
+
+                // Disposed after the file was closed, when it holds no unit of work.
+                DalraNexStart.Close();
+                neu.Dispose();
+            }
+        }
+
+        [Fact]
         public void MessagesArePrunedByAgeDeletedPerAccountRemovedAndMarkedRead()
         {
             using (var data = new TestData())

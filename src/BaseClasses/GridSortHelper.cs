@@ -45,8 +45,8 @@ namespace Rendazo.DalraNex.Services.BaseClasses {
             var sb = new StringBuilder();
             string komma = "";
             foreach (var col in liste) {
-                // Any order other than Ascending gives DESC, e.g. "Datum, Betrag DESC".
-                sb.Append(komma + col.PropertyName + (col.SortOrder == DevExpress.Data.ColumnSortOrder.Ascending ? "" : " DESC"));
+                // Only Descending gives DESC, as in GetCollectionView, e.g. "Datum, Betrag DESC".
+                sb.Append(komma + col.PropertyName + (col.SortOrder == DevExpress.Data.ColumnSortOrder.Descending ? " DESC" : ""));
                 komma = ", ";
             }
             return sb.ToString();

@@ -183,7 +183,7 @@ namespace Rendazo.DalraNex.Services.BaseClasses
         /// <summary>
         /// Runs every queued action when the screen becomes active. BeforeExecuteStoredActions and
         /// AfterExecuteStoredActions bracket the run, and the finally block makes sure the After
-        /// hook runs even if an action throws. A throwing action also skips the clear below, so the
+        /// hook runs even if an action throws. A throwing action also skips the removal below, so the
         /// queue is kept and runs again on the next activation.
         /// </summary>
         private void ExecuteStoredActions()
@@ -211,7 +211,11 @@ namespace Rendazo.DalraNex.Services.BaseClasses
                         }
                     }
 
-                    this.ClearActionSet();
+                    // Takes out only the actions that ran; one stored meanwhile stays queued.
+                    while (this._actionSet.TryPeek(out var first) && actionList.Contains(first))
+                    {
+                        this._actionSet.TryDequeue(out first);
+                    }
                 }
             }
             finally
