@@ -33,6 +33,8 @@ namespace Rendazo.DalraNex.Services.Tests
                 Assert.Equal(string.Format("{0:F2} EUR", -300m), budget.BudgetiertIntervall);
                 Assert.False(model.Verfehlt(budget, budget.Differenz));
                 Assert.Empty(model.GetCalculatedCollection(DieserMonat, new[] { BudgetFilterEnum.Ausgang, BudgetFilterEnum.Verfehlt }));
+                // a budget inside the period that is not missed stays out when both filters are set
+                Assert.Empty(model.GetCalculatedCollection(DieserMonat, new[] { BudgetFilterEnum.Ausgang, BudgetFilterEnum.Verfehlt, BudgetFilterEnum.NichtInZeitraum }));
                 Assert.Empty(model.GetCalculatedCollection(DieserMonat, new[] { BudgetFilterEnum.Eingang }));
                 Assert.Empty(model.GetCalculatedCollection(DieserMonat, new BudgetFilterEnum[0]));
 
@@ -60,6 +62,11 @@ namespace Rendazo.DalraNex.Services.Tests
                 Assert.Equal(string.Format("{0:F2} bis {1:F2} EUR", -300m, -600m), model.CalcBudgetForIntervall(budget, new DateTime(2023, 12, 31), jahr, out var min, out var max));
                 Assert.Equal(-600m, min);
                 Assert.Equal(-300m, max);
+                // a second one-off amount in March counts there, and the older one in February in its own month
+                data.Add(new BudgetDetail { BudgetID = budget.BudgetID, StartDatum = new DateTime(2023, 3, 20), Typ = (int)BudgetDetailTyp.Einmalbetrag, Betrag = -20m });
+                data.Add(new BudgetDetail { BudgetID = budget.BudgetID, StartDatum = new DateTime(2023, 2, 10), Typ = (int)BudgetDetailTyp.Einmalbetrag, Betrag = -400m });
+                model.CalcBudgetForIntervall(budget, new DateTime(2023, 12, 31), jahr, out min, out max);
+                Assert.Equal(-700m, min);
 
                 var woche = data.Add(new Budget { Bezeichnung = "Woche", Intervall = (int)BudgetIntervall.Woche });
                 data.Add(new BudgetDetail { BudgetID = woche.BudgetID, StartDatum = new DateTime(2023, 1, 1), Betrag = -70m });
@@ -140,6 +147,10 @@ namespace Rendazo.DalraNex.Services.Tests
             Assert.Equal(new DateTime(2024, 4, 1), BudgetIntervallHelper.GetNextDate(new DateTime(2024, 2, 10), BudgetIntervall.Quartal));
             Assert.Equal(new DateTime(2024, 5, 1), BudgetIntervallHelper.GetFirstOfIntervall(new DateTime(2024, 6, 20), BudgetIntervall.ZweiMonat, new DateTime(2024, 1, 15)));
             Assert.Equal(new DateTime(2023, 1, 1), BudgetIntervallHelper.GetFirstOfIntervall(new DateTime(2024, 6, 20), BudgetIntervall.ZweiJahr, new DateTime(2021, 3, 1)));
+            // a date early in the month or year where a new period of a mid-month or mid-year anchor begins
+            Assert.Equal(new DateTime(2024, 3, 1), BudgetIntervallHelper.GetFirstOfIntervall(new DateTime(2024, 3, 5), BudgetIntervall.ZweiMonat, new DateTime(2024, 1, 15)));
+            Assert.Equal(new DateTime(2024, 4, 30), BudgetIntervallHelper.GetEndOfIntervall(new DateTime(2024, 3, 5), BudgetIntervall.ZweiMonat, new DateTime(2024, 1, 15)));
+            Assert.Equal(new DateTime(2021, 1, 1), BudgetIntervallHelper.GetFirstOfIntervall(new DateTime(2021, 1, 15), BudgetIntervall.ZweiJahr, new DateTime(2019, 3, 1)));
             Assert.Equal(22, BudgetIntervallHelper.GetDays(new DateTime(2024, 3, 10), new DateTime(2024, 4, 20), BudgetIntervall.Monat));
             Assert.Equal(6, BudgetIntervallHelper.GetMonthsOfIntervall(BudgetIntervall.Halbjahr));
             Assert.Equal(new DateTime(9999, 1, 1), BudgetIntervallHelper.GetNextDate(new DateTime(9999, 12, 20), BudgetIntervall.Jahr));

@@ -10,6 +10,7 @@ using Rendazo.DalraNex.Services.PocoEntities;
 using Rendazo.DalraNex.Services.PocoEntities.BusinessLogik;
 using Rendazo.DalraNex.Services.PocoEntities.Interface;
 using Rendazo.DalraNex.Services.Prognose;
+using Rendazo.Utils.Classes;
 using Unity;
 using Xunit;
 
@@ -123,6 +124,26 @@ namespace Rendazo.DalraNex.Services.Tests
                 cache.GetPrognoseAsync(parameter);
                 Assert.True(done.Wait(10000));
                 Assert.Equal(-150m, result.Single().Betrag);
+
+                // without a callback the request fails through its task
+                parameter.PrognoseAsyncFinished = null;
+                var fehler = Assert.Throws<AggregateException>(() => cache.GetPrognoseAsync(parameter).Wait(10000));
+                Assert.IsType<ValueNullException>(fehler.InnerException);
+            }
+        }
+
+        [Fact]
+        public void OnlineDepotShowsTheBankBalance()
+        {
+            using (var data = new PrognoseTestData())
+            {
+                var depot = data.Add(new Konto { Kontoname = "Depot", KontoAktiv = true, KontotypID = 501, Waehrung = data.Euro, OnlineZugang = 1, Kontostand = 100m, Bankkontostand = 120m });
+                data.Uow.Save();
+                var parameter = Parameter(data);
+                parameter.Konten = new List<IPrognoseKonto> { depot };
+                parameter.PrognoseBuchungTypes = new[] { PrognoseBuchungType.KontostandVergangenheit };
+                var rows = DataProviderContainer.Resolve<IPrognoseCache>().GetPrognose(parameter);
+                Assert.Equal(120m, rows.Single(r => r.AuswertungBuchung.Konto == depot).Betrag);
             }
         }
 

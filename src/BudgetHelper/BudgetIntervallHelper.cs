@@ -86,9 +86,10 @@ namespace Rendazo.DalraNex.Services.BudgetHelper
 					// 15 Mar, then to 15 May, and returns 1 May.
 					if (intervallStartDate != null)
 					{
-						// Stepping stops once the start lies within two months of date; a start
-						// after date is never moved back and is returned as it stands.
-						while (intervallStartDate.Value <= date.AddMonths(-2))
+						// Stepping compares whole months and stops once the start's month lies within
+						// two months of date's month; a start after date is never moved back and is
+						// returned as it stands.
+						while (DateUtils.GetMonthStart(intervallStartDate.Value) <= date.AddMonths(-2))
 						{
 							intervallStartDate = intervallStartDate.Value.AddMonths(2);
 						}
@@ -104,10 +105,10 @@ namespace Rendazo.DalraNex.Services.BudgetHelper
 					return DateUtils.GetYearStart(date);
 				case BudgetIntervall.ZweiJahr:
 					// Two-year periods keep the year parity of the start date, but the month is
-					// taken from date, not from the start.
+					// taken from date, not from the start. Stepping compares whole years.
 					if (intervallStartDate != null)
 					{
-						while (intervallStartDate.Value <= date.AddYears(-2))
+						while (DateUtils.GetYearStart(intervallStartDate.Value) <= date.AddYears(-2))
 						{
 							intervallStartDate = intervallStartDate.Value.AddYears(2);
 						}

@@ -182,7 +182,7 @@ namespace Rendazo.DalraNex.Services.BudgetHelper
 				}
 				if ((budgetFilter & BudgetFilterEnum.NichtInZeitraum) == BudgetFilterEnum.NichtInZeitraum)
 				{
-					skip = !IsBudgetInZeitraum(budget, zeitraum) || budget.Budgetiert==0;
+					skip = skip || !IsBudgetInZeitraum(budget, zeitraum) || budget.Budgetiert==0;
 				}
 				if ((budgetFilter & BudgetFilterEnum.Ausgang) == BudgetFilterEnum.Ausgang
 					&& !skip && budget.TypEnum == BudgetTyp.Ausgang)
@@ -453,7 +453,7 @@ namespace Rendazo.DalraNex.Services.BudgetHelper
 				detailEingezahlt = eingezahlt.Count > eii ? eingezahlt[eii++] : null;
 			}
 			// Walks back one interval at a time. Each interval's value is the recurring amount
-			// that has started by the interval's end, plus a one-off amount dated inside that
+			// that has started by the interval's end, plus the one-off amounts dated inside that
 			// interval. min and max track the extremes over all intervals.
 			while (curDate >= startDate)
 			{
@@ -468,7 +468,7 @@ namespace Rendazo.DalraNex.Services.BudgetHelper
 				{
 					value = value + (detailEntnommen?.Betrag ?? 0);
 				}
-				if (detailEingezahlt != null && firstOfCurDateIntervall <= detailEingezahlt.StartDatum && endOfCurDate >= detailEingezahlt.StartDatum)
+				while (detailEingezahlt != null && firstOfCurDateIntervall <= detailEingezahlt.StartDatum && endOfCurDate >= detailEingezahlt.StartDatum)
 				{
 					value = value + (detailEingezahlt?.Betrag ?? 0);
 					detailEingezahlt = eingezahlt.Count > eii ? eingezahlt[eii++] : null;

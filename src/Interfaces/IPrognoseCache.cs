@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using Rendazo.DalraNex.DatabaseAccess.UnitOfWorkInterfaces;
 using Rendazo.DalraNex.Services.Base.Enums;
 
@@ -11,7 +12,7 @@ namespace Rendazo.DalraNex.Services.Interfaces.Prognose
 
         IEnumerable<IPrognoseBuchung> GetPrognose(PrognoseParameter prognoseParameter);
 
-        void GetPrognoseAsync(PrognoseParameterAsync prognoseParameter);
+        Task GetPrognoseAsync(PrognoseParameterAsync prognoseParameter);
 
         void SetUnitOfWork(IUnitOfWork unitOfWork);
 

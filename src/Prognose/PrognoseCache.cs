@@ -39,10 +39,11 @@ namespace Rendazo.DalraNex.Services.Prognose
 
 
         /// <summary>
-        /// Throws before any work starts if there is no callback. The callback is sent to the given
-        /// Dispatcher when called from another thread, and otherwise runs on the current thread.
+        /// The returned task fails before any work starts if there is no callback, and carries any
+        /// exception of the workers to the caller. The callback is sent to the given Dispatcher
+        /// when called from another thread, and otherwise runs on the current thread.
         /// </summary>
-        public async void GetPrognoseAsync(PrognoseParameterAsync prognoseParameter)
+        public async Task GetPrognoseAsync(PrognoseParameterAsync prognoseParameter)
         {
             if (prognoseParameter.PrognoseAsyncFinished == null) { throw new ValueNullException("PrognoseAsyncFinished"); }
             var prog = await InternalGetPrognoseAsync(prognoseParameter).ConfigureAwait(false);
@@ -66,11 +67,10 @@ namespace Rendazo.DalraNex.Services.Prognose
             #region check prognoseParameter
             if (prognoseParameter == null) { throw new ArgumentNullException("prognoseParameter"); }
             // Requests run one after another: a caller polls every 10 ms until no other
-            // GetPrognose call is active, then takes the counter itself.
-            while (Interlocked.Read(ref _getPrognoseIsRunning) > 0) { Thread.Sleep(10); }
+            // GetPrognose call is active, taking the counter in the same atomic step.
+            while (Interlocked.CompareExchange(ref _getPrognoseIsRunning, 1, 0) != 0) { Thread.Sleep(10); }
             #endregion
 
-            Interlocked.Increment(ref _getPrognoseIsRunning);
             try
             {
 

@@ -90,8 +90,12 @@ namespace Rendazo.DalraNex.Services.Prognose
 		public IEnumerable<IPrognoseBuchung> GetData(PrognoseParameter parameter, IEnumerable<IPrognoseBuchung> collectedBuchungen)
 		{
 			// Workers are long-lived singletons, so the date is refreshed on every call to follow
-			// a day change.
-			Today = DateTime.Today;
+			// a day change; rows cached on an earlier day were chosen by that day's date.
+			if (Today != DateTime.Today)
+			{
+				Today = DateTime.Today;
+				WorkerCache.Invalidate();
+			}
 			var konten = parameter.AktiveKonten;
 			// Without any data for these accounts, an empty list is returned and no update is
 			// made.

@@ -216,7 +216,7 @@ namespace Rendazo.DalraNex.Services.Prognose
 
         /// <summary>
         /// Picks the balance source by account type ID ranges: below 401 the computed balance as of
-        /// today, 401 to 501 the stored balance, 501 to 600 the bank balance when an online access
+        /// today, 401 to 500 the stored balance, 501 to 600 the bank balance when an online access
         /// exists, otherwise the stored one. Types from 601 up keep 0.
         /// </summary>
         private void GetKontoStand(IPrognoseKonto konto, out decimal kontostand, out decimal kontostandHauswaehrung)
@@ -229,7 +229,7 @@ namespace Rendazo.DalraNex.Services.Prognose
             {
                 kontostand = konto.GetKontostandZuDatum(datum, false, false, false);
             }
-            else if (konto.KontotypID < 502)
+            else if (konto.KontotypID < 501)
             {
                 kontostand = konto.Kontostand.GetValueOrDefault();
             }
