@@ -96,6 +96,8 @@ namespace Rendazo.DalraNex.Services.Tests
             using (var data = new TestData())
             {
                 var uow = DataProviderContainer.DefaultUnitOfWork;
+                // The stored default text is no message of the service: it leaves the others to be saved and updated.
+                uow.GetRepository<Info>().Add(new Info { MessageID = "DefaultText", MessageText = "Keine Nachrichten", Show = 1 });
                 uow.GetRepository<Info>().Add(new Info { MessageID = Bekannt, MessageText = "Alter Text", Priority = 5, Show = 1 });
                 // The stored accounts' banks are sent along, so the news of their bank come too.
                 uow.GetRepository<Konto>().Add(new Konto { Kontoname = "Giro", BLZ = "12345678" });
@@ -112,7 +114,7 @@ namespace Rendazo.DalraNex.Services.Tests
                 }
 
                 var infos = DataProviderContainer.UnitOfWorkProvider.GetUnitOfWork("Pruefen").GetRepository<Info>().GetAll().ToDictionary(i => i.MessageID);
-                Assert.Equal(4, infos.Count);
+                Assert.Equal(5, infos.Count);
                 Assert.Equal("Neuer Text", infos[Bekannt].MessageText);
                 Assert.Equal(2, infos[Bekannt].Priority);
                 Assert.Equal(new DateTime(2026, 1, 1), infos[Bekannt].DateFrom);

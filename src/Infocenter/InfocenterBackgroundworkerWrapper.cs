@@ -64,7 +64,10 @@ namespace Rendazo.DalraNex.Services.Infocenter
             var result = _infocenterManager.Query(bgwArgs.QueryAll, bgwArgs.TestFile, true, null, () =>
             {
                 if (worker.CancellationPending)
+                {
                     e.Cancel = true;
+                    throw new OperationCanceledException();
+                }
             });
             e.Result = result.NewOne;
         }

@@ -74,13 +74,11 @@ namespace Rendazo.DalraNex.Services.Infocenter
                         foreach (Info info in ids)
                         {
                             checkCancellation?.Invoke();
-                            // A stored "DefaultText" entry ahead of a match marks every message as
-                            // known, so no new message is saved and that message is not updated
-                            // either.
+                            // A stored "DefaultText" entry is no message of the service, so it is
+                            // skipped and does not mark the incoming message as known.
                             if (String.Compare(info.MessageID, "DefaultText", StringComparison.OrdinalIgnoreCase) == 0)
                             {
-                                isInInfoTable = true;
-                                break;
+                                continue;
                             }
                             if (String.Compare(info.MessageID, tempMessage.MessageId, StringComparison.OrdinalIgnoreCase) == 0)
                             {
@@ -94,9 +92,8 @@ namespace Rendazo.DalraNex.Services.Infocenter
 
                         if (infoTableContainsMessageId)
                         {
-                            // This lookup is case-sensitive, unlike the loop above, so an ID that
-                            // matches only case-insensitively is neither updated nor saved.
-                            Info info = ids.FirstOrDefault(i => i.MessageID == tempMessage.MessageId);
+                            // Matches case-insensitively, like the loop above.
+                            Info info = ids.FirstOrDefault(i => String.Compare(i.MessageID, tempMessage.MessageId, StringComparison.OrdinalIgnoreCase) == 0);
                             if (info != null)
                             {
                                 // Stored text is HTML-decoded while the incoming text is compared

@@ -229,7 +229,7 @@ namespace Rendazo.DalraNex.Services.Infocenter
                         string blz, bankname, bic, rechenzentrum, bankengruppe, betrifftKonteneinrichtung, zugangsart, kontoart, version, adresse, sicherheitsFunktion, abweichenderSaldo, kontoAktiv;
                         FillWebserviceParameterValues(bankLoginInfosOrKonten, out blz, out bankname, out bic, out rechenzentrum, out bankengruppe, out betrifftKonteneinrichtung, out zugangsart, out kontoart, out version, out adresse, out sicherheitsFunktion, out abweichenderSaldo, out kontoAktiv);
 
-                        string t = string.Format(CultureInfo.InvariantCulture, "{0:yyyMMddThhmmss}{1:zzz}", DateTime.UtcNow, DateTime.Now);
+                        string t = string.Format(CultureInfo.InvariantCulture, "{0:yyyMMddTHHmmsszzz}", DateTime.UtcNow);
                         var betaEnte = CommandArguments.Instance.Contains(CommandArgumentsConsts.BetaEnte) ? "1" : "0";
                         var activationDuration = LicenseService.CheckActivationDuration.ToString();
                         var isBankingAllowed = LicenseService.CheckIfBankingAllowed(true) ? "1" : "0";
@@ -306,13 +306,14 @@ namespace Rendazo.DalraNex.Services.Infocenter
 
                 foreach (DataRow row in hierarguiresult.Rows)
                 {
-                    // Column 8 holds the end date and column 9 the days to show. A cell that does
-                    // not unbox to DateTime? or int? throws. That row is logged and keeps its
-                    // original value, and the remaining rows are still processed.
+                    // Column 8 holds the end date and column 9 the days to show; an empty cell
+                    // counts as no value. A cell that does not unbox to DateTime? or int? throws.
+                    // That row is logged and keeps its original value, and the remaining rows are
+                    // still processed.
                     try
                     {
                         //Info - Ende berechnen
-                        row[8] = GetNewsDateTo((DateTime?)row[8], (int?)row[9]);
+                        row[8] = GetNewsDateTo(row.IsNull(8) ? null : (DateTime?)row[8], row.IsNull(9) ? null : (int?)row[9]);
 
                     }
                     catch (Exception ex)
@@ -609,7 +610,8 @@ namespace Rendazo.DalraNex.Services.Infocenter
                 }
                 catch
                 {
-                    return target;
+                    // The outer catch logs the error and sends no key rather than unhashed text.
+                    throw;
                 }
 
                 return target;
