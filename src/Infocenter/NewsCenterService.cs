@@ -610,8 +610,7 @@ namespace Rendazo.DalraNex.Services.Infocenter
                 }
                 catch
                 {
-                    // The outer catch logs the error and sends no key rather than unhashed text.
-                    throw;
+                    return target;
                 }
 
                 return target;
