@@ -33,7 +33,7 @@ namespace Rendazo.DalraNex.Services
         if (value != this._show)
         {
           this._show = value;
-          this.OnPropertyChanged(null, "Show");
+          this.OnPropertyChanged();
         }
       }
     }
@@ -49,7 +49,7 @@ namespace Rendazo.DalraNex.Services
         if (value != this._bezeichnung)
         {
           this._bezeichnung = value;
-          this.OnPropertyChanged(null, "Bezeichnung");
+          this.OnPropertyChanged();
         }
       }
     }
@@ -140,8 +140,8 @@ namespace Rendazo.DalraNex.Services
     internal void UpdateBezeichnung()
     {
       this.Bezeichnung = this.Baum.Baumbezeichnung;
-      this.OnPropertyChanged("MenuHeader", "UpdateBezeichnung");
-      this.OnPropertyChanged("ToolTip", "UpdateBezeichnung");
+      this.OnPropertyChanged("MenuHeader");
+      this.OnPropertyChanged("ToolTip");
     }
 
     #endregion

@@ -79,7 +79,7 @@ namespace Rendazo.DalraNex.Services
 					}
 					// Raised after parent and siblings are updated, so listeners see the final
 					// state.
-					OnPropertyChanged(null, "OpenOnStart");
+					OnPropertyChanged();
 				}
 			}
 		}
