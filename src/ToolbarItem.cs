@@ -47,14 +47,14 @@ namespace Rendazo.DalraNex.Services {
                 // visible; separators and unavailable children are ignored. Setting the parent
                 // repeats this check further up the tree.
                 if (ParentItem != null) {
-                    bool IsParentVisible = !ParentItem.Children
+                    bool isParentVisible = !ParentItem.Children
                                                       .Where(c => c.IsFeatureAvailable && c.Header != "---Trennlinie---")
                                                       .All(i => i.IsVisible == false);
-                    ParentItem.IsVisible = IsParentVisible;
+                    ParentItem.IsVisible = isParentVisible;
                 }
 
                 // Raised after the parent has been updated, so bindings see the final state.
-                this.OnPropertyChanged("IsVisible", "IsVisible");
+                this.OnPropertyChanged("IsVisible");
             }
         }
 
