@@ -642,7 +642,7 @@ namespace Rendazo.DalraNex.Services
                 return;
             }
             var all = MakeFlatList(list);
-            foreach (var item in all.Where(i => (object)i.ParentItem != null && i.HasChildren))
+            foreach (var item in all.Where(i => i.ParentItem != null && i.HasChildren))
             {
                 // Intermediate items (those with a parent and children, such as report groups) are
                 // never stored as favourites: CheckFavoritItem returns early for them and leaves
@@ -726,7 +726,7 @@ namespace Rendazo.DalraNex.Services
 
             if (item.Favorit == null)
             {
-                if ((object)item.ParentItem != null && item.HasChildren) { return; }
+                if (item.ParentItem != null && item.HasChildren) { return; }
 
                 item.Favorit = _favoriten.CreateAndAddObject();
                 defaultCaption = "";
