@@ -394,7 +394,7 @@ namespace Rendazo.DalraNex.Services.WaehrungsHelper
     public IEnumerable<WaehrungKur> Kurse(Waehrung waehrung)
     {
       // The earliest possible DateTime is passed as the limit day.
-      return Kurse(waehrung, new DateTime(1, 1, 1));
+      return Kurse(waehrung, DateTime.MinValue);
     }
 
     public IEnumerable<WaehrungKur> Kurse(Waehrung waehrung, DateTime grenztag)
