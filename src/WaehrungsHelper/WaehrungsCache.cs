@@ -231,8 +231,8 @@ namespace Rendazo.DalraNex.Services.WaehrungsHelper
       // The currency coded PKT is never returned, nor are currencies used by neither accounts nor
       // securities.
       return includeHauswaehrung
-        ? Waehrungen.Where(w => w.Kuerzel != "PKT" && verwendeteWaehrungsKuerzel.Contains(w.Kuerzel))
-        : Waehrungen.Where(w => w.HausWaehrung != true && w.Kuerzel != "PKT" && verwendeteWaehrungsKuerzel.Contains(w.Kuerzel));
+        ? Waehrungen.Where(w => w.Kuerzel != DalraNexKonstanten.PUNKTEKONTO_KUERZEL && verwendeteWaehrungsKuerzel.Contains(w.Kuerzel))
+        : Waehrungen.Where(w => w.HausWaehrung != true && w.Kuerzel != DalraNexKonstanten.PUNKTEKONTO_KUERZEL && verwendeteWaehrungsKuerzel.Contains(w.Kuerzel));
     }
 
     public virtual IEnumerable<Konto> GetKonten()
@@ -348,7 +348,7 @@ namespace Rendazo.DalraNex.Services.WaehrungsHelper
     private IEnumerable<Waehrung> GetAllCurrencies()
     {
       // The home currency and PKT are excluded, since neither is fetched.
-      return Waehrungen.Where(w => w.HausWaehrung != true && w.Kuerzel != "PKT");
+      return Waehrungen.Where(w => w.HausWaehrung != true && w.Kuerzel != DalraNexKonstanten.PUNKTEKONTO_KUERZEL);
     }
 
     public void ChangeHauswaehrung(Waehrung basiswaehrung)
