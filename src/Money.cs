@@ -195,7 +195,7 @@ namespace Rendazo.DalraNex.Services
           waehrung = WaehrungsInfo.WaehrungPlainByKuerzel("");
         }
 
-        this.IsoCurrencySymbol = waehrung != null ? waehrung.Kuerzel : "EUR";
+        this.IsoCurrencySymbol = waehrung != null ? waehrung.Kuerzel : DalraNexKonstanten.HAUSWAEHRUNG_DEFAULT;
       }
     }
 
