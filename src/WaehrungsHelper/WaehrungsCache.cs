@@ -653,12 +653,11 @@ namespace Rendazo.DalraNex.Services.WaehrungsHelper
     /// </summary>
     private void ResetDevisenKurse()
     {
-      var i = 1;
       foreach (var waehrung in Waehrungen)
       {
         // checkEwu is false here, so euro-zone rates are deleted as well.
         DeleteKurse(Kurse(waehrung), false);
-        waehrung.Kurs = i;
+        waehrung.Kurs = 1;
       }
       InitFromDb();
     }
