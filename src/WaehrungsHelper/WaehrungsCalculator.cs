@@ -22,9 +22,7 @@ namespace Rendazo.DalraNex.Services.WaehrungsHelper
 		{
 			// AwayFromZero rounds midpoints outward: 2.345 at 2 places gives 2.35 and -2.345 gives
 			// -2.35, unlike the default banker's rounding.
-			var result = Math.Round(betrag, nachkommastellen, MidpointRounding.AwayFromZero);
-
-			return result;
+			return Math.Round(betrag, nachkommastellen, MidpointRounding.AwayFromZero);
 		}
 
 		#endregion
