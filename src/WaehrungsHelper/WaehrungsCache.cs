@@ -131,16 +131,16 @@ namespace Rendazo.DalraNex.Services.WaehrungsHelper
         }
       }
 
-      internal void CallEvent(Action<KursAction, IEnumerable<WaehrungKur>> DoKurseChanged)
+      internal void CallEvent(Action<KursAction, IEnumerable<WaehrungKur>> doKurseChanged)
       {
         // Replays in a fixed order: adds, then deletes, then changes, regardless of the order they
         // happened in. Empty lists raise nothing.
         if (_addList.Any())
-          DoKurseChanged(KursAction.Add, _addList);
+          doKurseChanged(KursAction.Add, _addList);
         if (_deleteList.Any())
-          DoKurseChanged(KursAction.Delete, _deleteList);
+          doKurseChanged(KursAction.Delete, _deleteList);
         if (_changeList.Any())
-          DoKurseChanged(KursAction.Change, _changeList);
+          doKurseChanged(KursAction.Change, _changeList);
       }
     }
 
