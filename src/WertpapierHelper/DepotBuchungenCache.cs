@@ -478,8 +478,6 @@ namespace Rendazo.DalraNex.Services.WertpapierHelper
                     int depotId = konto.KontoID;
                     int wertpapierId = wpZuKonto.WertpapierID;
 
-                    var wp = wpZuKonto;
-
                     var summeGebuehren = 0m;
                     var summeGebuehrenML = 0m;
                     var wkGewinn = 0m;
@@ -489,7 +487,7 @@ namespace Rendazo.DalraNex.Services.WertpapierHelper
                     var gesKostenDev = previousLastDepotOrder?.MittKaufDevKurs ?? 0;
                     var istKosten = previousLastDepotOrder?.ZinsUndDivi ?? 0;
                     var anzahlStuecke = previousLastDepotOrder?.Bestand ?? 0;
-                    var kursFaktor = wp?.Kursfaktor ?? 1;
+                    var kursFaktor = wpZuKonto?.Kursfaktor ?? 1;
                     // A factor below 1, including 0, would break the division of the price, so it
                     // is raised to 1.
                     if (kursFaktor < 1)
