@@ -16,7 +16,7 @@ namespace Rendazo.DalraNex.Services.WaehrungsHelper
 			var result = new Konto
 			             {
 				             Kontoname = TransactionType.Devisen.ConvertEnumToString(),
-				             KontaktID = string.Format(CultureInfo.InvariantCulture, format: "{0}_DevisenKurse", arg0: DalraNexKonstanten.DEVISEN_FAKEACCOUNT_ID),
+				             KontaktID = string.Format(CultureInfo.InvariantCulture, "{0}_DevisenKurse", DalraNexKonstanten.DEVISEN_FAKEACCOUNT_ID),
 				             KontoID = DalraNexKonstanten.DEVISEN_FAKEACCOUNT_ID,
 				             OnlineZugang = 0
 			             };
