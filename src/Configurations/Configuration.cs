@@ -189,7 +189,7 @@ namespace Rendazo.DalraNex.Services.Configurations
                 }
                 catch (Exception ex)
                 {
-                    exception = ex as Exception;
+                    exception = ex;
                     loop++;
                 }
             }
