@@ -111,8 +111,7 @@ namespace Rendazo.DalraNex.Services.Configurations.Data
             // wird nicht aus xml gelesen
             return null;
          }
-         ConfigItem ci = new(element, scope);
-         return ci;
+         return new(element, scope);
       }
 
       protected ConfigItem(XmlElement el, Config.Scope scope) : this()
