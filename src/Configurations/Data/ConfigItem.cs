@@ -209,24 +209,24 @@ namespace Rendazo.DalraNex.Services.Configurations.Data
          }
          else if (Value is IEnumerable e)
          {
-            string n = "Collection";
+            string elementName = "Collection";
             if (Value.GetType().Name.StartsWith("ObservableCollection", StringComparison.Ordinal))
             {
-               n = "ObservableCollection";
+               elementName = "ObservableCollection";
             }
 
-            XmlElement xmlValue = node.OwnerDocument.CreateElement(n);
-            XmlAttribute xa = node.OwnerDocument.CreateAttribute("Type");
-            IEnumerator last = e.GetEnumerator();
+            XmlElement xmlValue = node.OwnerDocument.CreateElement(elementName);
+            XmlAttribute typeAttribute = node.OwnerDocument.CreateAttribute("Type");
+            IEnumerator enumerator = e.GetEnumerator();
 
             // The Type attribute comes from the first element; an empty collection or a null first
             // element writes nothing, so the item is saved without a value.
-            if (last.MoveNext() && last.Current is not null)
-               xa.Value = last.Current.GetType().FullName;
+            if (enumerator.MoveNext() && enumerator.Current is not null)
+               typeAttribute.Value = enumerator.Current.GetType().FullName;
             else
                return;
 
-            xmlValue.Attributes.Append(xa);
+            xmlValue.Attributes.Append(typeAttribute);
             foreach (object val in e)
             {
                XmlElement item = node.OwnerDocument.CreateElement(val.GetType().FullName);
