@@ -240,20 +240,20 @@ namespace Rendazo.DalraNex.Services.Configurations.Data
                 bool isCarryOn = Rendazo.DalraNex.Services.LicenseAccess.ProductConfigurationManager.Instance.IsStick;
 
                 XmlDocument xmlDocument = new XmlDocument();
-                XmlElement newChild = xmlDocument.CreateElement("UserConfig");
-                xmlDocument.AppendChild(newChild);
+                XmlElement root = xmlDocument.CreateElement("UserConfig");
+                xmlDocument.AppendChild(root);
                 try
                 {
                     foreach (string filename in Files)
                     {
-                        XmlElement xmlElement1 = xmlDocument.CreateElement("File");
-                        XmlAttribute attribute1 = xmlDocument.CreateAttribute("Name");
+                        XmlElement fileElement = xmlDocument.CreateElement("File");
+                        XmlAttribute nameAttribute = xmlDocument.CreateAttribute("Name");
                         // On portable installations the default database folder is stripped, so
                         // LoadInternal resolves the name again.
-                        attribute1.Value = isCarryOn ? SpecialFolders.StripDefaultDatabaseDirFromFilename(filename) : filename;
+                        nameAttribute.Value = isCarryOn ? SpecialFolders.StripDefaultDatabaseDirFromFilename(filename) : filename;
 
-                        xmlElement1.Attributes.Append(attribute1);
-                        newChild.AppendChild(xmlElement1);
+                        fileElement.Attributes.Append(nameAttribute);
+                        root.AppendChild(fileElement);
                     }
                 }
                 finally
