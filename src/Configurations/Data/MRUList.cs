@@ -205,9 +205,9 @@ namespace Rendazo.DalraNex.Services.Configurations.Data
             XmlDocument xmlDocument = new XmlDocument();
             xmlDocument.Load(filename);
 
-            foreach (object obj in xmlDocument.GetElementsByTagName("File"))
+            foreach (object node in xmlDocument.GetElementsByTagName("File"))
             {
-                XmlElement xmlElement = obj as XmlElement;
+                XmlElement xmlElement = node as XmlElement;
                 if (xmlElement != null && xmlElement.Attributes["Name"] != null)
                 {
                     string fn = xmlElement.Attributes["Name"].Value;
