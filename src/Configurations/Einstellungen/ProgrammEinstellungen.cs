@@ -454,7 +454,7 @@ namespace Rendazo.DalraNex.Services.Configurations.Einstellungen
         {
             // Default 1 is YesNoAsk.No. The cast does not check the range, so a stored number
             // outside 0–2 comes back as an undefined enum value.
-            get { return (YesNoAsk)Config.GetIntProperty("Default", "AutoBelegDruck", 1); }
+            get { return (YesNoAsk)Config.GetIntProperty("Default", "AutoBelegDruck", (int)YesNoAsk.No); }
             set { Config.SetProperty(Config.Scope.Database, "Default", "AutoBelegDruck", (int)value); }
         }
 
@@ -592,7 +592,7 @@ namespace Rendazo.DalraNex.Services.Configurations.Einstellungen
         {
             // Unchecked cast: any stored int is returned as-is, even one that is not a defined
             // member.
-            get { return (Enums.LastschriftenPruefen)Config.GetIntProperty("Default", "LastschriftenOption", 0); }
+            get { return (Enums.LastschriftenPruefen)Config.GetIntProperty("Default", "LastschriftenOption", (int)Enums.LastschriftenPruefen.Nein); }
             set { Config.SetProperty(Config.Scope.Database, "Default", "LastschriftenOption", (int)value); }
         }
 
@@ -897,7 +897,7 @@ namespace Rendazo.DalraNex.Services.Configurations.Einstellungen
         {
             get
             {
-                int i = Config.GetIntProperty("Dokument", "PdfPreview", 0);
+                int i = Config.GetIntProperty("Dokument", "PdfPreview", (int)Enums.PreviewOptions.InternalPreview);
                 // A stored number that is not a defined PreviewOptions member falls back to
                 // InternalPreview instead of producing an undefined enum value.
                 return Enum.IsDefined(typeof(Enums.PreviewOptions), i) ? (Enums.PreviewOptions)i : Enums.PreviewOptions.InternalPreview;

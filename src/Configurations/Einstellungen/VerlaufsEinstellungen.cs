@@ -37,7 +37,7 @@ namespace Rendazo.DalraNex.Services.Configurations.Einstellungen
   {
    get
    {
-    return (LoeschModus)Config.GetIntProperty(Module, "VerlaufLoeschen", 0);
+    return (LoeschModus)Config.GetIntProperty(Module, "VerlaufLoeschen", (int)LoeschModus.NachAnzahl);
    }
    set
    {
