@@ -85,14 +85,14 @@ namespace Rendazo.DalraNex.Services.Configurations
                         // only written to its first row.
                         foreach (var ud in userdaten)
                         {
-                            var osUserdaten = udList.FirstOrDefault(u => u.Gruppe == ud.Gruppe && u.Eintrag == ud.Eintrag);
-                            if (osUserdaten == null)
+                            var existing = udList.FirstOrDefault(u => u.Gruppe == ud.Gruppe && u.Eintrag == ud.Eintrag);
+                            if (existing == null)
                             {
                                 userDatenRepository.Add(ud);
                             }
                             else
                             {
-                                osUserdaten.Wert = ud.Wert;
+                                existing.Wert = ud.Wert;
                             }
                         }
                         // Rows of removed settings are deleted, unless the setting was set again.
