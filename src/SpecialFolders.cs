@@ -653,7 +653,7 @@ namespace Rendazo.DalraNex.Services
 
         public static string ReplaceSpecialFolders(string path, SpecialFolders.ReplaceDirection direction)
         {
-            var temp = path;
+            var result = path;
 
             string documentsPath = SpecialFolders.GetPersonalDirectory(false);
             // The prefix is matched case-insensitively and with no check for a folder boundary, so
@@ -663,7 +663,7 @@ namespace Rendazo.DalraNex.Services
                 // relative Pfade verwenden
                 if (path.StartsWith(documentsPath, StringComparison.CurrentCultureIgnoreCase))
                 {
-                    temp = SpecialFolders.EigeneDateien + path.Substring(documentsPath.Length);
+                    result = SpecialFolders.EigeneDateien + path.Substring(documentsPath.Length);
                 }
 
             }
@@ -672,11 +672,11 @@ namespace Rendazo.DalraNex.Services
                 // absoluten Pfad erstellen
                 if (path.StartsWith(SpecialFolders.EigeneDateien, StringComparison.CurrentCultureIgnoreCase))
                 {
-                    temp = documentsPath + path.Substring(SpecialFolders.EigeneDateien.Length);
+                    result = documentsPath + path.Substring(SpecialFolders.EigeneDateien.Length);
                 }
 
             }
-            return temp;
+            return result;
         }
 
         /// <summary>
