@@ -112,14 +112,14 @@ namespace Rendazo.DalraNex.Services.Datenbankpflege {
 
       // KategorieID1 == 1 marks a split parent. A parent without children loses the mark (0); a
       // parent whose HauptSplit category is not 1 gets it.
-      foreach(var buchung in _buchungen.Where(b => b.KategorieID1 == 1 && !b.SplitSet.Any()).ToList()) {
+      foreach(var buchung in _buchungen.Where(b => b.KategorieID1 == Buchung.SplitKategorieID && !b.SplitSet.Any()).ToList()) {
         buchung.KategorieID1 = 0;
         Args.Utils.LogDb(buchung.BuchungID, "Kategorie Splitbuchung entfernt, da keine Splitbuchung vorhanden", LogDBPflegeTyp.Buchung);
         count++;
       }
 
-      foreach(var buchung in _buchungen.Where(b => b.HauptSplit?.Kategorie1 != null && b.HauptSplit.Kategorie1.KategorieID != 1).ToList()) {
-        buchung.SplittHauptBuchung.KategorieID1 = 1;
+      foreach(var buchung in _buchungen.Where(b => b.HauptSplit?.Kategorie1 != null && b.HauptSplit.Kategorie1.KategorieID != Buchung.SplitKategorieID).ToList()) {
+        buchung.SplittHauptBuchung.KategorieID1 = Buchung.SplitKategorieID;
         Args.Utils.LogDb(buchung.SplittHauptBuchung.BuchungID, "Kategorie auf Splitbuchung geändert", LogDBPflegeTyp.Buchung);
         count++;
       }
@@ -132,7 +132,7 @@ namespace Rendazo.DalraNex.Services.Datenbankpflege {
 
       // A split parent carries its category only in tree 1, so trees 2 to 5 are set to 0. The
       // NonNull sums count null as 0.
-      foreach(var buchung in _buchungen.Where(b => b.KategorieID1 == 1 && (b.KategorieId2NonNull + b.KategorieId3NonNull + b.KategorieId4NonNull + b.KategorieId5NonNull) != 0).ToList()) {
+      foreach(var buchung in _buchungen.Where(b => b.KategorieID1 == Buchung.SplitKategorieID && (b.KategorieId2NonNull + b.KategorieId3NonNull + b.KategorieId4NonNull + b.KategorieId5NonNull) != 0).ToList()) {
         buchung.KategorieID2 = 0;
         buchung.KategorieID3 = 0;
         buchung.KategorieID4 = 0;
@@ -149,7 +149,7 @@ namespace Rendazo.DalraNex.Services.Datenbankpflege {
       bool recheck = false;
       var validator = new SplitBookingValidator(Args.Data.UnitOfWork);
 
-      foreach(var buchung in _buchungen.Where(b => b.KategorieID1 == 1).ToList()) {
+      foreach(var buchung in _buchungen.Where(b => b.KategorieID1 == Buchung.SplitKategorieID).ToList()) {
         if(!validator.CheckSingleSplit(buchung)) { // Check Total
           count++;
           Args.Utils.LogDb(buchung.BuchungID, "Split-Ausgleichsbuchung erstellt oder angepasst", LogDBPflegeTyp.Buchung);
@@ -174,7 +174,7 @@ namespace Rendazo.DalraNex.Services.Datenbankpflege {
     private int BuchungenCheckVorgangArt() {
       int count = 0;
 
-      foreach(var parent in _buchungen.Where(b => b.KategorieID1 == 1).ToList()) {
+      foreach(var parent in _buchungen.Where(b => b.KategorieID1 == Buchung.SplitKategorieID).ToList()) {
         foreach(var child in parent.SplittBuchungSet) {
           if(parent.Art != child.Art || parent.Vorgang != child.Vorgang) {
             child.Art = parent.Art;
@@ -224,14 +224,14 @@ namespace Rendazo.DalraNex.Services.Datenbankpflege {
     private int TermineCheckSplittKategorie() {
       int count = 0;
 
-      foreach(var termin in _termine.Where(t => t.KategorieID1 == 1 && !t.SplitSet.Any()).ToList()) {
+      foreach(var termin in _termine.Where(t => t.KategorieID1 == Buchung.SplitKategorieID && !t.SplitSet.Any()).ToList()) {
         termin.KategorieID1 = 0;
         Args.Utils.LogDb(termin.TerminID, "Kategorie Splitbuchung entfernt, da keine Splitbuchung vorhanden", LogDBPflegeTyp.Termin);
         count++;
       }
 
-      foreach(var termin in _termine.Where(t => t.HauptSplit?.Kategorie1 != null && t.HauptSplit.Kategorie1.KategorieID != 1).ToList()) {
-        termin.HauptSplittTermin.KategorieID1 = 1;
+      foreach(var termin in _termine.Where(t => t.HauptSplit?.Kategorie1 != null && t.HauptSplit.Kategorie1.KategorieID != Buchung.SplitKategorieID).ToList()) {
+        termin.HauptSplittTermin.KategorieID1 = Buchung.SplitKategorieID;
         Args.Utils.LogDb(termin.HauptSplittTermin.TerminID, "Kategorie auf Splitbuchung geändert", LogDBPflegeTyp.Termin);
         count++;
       }
@@ -245,7 +245,7 @@ namespace Rendazo.DalraNex.Services.Datenbankpflege {
 
       // Ausgleichsbuchung auf Hauptbuchung erstellen
 
-      foreach(var termin in _termine.Where(t => t.KategorieID1 == 1).ToList()) {
+      foreach(var termin in _termine.Where(t => t.KategorieID1 == Buchung.SplitKategorieID).ToList()) {
         // A null Betrag counts as 0. Example: parent 100, children 60 + 30 gives diff 10, which
         // goes onto the balancing child.
         decimal sum = termin.SplittTerminSet.Sum(t => t.Betrag ?? 0);
@@ -305,7 +305,7 @@ namespace Rendazo.DalraNex.Services.Datenbankpflege {
     private int TermineCheckSplittEmpfaenger() {
       int count = 0;
 
-      foreach(var master in _termine.Where(t => t.KategorieID1 == 1).ToList()) {
+      foreach(var master in _termine.Where(t => t.KategorieID1 == Buchung.SplitKategorieID).ToList()) {
         // Children take recipient, bank data and account from the parent. One change is counted
         // per child, no matter how many fields differed.
         foreach(var splittTermin in master.SplittTerminSet.Where(sp => sp.EmpfAdresseID != master.EmpfAdresseID || sp.Empfaenger != master.Empfaenger || sp.EmpfKontonummer != master.EmpfKontonummer || sp.EmpfBLZ != master.EmpfBLZ || sp.KontoID != master.KontoID).ToList()) {
@@ -325,7 +325,7 @@ namespace Rendazo.DalraNex.Services.Datenbankpflege {
     private int TermineCheckVorgangArt() {
       int count = 0;
 
-      foreach(var parent in _termine.Where(t => t.KategorieID1 == 1).ToList()) {
+      foreach(var parent in _termine.Where(t => t.KategorieID1 == Buchung.SplitKategorieID).ToList()) {
         // Location and Type count once per child even if both differ. Unlike the other checks,
         // these changes are not written to the log.
         foreach(var child in parent.SplittTerminSet) {
@@ -352,7 +352,7 @@ namespace Rendazo.DalraNex.Services.Datenbankpflege {
     private int TermineCheckLiquidActive() {
       int count = 0;
 
-      foreach(var parent in _termine.Where(t => t.KategorieID1 == 1).ToList()) {
+      foreach(var parent in _termine.Where(t => t.KategorieID1 == Buchung.SplitKategorieID).ToList()) {
         foreach(var child in parent.SplittTerminSet) {
           if(parent.LiquidActive != child.LiquidActive) {
             child.LiquidActive = parent.LiquidActive;
