@@ -197,7 +197,7 @@ namespace Rendazo.DalraNex.Services.Datenbankpflege {
         .GroupBy(b => b.SplittID);
 
       foreach(var splitGroup in splitGroups) {
-        var possibleParent = splitGroup.FirstOrDefault();
+        var firstChild = splitGroup.FirstOrDefault();
 
         var master = _buchungen.FirstOrDefault(b => b.BuchungID == splitGroup.Key);
         // Only parents that exist, have no KontoID, and have a child with a KontoID are repaired.
@@ -205,10 +205,10 @@ namespace Rendazo.DalraNex.Services.Datenbankpflege {
         if(master == null) continue;
         if(master.KontoID != null) continue;
 
-        if(possibleParent == null) continue;
-        if(possibleParent.KontoID == null) continue;
+        if(firstChild == null) continue;
+        if(firstChild.KontoID == null) continue;
 
-        master.KontoID = possibleParent.KontoID;
+        master.KontoID = firstChild.KontoID;
         master.BuchungstypEnum = Rendazo.DalraNex.Services.Base.Enums.BuchungsTyp.Konto;
 
         foreach(var sp in splitGroup) {
