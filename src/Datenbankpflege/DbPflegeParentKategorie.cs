@@ -38,7 +38,7 @@ namespace Rendazo.DalraNex.Services.Datenbankpflege
             Args.Utils.StepProgress();
             count += CheckKategorienOhneBaum();
             Args.Utils.StepProgress();
-            count += CheckSortierId();
+            count += CheckParentsInAnderemBaum();
             Args.Utils.StepProgress();
             count += CheckRekursiveParents();
             Args.Utils.StepProgress();
@@ -148,7 +148,7 @@ namespace Rendazo.DalraNex.Services.Datenbankpflege
             return baum.Count;
         }
 
-        private int CheckSortierId()
+        private int CheckParentsInAnderemBaum()
         {
             var count = 0;
             // A parent that sits in another tree is detached instead of having its tree moved.
