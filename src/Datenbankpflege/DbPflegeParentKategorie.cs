@@ -118,8 +118,8 @@ namespace Rendazo.DalraNex.Services.Datenbankpflege
 
         private int CheckKategorienOhneBaum()
         {
-            var baum = _kategorien.Where(k => k.BaumID == 0 && (k.KategorieID > 0)).ToList();
-            foreach (var k in baum)
+            var ohneBaum = _kategorien.Where(k => k.BaumID == 0 && (k.KategorieID > 0)).ToList();
+            foreach (var k in ohneBaum)
             {
                 var parentKat = k.ParentKategorie;
                 // Default tree 1 is used when no ancestor has a positive tree ID. This loop has no
@@ -145,7 +145,7 @@ namespace Rendazo.DalraNex.Services.Datenbankpflege
                     LogDBPflegeTyp.GTLogDBDatabaseMaintenanceTypeCategoryDeleted);
             }
 
-            return baum.Count;
+            return ohneBaum.Count;
         }
 
         private int CheckParentsInAnderemBaum()
