@@ -219,10 +219,10 @@ namespace Rendazo.DalraNex.Services.Datenbankpflege
                     t => t.Adresse != null && String.CompareOrdinal(t.Empfaenger, t.Adresse.SpeichernUnter) != 0).ToList();
 
             int count = fehlerhafteTermine.Count;
-            foreach(Termin T in fehlerhafteTermine)
+            foreach(Termin termin in fehlerhafteTermine)
             {
-                T.SetEmpfaengerSafe(T.Adresse.SpeichernUnter);
-                this.Args.Utils.LogDb(T.TerminID, "Empfängerbezeichnung in Zahlungsverwaltung angepasst", LogDBPflegeTyp.EmpfaengerZuordnungsPflegeTerminen);
+                termin.SetEmpfaengerSafe(termin.Adresse.SpeichernUnter);
+                this.Args.Utils.LogDb(termin.TerminID, "Empfängerbezeichnung in Zahlungsverwaltung angepasst", LogDBPflegeTyp.EmpfaengerZuordnungsPflegeTerminen);
             }
 
             return count;
