@@ -65,7 +65,7 @@ namespace Rendazo.DalraNex.Services.Datenbankpflege {
       //Wenn der Pfleger also eh die Splitbuchungen behandelt, dann können sie auch komplett neu aufgebaut werden.
       Args.Utils.StepProgress();
       // Resetting this user setting makes the split bookings be rebuilt completely the next time,
-      // as the original comment says.
+      // as the comment above says.
       Args.Utils.ResetUserDaten("Buchungsverwaltung", "UpdateSplittBuchungen");
 
       Args.Utils.DoLog("{0} Splitbuchungen/Änderungen", count);
