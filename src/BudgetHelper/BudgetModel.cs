@@ -275,8 +275,7 @@ namespace Rendazo.DalraNex.Services.BudgetHelper
 		public decimal CalcGebuchtAsDecimal(Budget budget, IList<Buchung> inTimeIntervall, List<Buchung> buchungen)        
 		{
 			GetBuchungenForBudget(inTimeIntervall, budget, buchungen);
-			var value = buchungen.Sum(b => b.BetragHauswaehrung);
-			return value;
+			return buchungen.Sum(b => b.BetragHauswaehrung);
 		}
 
 		private int ComapareDate(DateTime d1, DateTime d2)

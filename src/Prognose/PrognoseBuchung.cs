@@ -95,10 +95,8 @@ namespace Rendazo.DalraNex.Services.Prognose
 			}
 			// Both totals start at zero so a parent whose children are all filtered out shows 0
 			// rather than its booking's amount.
-			decimal saldo = 0;
-			Stand = saldo;
-			saldo = 0;
-			StandHauswaehrung = saldo;
+			Stand = 0;
+			StandHauswaehrung = 0;
 
 			// Children without a booking are skipped, and automatic counter-bookings count only
 			// when the flag is set; counting them elsewhere would distort the balance.

@@ -46,8 +46,7 @@ namespace Rendazo.DalraNex.Services.Prognose
         public async Task GetPrognoseAsync(PrognoseParameterAsync prognoseParameter)
         {
             if (prognoseParameter.PrognoseAsyncFinished == null) { throw new ValueNullException("PrognoseAsyncFinished"); }
-            var prog = await InternalGetPrognoseAsync(prognoseParameter).ConfigureAwait(false);
-            var progResult = prog;
+            var progResult = await InternalGetPrognoseAsync(prognoseParameter).ConfigureAwait(false);
             if (prognoseParameter.Dispatcher != null && !prognoseParameter.Dispatcher.CheckAccess()) { await prognoseParameter.Dispatcher.BeginInvoke((Action)(() => prognoseParameter.PrognoseAsyncFinished(prognoseParameter, progResult))).Task; }
             else { prognoseParameter.PrognoseAsyncFinished(prognoseParameter, progResult); }
         }

@@ -39,7 +39,7 @@ namespace Rendazo.DalraNex.Services.Prognose
 		/// </summary>
 		private static IAuswertungBuchung CreateAuswertungBuchung(Konto konto, IAuswertungBuchung vorlage, DateTime datum)
 		{
-			var buchung = new AuswertungBuchung
+			return new AuswertungBuchung
 			              {
 				              Adresse = vorlage.Adresse,
 			                  AdresseID = vorlage.Adresse?.AdresseID ?? null,
@@ -62,7 +62,6 @@ namespace Rendazo.DalraNex.Services.Prognose
 				              Empfaenger = vorlage.Empfaenger,
 				              Verwendungszweck = "Statische Prognose: " + vorlage.Verwendungszweck
 			              };
-			return buchung;
 		}
 
 		/// <summary>
