@@ -80,7 +80,7 @@ namespace Rendazo.DalraNex.Services.Prognose
 
                 // Compares the booking date against validUntil with its time of day, so a
                 // validUntil of 31.01 10:00 still includes bookings dated 31.01.
-                return (buchung.Valuta.Date <= validUntil) ? true : false;
+                return buchung.Valuta.Date <= validUntil;
             });
         }
 
