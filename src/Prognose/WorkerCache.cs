@@ -46,16 +46,16 @@ namespace Rendazo.DalraNex.Services.Prognose
 
         public void Store(IList<IAuswertungBuchung> buchungen, IEnumerable<IPrognoseKonto> konten, DateTime validUntil, PrognoseBuchungType prognoseType, PrognoseBuchungType prognoseTypeAutomatischeGegenbuchung = 0)
         {
-            List<IPrognoseKonto> list = konten.ToList();
-            foreach (IPrognoseKonto key in list)
+            List<IPrognoseKonto> kontenList = konten.ToList();
+            foreach (IPrognoseKonto konto in kontenList)
             {
-                RemoveBuchungenForKonto(key, prognoseType);
+                RemoveBuchungenForKonto(konto, prognoseType);
                 // A later Store overwrites the horizon, even with an earlier date.
-                _validData[key] = validUntil;
+                _validData[konto] = validUntil;
             }
             // Runs after the per-account removal and before adding, so the new batch is never
             // deleted by its own Store.
-            RemoveAutomatischeGegenbuchungen(list, prognoseTypeAutomatischeGegenbuchung);
+            RemoveAutomatischeGegenbuchungen(kontenList, prognoseTypeAutomatischeGegenbuchung);
             if (buchungen != null)
             {
                 _buchungen.AddRange(buchungen.Where((IAuswertungBuchung b) => b != null));
