@@ -176,7 +176,7 @@ namespace Rendazo.DalraNex.Services.Prognose
             // This mask is built from the caller's types only. An Umbuchung type inserted above
             // does not widen it, so those bookings pass only through the other branches of the
             // test below.
-            var currentEnumValueAllowed = (PrognoseBuchungType)0;
+            var currentEnumValueAllowed = PrognoseBuchungType.None;
             foreach (var item in prognoseParameter.PrognoseBuchungTypes)
             {
                 currentEnumValueAllowed = currentEnumValueAllowed | item;

@@ -29,7 +29,7 @@ namespace Rendazo.DalraNex.Services.Prognose
         {
             // Zero means no counter-booking type was given, so automatic counter-bookings are
             // kept.
-            if (prognoseTypeAutomatischeGegenbuchung == 0)
+            if (prognoseTypeAutomatischeGegenbuchung == PrognoseBuchungType.None)
             {
                 return;
             }
@@ -44,7 +44,7 @@ namespace Rendazo.DalraNex.Services.Prognose
             _buchungen = new List<IAuswertungBuchung>();
         }
 
-        public void Store(IList<IAuswertungBuchung> buchungen, IEnumerable<IPrognoseKonto> konten, DateTime validUntil, PrognoseBuchungType prognoseType, PrognoseBuchungType prognoseTypeAutomatischeGegenbuchung = 0)
+        public void Store(IList<IAuswertungBuchung> buchungen, IEnumerable<IPrognoseKonto> konten, DateTime validUntil, PrognoseBuchungType prognoseType, PrognoseBuchungType prognoseTypeAutomatischeGegenbuchung = PrognoseBuchungType.None)
         {
             List<IPrognoseKonto> kontenList = konten.ToList();
             foreach (IPrognoseKonto konto in kontenList)
