@@ -180,7 +180,7 @@ namespace Rendazo.DalraNex.Services.Prognose {
       bb.Buchungstyp = 7;
       bb.PrognoseType = PrognoseBuchungType.BudgetPrognose;
       bb.Budget = budget;
-      bb.Art = 0;
+      bb.Art = AuswertungBuchungsArt.Unbekannt;
 
       // Intervals from GetTimeIntervalsForBudgets always have Bis set, so the booking is dated at
       // the end of its interval.
