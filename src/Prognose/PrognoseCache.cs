@@ -297,14 +297,14 @@ namespace Rendazo.DalraNex.Services.Prognose
         {
             get
             {
-                var f = PrognoseBuchungType.Undefined;
+                var registeredTypes = PrognoseBuchungType.Undefined;
                 // This is the OR of all registered worker types. It stays Undefined when no
                 // workers are registered.
                 foreach (PrognoseBuchungType prognoseType in Workers.Values.Select(n => n.PrognoseBuchungType))
                 {
-                    f = f | prognoseType;
+                    registeredTypes = registeredTypes | prognoseType;
                 }
-                return f;
+                return registeredTypes;
             }
         }
 
