@@ -314,7 +314,7 @@ namespace Rendazo.DalraNex.Services.Prognose
         {
             _unitOfWork = unitOfWork;
             // Workers added later get it from AddWorker.
-            foreach (var cache in Workers.Values) { cache.UnitOfWork = unitOfWork; }
+            foreach (var worker in Workers.Values) { worker.UnitOfWork = unitOfWork; }
         }
 
         public void Reset()
