@@ -82,14 +82,14 @@ namespace Rendazo.DalraNex.Services.Prognose
 				return;
 			}
 			int monate;
-			int buchungen;
+			int anzahlBuchungen;
 			TimeSpan scheduleRange = untilDate - Today;
 			// Rounds up to whole 30-day months: 31 days ahead gives (31 + 29) / 30 = 2 months.
 			monate = (int)((scheduleRange.TotalDays + 29) / 30);
 			// Rough entry estimate: one per single order, four per month for weekly ones, one per
 			// month for the rest. With 2 months, 3 single, 10 weekly and 20 monthly orders: 3 + 80
 			// + 40 = 123.
-			buchungen = termine.Count(t => t.Turnus.GetValueOrDefault() == 0) + termine.Count(t => t.WocheMonat == true) * monate * 4 + termine.Count(t => t.WocheMonat != true) * monate;
+			anzahlBuchungen = termine.Count(t => t.Turnus.GetValueOrDefault() == 0) + termine.Count(t => t.WocheMonat == true) * monate * 4 + termine.Count(t => t.WocheMonat != true) * monate;
 			foreach (Termin termin in termine)
 			{
 				// Removing before adding keeps exactly one subscription per order across repeated
@@ -98,7 +98,7 @@ namespace Rendazo.DalraNex.Services.Prognose
 				termin.TerminPrognoseChanged += OnTerminPrognoseChanged;
 			}
 			// Parallel gerechnet wird eher schlechter
-			if (buchungen < 500)
+			if (anzahlBuchungen < 500)
 			{
 				foreach (Termin termin in termine)
 				{
