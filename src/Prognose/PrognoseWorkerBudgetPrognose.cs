@@ -58,13 +58,13 @@ namespace Rendazo.DalraNex.Services.Prognose {
 
       // filtern
       foreach(var budget in model.Budgets.ToList().Where(bu => bu.PrognoseBeruecksichtigen.GetValueOrDefault())) {
-        var buchungenRelevantForTimeInterval = GetTimeIntervalsForBudgets(budget, untilDate);
+        var timeIntervals = GetTimeIntervalsForBudgets(budget, untilDate);
 
         var buchungenInTimeInterval =
-          model.FilterBuchungen(buchungenList, buchungenRelevantForTimeInterval);
+          model.FilterBuchungen(buchungenList, timeIntervals);
 
         // corrected each intervall
-        foreach(var budgetPrgnoseTimeframe in buchungenRelevantForTimeInterval) {
+        foreach(var budgetPrgnoseTimeframe in timeIntervals) {
           buchungenInTimeInterval.TryGetValue(budgetPrgnoseTimeframe,
                                                out var buchungenInTimeInteravll);
 
