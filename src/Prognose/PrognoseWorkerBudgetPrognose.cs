@@ -128,10 +128,10 @@ namespace Rendazo.DalraNex.Services.Prognose {
 
       var gebucht = model.CalcGebuchtAsDecimal(budget, buchungenInTimeInteravll,
                                                 new List<Buchung>());
-      var buchungBudgetUnrelevant = BudgetZuordnungs(budget, budgetPrgnoseTimeframe, budgetiert, gebucht);
+      var buchungBudgetUnrelevant = NewBudgetBuchung(budget, budgetPrgnoseTimeframe, budgetiert, gebucht);
 
       // Bug 21428 - die Prognose gibt bei einem uberzogenen Alltagsbudget einen zu hohen Wert aus
-      var buchungBudgetRelevant = BudgetZuordnungs(budget, budgetPrgnoseTimeframe, budgetiert, gebucht);
+      var buchungBudgetRelevant = NewBudgetBuchung(budget, budgetPrgnoseTimeframe, budgetiert, gebucht);
 
       // darf nicht zur prognose hinzugefügt werden.
       buchungBudgetRelevant.WithPrognose = false;
@@ -159,7 +159,7 @@ namespace Rendazo.DalraNex.Services.Prognose {
       return budgetBuchungen;
     }
 
-    private static BudgetBuchung BudgetZuordnungs(Budget budget, Zeitraum budgetPrgnoseTimeframe, decimal budgetiert, decimal gebucht) {
+    private static BudgetBuchung NewBudgetBuchung(Budget budget, Zeitraum budgetPrgnoseTimeframe, decimal budgetiert, decimal gebucht) {
       var budgetZuordnungList = budget.BudgetZuordnungSet;
       var bb = new BudgetBuchung();
       bb.WithPrognose = true;
