@@ -168,7 +168,7 @@ namespace Rendazo.DalraNex.Services.Infocenter
         {
             // Starts empty, so every early exit and every failure returns an empty table rather
             // than null.
-            var hierarguiresult = new DataTable();
+            var newsTable = new DataTable();
 
             try
             {
@@ -256,7 +256,7 @@ namespace Rendazo.DalraNex.Services.Infocenter
 
                         // Arguments are positional. The service matches them by position, so the
                         // order and the empty placeholders must stay as they are.
-                        hierarguiresult = webservice.HoleNachrichtenDalraNex(
+                        newsTable = webservice.HoleNachrichtenDalraNex(
                                 key,
                                 product,
                                 produktsubtype,
@@ -304,7 +304,7 @@ namespace Rendazo.DalraNex.Services.Infocenter
                 }
 
 
-                foreach (DataRow row in hierarguiresult.Rows)
+                foreach (DataRow row in newsTable.Rows)
                 {
                     // Column 8 holds the end date and column 9 the days to show; an empty cell
                     // counts as no value. A cell that does not unbox to DateTime? or int? throws.
@@ -324,12 +324,12 @@ namespace Rendazo.DalraNex.Services.Infocenter
                     }
                 }
 
-                return hierarguiresult;
+                return newsTable;
             }
             catch (Exception ex)
             {
                 DefaultLogging.Log(ex);
-                return hierarguiresult;
+                return newsTable;
             }
         }
 
