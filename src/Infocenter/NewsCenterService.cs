@@ -178,7 +178,7 @@ namespace Rendazo.DalraNex.Services.Infocenter
                 // Order is MajorRevision, Major, Minor, Build, joined with commas.
                 string osversion = Environment.OSVersion.Version.MajorRevision + "," + Environment.OSVersion.Version.Major + "," +
                                    Environment.OSVersion.Version.Minor + "," + Environment.OSVersion.Version.Build;
-                string letstradeVersion = (Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()).GetName().Version.ToString();
+                string clientVersion = (Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()).GetName().Version.ToString();
 
 
                 var fileInfo = new FileInfo(Rendazo.Utils.Classes.Utils.GetExecuting());
@@ -267,7 +267,7 @@ namespace Rendazo.DalraNex.Services.Infocenter
                                 "",
                                 osversion,
                                 alreadyReadMessages,
-                                letstradeVersion,
+                                clientVersion,
                                 letsTradeVersionInfo != null ? letsTradeVersionInfo.FileVersion : string.Empty,
                                 adapterVersionInfo != null ? adapterVersionInfo.FileVersion : string.Empty,
                                 ddbaVersionInfo != null ? ddbaVersionInfo.FileVersion : string.Empty,
