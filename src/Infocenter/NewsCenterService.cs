@@ -229,7 +229,7 @@ namespace Rendazo.DalraNex.Services.Infocenter
                         string blz, bankname, bic, rechenzentrum, bankengruppe, betrifftKonteneinrichtung, zugangsart, kontoart, version, adresse, sicherheitsFunktion, abweichenderSaldo, kontoAktiv;
                         FillWebserviceParameterValues(bankLoginInfosOrKonten, out blz, out bankname, out bic, out rechenzentrum, out bankengruppe, out betrifftKonteneinrichtung, out zugangsart, out kontoart, out version, out adresse, out sicherheitsFunktion, out abweichenderSaldo, out kontoAktiv);
 
-                        string t = string.Format(CultureInfo.InvariantCulture, "{0:yyyMMddTHHmmsszzz}", DateTime.UtcNow);
+                        string clientTimeUtc = string.Format(CultureInfo.InvariantCulture, "{0:yyyMMddTHHmmsszzz}", DateTime.UtcNow);
                         var betaEnte = CommandArguments.Instance.Contains(CommandArgumentsConsts.BetaEnte) ? "1" : "0";
                         var activationDuration = LicenseService.CheckActivationDuration.ToString();
                         var isBankingAllowed = LicenseService.CheckIfBankingAllowed(true) ? "1" : "0";
@@ -291,7 +291,7 @@ namespace Rendazo.DalraNex.Services.Infocenter
                                 betaEnte,
                                 alleNachrichtenFuerDerivat ? "1" : "0",
                                 LicenseService.ProduktConfig.Partner,
-                                t,
+                                clientTimeUtc,
                                 "",
                                 LicenseService.LtGuid,
                                 ProgrammEinstellungen.DBGuid,
