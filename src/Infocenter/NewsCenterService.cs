@@ -226,8 +226,8 @@ namespace Rendazo.DalraNex.Services.Infocenter
                     // Working status leads to a request. Otherwise the empty table is returned.
                     if (GetStatus(webservice).Equals("Working"))
                     {
-                        string blz, bankname, bic, rechenzentrum, bankengruppe, betrifftKonteneinrichtung, zugangsart, kontoart, version, adresse, sicherheitsFunktion, abweichenderSaldo, kontoAktiv;
-                        FillWebserviceParameterValues(bankLoginInfosOrKonten, out blz, out bankname, out bic, out rechenzentrum, out bankengruppe, out betrifftKonteneinrichtung, out zugangsart, out kontoart, out version, out adresse, out sicherheitsFunktion, out abweichenderSaldo, out kontoAktiv);
+                        string blz, bankname, bic, rechenzentrum, bankengruppe, betrifftKonteneinrichtung, zugangsart, kontoart, hbciVersion, adresse, sicherheitsFunktion, abweichenderSaldo, kontoAktiv;
+                        FillWebserviceParameterValues(bankLoginInfosOrKonten, out blz, out bankname, out bic, out rechenzentrum, out bankengruppe, out betrifftKonteneinrichtung, out zugangsart, out kontoart, out hbciVersion, out adresse, out sicherheitsFunktion, out abweichenderSaldo, out kontoAktiv);
 
                         string clientTimeUtc = string.Format(CultureInfo.InvariantCulture, "{0:yyyMMddTHHmmsszzz}", DateTime.UtcNow);
                         var betaEnte = CommandArguments.Instance.Contains(CommandArgumentsConsts.BetaEnte) ? "1" : "0";
@@ -281,7 +281,7 @@ namespace Rendazo.DalraNex.Services.Infocenter
                                 betrifftKonteneinrichtung,
                                 zugangsart,
                                 kontoart,
-                                version,
+                                hbciVersion,
                                 adresse,
                                 sicherheitsFunktion,
                                 abweichenderSaldo,
