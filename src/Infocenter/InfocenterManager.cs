@@ -65,13 +65,13 @@ namespace Rendazo.DalraNex.Services.Infocenter
                     int newones = 0;
 
                     checkCancellation?.Invoke();
-                    List<Info> ids = infoRep.GetAll().ToList();
+                    List<Info> storedInfos = infoRep.GetAll().ToList();
                     foreach (TempMessage tempMessage in tempMessages)
                     {
                         checkCancellation?.Invoke();
                         bool isInInfoTable = false;
                         bool infoTableContainsMessageId = false;
-                        foreach (Info info in ids)
+                        foreach (Info info in storedInfos)
                         {
                             checkCancellation?.Invoke();
                             // A stored "DefaultText" entry is no message of the service, so it is
@@ -93,7 +93,7 @@ namespace Rendazo.DalraNex.Services.Infocenter
                         if (infoTableContainsMessageId)
                         {
                             // Matches case-insensitively, like the loop above.
-                            Info info = ids.FirstOrDefault(i => String.Compare(i.MessageID, tempMessage.MessageId, StringComparison.OrdinalIgnoreCase) == 0);
+                            Info info = storedInfos.FirstOrDefault(i => String.Compare(i.MessageID, tempMessage.MessageId, StringComparison.OrdinalIgnoreCase) == 0);
                             if (info != null)
                             {
                                 // Stored text is HTML-decoded while the incoming text is compared
