@@ -73,9 +73,9 @@ namespace Rendazo.DalraNex.Services.Infocenter
 
         #region events
 
-        private void Copy_Execute(object obj)
+        private void Copy_Execute(object message)
         {
-            InfoClipboardHelper.CopyToClipboard(obj as Info);
+            InfoClipboardHelper.CopyToClipboard(message as Info);
         }
 
         private void OpenLink_Execute(string link)
