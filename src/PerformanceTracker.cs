@@ -258,13 +258,13 @@ namespace Rendazo.DalraNex.Services
 		/// <summary>
 		/// Legt die Aufwanddauer im Log ab
 		/// </summary>
-		private void Log(string id, long millisenconds)
+		private void Log(string id, long milliseconds)
 		{
 			LogItem item = new LogItem
 			{
 				DateTime = DateTime.Now, 
 				Id = id,
-				Seconds = (int)millisenconds
+				Seconds = (int)milliseconds
 			};
 
 			this._logItems.Add(item);
