@@ -187,9 +187,9 @@ namespace Rendazo.DalraNex.Services.Infocenter
             foreach (ErrorReport errorReport in _unitOfWork.GetRepository<ErrorReport>().GetAll())
             {
                 // Tracking IDs that are not valid GUIDs are skipped silently.
-                if (System.Guid.TryParse(errorReport.TrackingID, out System.Guid ergbnis))
+                if (System.Guid.TryParse(errorReport.TrackingID, out System.Guid trackingId))
                 {
-                    plugin.ErrorReportingIds.Add(ergbnis);
+                    plugin.ErrorReportingIds.Add(trackingId);
                 }
             }
             // Bankverbindungen
@@ -320,9 +320,9 @@ namespace Rendazo.DalraNex.Services.Infocenter
             List<System.Guid> ids = new List<System.Guid>();
             foreach (Info info in _unitOfWork.GetRepository<Info>().GetAll())
             {
-                if (System.Guid.TryParse(info.MessageID, out System.Guid ergbnis))
+                if (System.Guid.TryParse(info.MessageID, out System.Guid messageId))
                 {
-                    ids.Add(ergbnis);
+                    ids.Add(messageId);
                 }                
             }
             return ids;
