@@ -258,13 +258,12 @@ namespace Rendazo.DalraNex.Services
         {
             // Counted over the whole repository, not over the filtered list, so with
             // NurHeuteAnzeigen on, the counts include older messages. Klasse comes from
-            // (int)HistoryMessageType in CreateMeldung, so 0 to 4 must stay in step with that
-            // enum.
-            OkayCount = MeldungenRepository.Count(m => m.Klasse == 0);
-            ErrorCount = MeldungenRepository.Count(m => m.Klasse == 2);
-            WarningCount = MeldungenRepository.Count(m => m.Klasse == 1);
-            NotifyCount = MeldungenRepository.Count(m => m.Klasse == 4);
-            TipCount = MeldungenRepository.Count(m => m.Klasse == 3);
+            // (int)HistoryMessageType in CreateMeldung.
+            OkayCount = MeldungenRepository.Count(m => m.Klasse == (int)HistoryMessageType.Information);
+            ErrorCount = MeldungenRepository.Count(m => m.Klasse == (int)HistoryMessageType.Error);
+            WarningCount = MeldungenRepository.Count(m => m.Klasse == (int)HistoryMessageType.Warning);
+            NotifyCount = MeldungenRepository.Count(m => m.Klasse == (int)HistoryMessageType.Notify);
+            TipCount = MeldungenRepository.Count(m => m.Klasse == (int)HistoryMessageType.Tip);
         }
 
         /// <summary>
