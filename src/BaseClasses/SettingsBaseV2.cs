@@ -353,13 +353,13 @@ namespace Rendazo.DalraNex.Services.BaseClasses
             // 7 and so on.
             var unseen = Columns.Except(deserializeColumns).ToList();
             var i = deserializeColumns.Count + 1;
-            foreach (var col1 in unseen)
+            foreach (var unseenCol in unseen)
             {
-                col1.IsVisible = !HideUnseenColumnsOnReadSettings && col1.DefaultIsVisible;
-                col1.SortOrder = ColumnSortOrder.None;
-                col1.SortIndex = -1;
-                col1.Width = col1.DefaultWidth;
-                col1.DisplayIndex = i++;
+                unseenCol.IsVisible = !HideUnseenColumnsOnReadSettings && unseenCol.DefaultIsVisible;
+                unseenCol.SortOrder = ColumnSortOrder.None;
+                unseenCol.SortIndex = -1;
+                unseenCol.Width = unseenCol.DefaultWidth;
+                unseenCol.DisplayIndex = i++;
             }
             // The flag applies to a single read only and is stored as false from then on.
             HideUnseenColumnsOnReadSettings = false;
