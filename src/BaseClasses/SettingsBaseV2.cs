@@ -162,12 +162,12 @@ namespace Rendazo.DalraNex.Services.BaseClasses
             ResetSortOrder();
 
             int i = 0;
-            foreach (var keyValuePay in _sortDict)
+            foreach (var keyValuePair in _sortDict)
             {
-                keyValuePay.Key.SortOrder = keyValuePay.Value;
+                keyValuePair.Key.SortOrder = keyValuePair.Value;
                 // Indices are renumbered densely from 0. For example, stored indices 3 and 7 come
                 // back as 0 and 1.
-                keyValuePay.Key.SortIndex = i++;
+                keyValuePair.Key.SortIndex = i++;
             }
             _sortDict = null;
         }
