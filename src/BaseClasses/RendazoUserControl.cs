@@ -32,13 +32,13 @@ namespace Rendazo.DalraNex.Services.BaseClasses
         {
             try
             {
-                var UserControls = new List<RendazoUserControl>();
-                RendazoWpfTreeHelper.FindLogicalChilds<RendazoUserControl>(UserControls, this, null);
-                foreach (var UserControl in UserControls)
+                var dependentControls = new List<RendazoUserControl>();
+                RendazoWpfTreeHelper.FindLogicalChilds<RendazoUserControl>(dependentControls, this, null);
+                foreach (var dependentControl in dependentControls)
                 {
                     // The search may return the starting control itself; skip it.
-                    if (!UserControl.Equals(this))
-                        UserControl.Dispose();
+                    if (!dependentControl.Equals(this))
+                        dependentControl.Dispose();
                 }
             }
             catch (Exception ex)
