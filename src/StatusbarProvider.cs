@@ -230,22 +230,22 @@ namespace Rendazo.DalraNex.Services
 
             if (MeldungenRepository != null)
             {
-                IEnumerable<ProgrammMeldung> myList;
+                IEnumerable<ProgrammMeldung> angezeigteMeldungen;
 
                 if (NurHeuteAnzeigen == true)
                 {
                     // Messages without a Datum are excluded from the today filter. Datum is set
                     // with DateTime.Now, so the local date is compared.
-                    myList = MeldungenRepository.Where(m => m.Datum != null && m.Datum.Value.Date == DateTime.Today);
+                    angezeigteMeldungen = MeldungenRepository.Where(m => m.Datum != null && m.Datum.Value.Date == DateTime.Today);
                 }
                 else
                 {
-                    myList = MeldungenRepository.GetAll();
+                    angezeigteMeldungen = MeldungenRepository.GetAll();
                 }
 
                 // Replacing the collection raises PropertyChanged for Meldungen, so bindings
                 // switch to the new, newest-first list.
-                Meldungen = new ObservableCollection<ProgrammMeldung>(from m in myList orderby m.Datum descending select m);
+                Meldungen = new ObservableCollection<ProgrammMeldung>(from m in angezeigteMeldungen orderby m.Datum descending select m);
 
                 UpdateCounts();
             }
