@@ -37,11 +37,11 @@ namespace Rendazo.DalraNex.Services
             }
         }
 
-        private void SetKennzeichnung(IMarkablePoco cast)
+        private void SetKennzeichnung(IMarkablePoco poco)
         {
-            this.SetKeine = cast.Kennzeichnung == null;
-            this.Kennzeichnung = cast.Kennzeichnung;
-            this.Erinnerung = cast.Erinnerung;
+            this.SetKeine = poco.Kennzeichnung == null;
+            this.Kennzeichnung = poco.Kennzeichnung;
+            this.Erinnerung = poco.Erinnerung;
         }
     }
 }
