@@ -48,7 +48,7 @@ namespace Rendazo.DalraNex.Services.Events
 
             if (e.Data is DataObject dataObject && dataObject.ContainsFileDropList())
             {
-                StringCollection files = ((DataObject)e.Data).GetFileDropList();
+                StringCollection files = dataObject.GetFileDropList();
                 if (files.Count > 0)
                 {
                     T result = new T

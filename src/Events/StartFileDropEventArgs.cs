@@ -26,7 +26,7 @@ namespace Rendazo.DalraNex.Services.Events
 
             if (e.Data is DataObject dataObject && dataObject.ContainsFileDropList())
             {
-                StringCollection files = ((DataObject)e.Data).GetFileDropList();
+                StringCollection files = dataObject.GetFileDropList();
                 return new StartFileDropEventArgs() { DropAllowed = files.Count == 1 };
             }
 
