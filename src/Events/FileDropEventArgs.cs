@@ -51,13 +51,12 @@ namespace Rendazo.DalraNex.Services.Events
                 StringCollection files = dataObject.GetFileDropList();
                 if (files.Count > 0)
                 {
-                    T result = new T
+                    return new T
                     {
                         Filename = Path.GetFileName(files[0]),
                         FilePath = files[0],
                         IsTempFile = false
                     };
-                    return result;
                 }
             }
             
@@ -118,13 +117,12 @@ namespace Rendazo.DalraNex.Services.Events
                     outFileStream.Close();
                 }
 
-                T result = new T
+                return new T
                 {
                     Filename = fileName,
                     FilePath = fullFileName,
                     IsTempFile = true
                 };
-                return result;
             }
 
             return null;

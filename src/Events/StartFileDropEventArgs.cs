@@ -40,9 +40,7 @@ namespace Rendazo.DalraNex.Services.Events
                         // The first four bytes of the descriptor give the file count.
                         var nCount = reader.ReadUInt32();
 
-                        var result = new StartFileDropEventArgs() { DropAllowed = nCount == 1 };
-
-                        return result;
+                        return new StartFileDropEventArgs() { DropAllowed = nCount == 1 };
                     }
                 }
             }
