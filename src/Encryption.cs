@@ -54,22 +54,22 @@ namespace Rendazo.DalraNex.Services
         /// <returns></returns>
         public string DecryptPin(string data)
         {
-            string tmp = this.DecryptData(data);
+            string decrypted = this.DecryptData(data);
 
-            if (!string.IsNullOrEmpty(tmp))
+            if (!string.IsNullOrEmpty(decrypted))
             {
-                var length = tmp.Length;
+                var length = decrypted.Length;
                 if (length >= Length)
                 {
-                    int tmpLength;
-                    if (Int32.TryParse(tmp.Substring(length - 2, 2), out tmpLength))
+                    int pinLength;
+                    if (Int32.TryParse(decrypted.Substring(length - 2, 2), out pinLength))
                     {
-                        return tmp.Substring(length - 2 - tmpLength, tmpLength);
+                        return decrypted.Substring(length - 2 - pinLength, pinLength);
                     }
                 }
             }
 
-            return tmp;
+            return decrypted;
         }
 
         /// <summary>
