@@ -100,7 +100,7 @@ namespace Rendazo.DalraNex.Services.PocoEntities
 
         public bool IsPunktekonto => KontotypID == 601;
 
-        public bool IsDepot => KontotypID == 401 || KontotypID == 402 || KontotypID == 501;
+        public bool IsDepot => KontotypID == 401 || KontotypID == 402 || KontotypID == Kontotyp.Wertpapier;
 
         public bool IsOnlineKonto => OnlineZugang > 0;
 
