@@ -162,12 +162,12 @@ namespace Rendazo.DalraNex.Services.BaseClasses
             ResetSortOrder();
 
             int i = 0;
-            foreach (var keyValuePay in _sortDict)
+            foreach (var keyValuePair in _sortDict)
             {
-                keyValuePay.Key.SortOrder = keyValuePay.Value;
+                keyValuePair.Key.SortOrder = keyValuePair.Value;
                 // Indices are renumbered densely from 0. For example, stored indices 3 and 7 come
                 // back as 0 and 1.
-                keyValuePay.Key.SortIndex = i++;
+                keyValuePair.Key.SortIndex = i++;
             }
             _sortDict = null;
         }
@@ -353,13 +353,13 @@ namespace Rendazo.DalraNex.Services.BaseClasses
             // 7 and so on.
             var unseen = Columns.Except(deserializeColumns).ToList();
             var i = deserializeColumns.Count + 1;
-            foreach (var col1 in unseen)
+            foreach (var unseenCol in unseen)
             {
-                col1.IsVisible = !HideUnseenColumnsOnReadSettings && col1.DefaultIsVisible;
-                col1.SortOrder = ColumnSortOrder.None;
-                col1.SortIndex = -1;
-                col1.Width = col1.DefaultWidth;
-                col1.DisplayIndex = i++;
+                unseenCol.IsVisible = !HideUnseenColumnsOnReadSettings && unseenCol.DefaultIsVisible;
+                unseenCol.SortOrder = ColumnSortOrder.None;
+                unseenCol.SortIndex = -1;
+                unseenCol.Width = unseenCol.DefaultWidth;
+                unseenCol.DisplayIndex = i++;
             }
             // The flag applies to a single read only and is stored as false from then on.
             HideUnseenColumnsOnReadSettings = false;

@@ -38,7 +38,7 @@ namespace Rendazo.DalraNex.Services.Datenbankpflege
             Args.Utils.StepProgress();
             count += CheckKategorienOhneBaum();
             Args.Utils.StepProgress();
-            count += CheckSortierId();
+            count += CheckParentsInAnderemBaum();
             Args.Utils.StepProgress();
             count += CheckRekursiveParents();
             Args.Utils.StepProgress();
@@ -118,8 +118,8 @@ namespace Rendazo.DalraNex.Services.Datenbankpflege
 
         private int CheckKategorienOhneBaum()
         {
-            var baum = _kategorien.Where(k => k.BaumID == 0 && (k.KategorieID > 0)).ToList();
-            foreach (var k in baum)
+            var ohneBaum = _kategorien.Where(k => k.BaumID == 0 && (k.KategorieID > 0)).ToList();
+            foreach (var k in ohneBaum)
             {
                 var parentKat = k.ParentKategorie;
                 // Default tree 1 is used when no ancestor has a positive tree ID. This loop has no
@@ -145,10 +145,10 @@ namespace Rendazo.DalraNex.Services.Datenbankpflege
                     LogDBPflegeTyp.GTLogDBDatabaseMaintenanceTypeCategoryDeleted);
             }
 
-            return baum.Count;
+            return ohneBaum.Count;
         }
 
-        private int CheckSortierId()
+        private int CheckParentsInAnderemBaum()
         {
             var count = 0;
             // A parent that sits in another tree is detached instead of having its tree moved.

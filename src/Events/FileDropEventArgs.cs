@@ -48,16 +48,15 @@ namespace Rendazo.DalraNex.Services.Events
 
             if (e.Data is DataObject dataObject && dataObject.ContainsFileDropList())
             {
-                StringCollection files = ((DataObject)e.Data).GetFileDropList();
+                StringCollection files = dataObject.GetFileDropList();
                 if (files.Count > 0)
                 {
-                    T result = new T
+                    return new T
                     {
                         Filename = Path.GetFileName(files[0]),
                         FilePath = files[0],
                         IsTempFile = false
                     };
-                    return result;
                 }
             }
             
@@ -118,13 +117,12 @@ namespace Rendazo.DalraNex.Services.Events
                     outFileStream.Close();
                 }
 
-                T result = new T
+                return new T
                 {
                     Filename = fileName,
                     FilePath = fullFileName,
                     IsTempFile = true
                 };
-                return result;
             }
 
             return null;

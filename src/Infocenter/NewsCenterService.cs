@@ -168,7 +168,7 @@ namespace Rendazo.DalraNex.Services.Infocenter
         {
             // Starts empty, so every early exit and every failure returns an empty table rather
             // than null.
-            var hierarguiresult = new DataTable();
+            var newsTable = new DataTable();
 
             try
             {
@@ -178,7 +178,7 @@ namespace Rendazo.DalraNex.Services.Infocenter
                 // Order is MajorRevision, Major, Minor, Build, joined with commas.
                 string osversion = Environment.OSVersion.Version.MajorRevision + "," + Environment.OSVersion.Version.Major + "," +
                                    Environment.OSVersion.Version.Minor + "," + Environment.OSVersion.Version.Build;
-                string letstradeVersion = (Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()).GetName().Version.ToString();
+                string clientVersion = (Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()).GetName().Version.ToString();
 
 
                 var fileInfo = new FileInfo(Rendazo.Utils.Classes.Utils.GetExecuting());
@@ -226,10 +226,10 @@ namespace Rendazo.DalraNex.Services.Infocenter
                     // Working status leads to a request. Otherwise the empty table is returned.
                     if (GetStatus(webservice).Equals("Working"))
                     {
-                        string blz, bankname, bic, rechenzentrum, bankengruppe, betrifftKonteneinrichtung, zugangsart, kontoart, version, adresse, sicherheitsFunktion, abweichenderSaldo, kontoAktiv;
-                        FillWebserviceParameterValues(bankLoginInfosOrKonten, out blz, out bankname, out bic, out rechenzentrum, out bankengruppe, out betrifftKonteneinrichtung, out zugangsart, out kontoart, out version, out adresse, out sicherheitsFunktion, out abweichenderSaldo, out kontoAktiv);
+                        string blz, bankname, bic, rechenzentrum, bankengruppe, betrifftKonteneinrichtung, zugangsart, kontoart, hbciVersion, adresse, sicherheitsFunktion, abweichenderSaldo, kontoAktiv;
+                        FillWebserviceParameterValues(bankLoginInfosOrKonten, out blz, out bankname, out bic, out rechenzentrum, out bankengruppe, out betrifftKonteneinrichtung, out zugangsart, out kontoart, out hbciVersion, out adresse, out sicherheitsFunktion, out abweichenderSaldo, out kontoAktiv);
 
-                        string t = string.Format(CultureInfo.InvariantCulture, "{0:yyyMMddTHHmmsszzz}", DateTime.UtcNow);
+                        string clientTimeUtc = string.Format(CultureInfo.InvariantCulture, "{0:yyyMMddTHHmmsszzz}", DateTime.UtcNow);
                         var betaEnte = CommandArguments.Instance.Contains(CommandArgumentsConsts.BetaEnte) ? "1" : "0";
                         var activationDuration = LicenseService.CheckActivationDuration.ToString();
                         var isBankingAllowed = LicenseService.CheckIfBankingAllowed(true) ? "1" : "0";
@@ -256,7 +256,7 @@ namespace Rendazo.DalraNex.Services.Infocenter
 
                         // Arguments are positional. The service matches them by position, so the
                         // order and the empty placeholders must stay as they are.
-                        hierarguiresult = webservice.HoleNachrichtenDalraNex(
+                        newsTable = webservice.HoleNachrichtenDalraNex(
                                 key,
                                 product,
                                 produktsubtype,
@@ -267,7 +267,7 @@ namespace Rendazo.DalraNex.Services.Infocenter
                                 "",
                                 osversion,
                                 alreadyReadMessages,
-                                letstradeVersion,
+                                clientVersion,
                                 letsTradeVersionInfo != null ? letsTradeVersionInfo.FileVersion : string.Empty,
                                 adapterVersionInfo != null ? adapterVersionInfo.FileVersion : string.Empty,
                                 ddbaVersionInfo != null ? ddbaVersionInfo.FileVersion : string.Empty,
@@ -281,7 +281,7 @@ namespace Rendazo.DalraNex.Services.Infocenter
                                 betrifftKonteneinrichtung,
                                 zugangsart,
                                 kontoart,
-                                version,
+                                hbciVersion,
                                 adresse,
                                 sicherheitsFunktion,
                                 abweichenderSaldo,
@@ -291,7 +291,7 @@ namespace Rendazo.DalraNex.Services.Infocenter
                                 betaEnte,
                                 alleNachrichtenFuerDerivat ? "1" : "0",
                                 LicenseService.ProduktConfig.Partner,
-                                t,
+                                clientTimeUtc,
                                 "",
                                 LicenseService.LtGuid,
                                 ProgrammEinstellungen.DBGuid,
@@ -304,7 +304,7 @@ namespace Rendazo.DalraNex.Services.Infocenter
                 }
 
 
-                foreach (DataRow row in hierarguiresult.Rows)
+                foreach (DataRow row in newsTable.Rows)
                 {
                     // Column 8 holds the end date and column 9 the days to show; an empty cell
                     // counts as no value. A cell that does not unbox to DateTime? or int? throws.
@@ -324,12 +324,12 @@ namespace Rendazo.DalraNex.Services.Infocenter
                     }
                 }
 
-                return hierarguiresult;
+                return newsTable;
             }
             catch (Exception ex)
             {
                 DefaultLogging.Log(ex);
-                return hierarguiresult;
+                return newsTable;
             }
         }
 

@@ -46,8 +46,7 @@ namespace Rendazo.DalraNex.Services.Prognose
         public async Task GetPrognoseAsync(PrognoseParameterAsync prognoseParameter)
         {
             if (prognoseParameter.PrognoseAsyncFinished == null) { throw new ValueNullException("PrognoseAsyncFinished"); }
-            var prog = await InternalGetPrognoseAsync(prognoseParameter).ConfigureAwait(false);
-            var progResult = prog;
+            var progResult = await InternalGetPrognoseAsync(prognoseParameter).ConfigureAwait(false);
             if (prognoseParameter.Dispatcher != null && !prognoseParameter.Dispatcher.CheckAccess()) { await prognoseParameter.Dispatcher.BeginInvoke((Action)(() => prognoseParameter.PrognoseAsyncFinished(prognoseParameter, progResult))).Task; }
             else { prognoseParameter.PrognoseAsyncFinished(prognoseParameter, progResult); }
         }
@@ -177,7 +176,7 @@ namespace Rendazo.DalraNex.Services.Prognose
             // This mask is built from the caller's types only. An Umbuchung type inserted above
             // does not widen it, so those bookings pass only through the other branches of the
             // test below.
-            var currentEnumValueAllowed = (PrognoseBuchungType)0;
+            var currentEnumValueAllowed = PrognoseBuchungType.None;
             foreach (var item in prognoseParameter.PrognoseBuchungTypes)
             {
                 currentEnumValueAllowed = currentEnumValueAllowed | item;
@@ -298,14 +297,14 @@ namespace Rendazo.DalraNex.Services.Prognose
         {
             get
             {
-                var f = PrognoseBuchungType.Undefined;
+                var registeredTypes = PrognoseBuchungType.Undefined;
                 // This is the OR of all registered worker types. It stays Undefined when no
                 // workers are registered.
                 foreach (PrognoseBuchungType prognoseType in Workers.Values.Select(n => n.PrognoseBuchungType))
                 {
-                    f = f | prognoseType;
+                    registeredTypes = registeredTypes | prognoseType;
                 }
-                return f;
+                return registeredTypes;
             }
         }
 
@@ -315,7 +314,7 @@ namespace Rendazo.DalraNex.Services.Prognose
         {
             _unitOfWork = unitOfWork;
             // Workers added later get it from AddWorker.
-            foreach (var cache in Workers.Values) { cache.UnitOfWork = unitOfWork; }
+            foreach (var worker in Workers.Values) { worker.UnitOfWork = unitOfWork; }
         }
 
         public void Reset()

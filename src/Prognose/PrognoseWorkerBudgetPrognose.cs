@@ -58,13 +58,13 @@ namespace Rendazo.DalraNex.Services.Prognose {
 
       // filtern
       foreach(var budget in model.Budgets.ToList().Where(bu => bu.PrognoseBeruecksichtigen.GetValueOrDefault())) {
-        var buchungenRelevantForTimeInterval = GetTimeIntervalsForBudgets(budget, untilDate);
+        var timeIntervals = GetTimeIntervalsForBudgets(budget, untilDate);
 
         var buchungenInTimeInterval =
-          model.FilterBuchungen(buchungenList, buchungenRelevantForTimeInterval);
+          model.FilterBuchungen(buchungenList, timeIntervals);
 
         // corrected each intervall
-        foreach(var budgetPrgnoseTimeframe in buchungenRelevantForTimeInterval) {
+        foreach(var budgetPrgnoseTimeframe in timeIntervals) {
           buchungenInTimeInterval.TryGetValue(budgetPrgnoseTimeframe,
                                                out var buchungenInTimeInteravll);
 
@@ -128,10 +128,10 @@ namespace Rendazo.DalraNex.Services.Prognose {
 
       var gebucht = model.CalcGebuchtAsDecimal(budget, buchungenInTimeInteravll,
                                                 new List<Buchung>());
-      var buchungBudgetUnrelevant = BudgetZuordnungs(budget, budgetPrgnoseTimeframe, budgetiert, gebucht);
+      var buchungBudgetUnrelevant = NewBudgetBuchung(budget, budgetPrgnoseTimeframe, budgetiert, gebucht);
 
       // Bug 21428 - die Prognose gibt bei einem uberzogenen Alltagsbudget einen zu hohen Wert aus
-      var buchungBudgetRelevant = BudgetZuordnungs(budget, budgetPrgnoseTimeframe, budgetiert, gebucht);
+      var buchungBudgetRelevant = NewBudgetBuchung(budget, budgetPrgnoseTimeframe, budgetiert, gebucht);
 
       // darf nicht zur prognose hinzugefügt werden.
       buchungBudgetRelevant.WithPrognose = false;
@@ -159,7 +159,7 @@ namespace Rendazo.DalraNex.Services.Prognose {
       return budgetBuchungen;
     }
 
-    private static BudgetBuchung BudgetZuordnungs(Budget budget, Zeitraum budgetPrgnoseTimeframe, decimal budgetiert, decimal gebucht) {
+    private static BudgetBuchung NewBudgetBuchung(Budget budget, Zeitraum budgetPrgnoseTimeframe, decimal budgetiert, decimal gebucht) {
       var budgetZuordnungList = budget.BudgetZuordnungSet;
       var bb = new BudgetBuchung();
       bb.WithPrognose = true;
@@ -180,7 +180,7 @@ namespace Rendazo.DalraNex.Services.Prognose {
       bb.Buchungstyp = 7;
       bb.PrognoseType = PrognoseBuchungType.BudgetPrognose;
       bb.Budget = budget;
-      bb.Art = 0;
+      bb.Art = AuswertungBuchungsArt.Unbekannt;
 
       // Intervals from GetTimeIntervalsForBudgets always have Bis set, so the booking is dated at
       // the end of its interval.

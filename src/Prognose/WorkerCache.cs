@@ -29,7 +29,7 @@ namespace Rendazo.DalraNex.Services.Prognose
         {
             // Zero means no counter-booking type was given, so automatic counter-bookings are
             // kept.
-            if (prognoseTypeAutomatischeGegenbuchung == 0)
+            if (prognoseTypeAutomatischeGegenbuchung == PrognoseBuchungType.None)
             {
                 return;
             }
@@ -44,18 +44,18 @@ namespace Rendazo.DalraNex.Services.Prognose
             _buchungen = new List<IAuswertungBuchung>();
         }
 
-        public void Store(IList<IAuswertungBuchung> buchungen, IEnumerable<IPrognoseKonto> konten, DateTime validUntil, PrognoseBuchungType prognoseType, PrognoseBuchungType prognoseTypeAutomatischeGegenbuchung = 0)
+        public void Store(IList<IAuswertungBuchung> buchungen, IEnumerable<IPrognoseKonto> konten, DateTime validUntil, PrognoseBuchungType prognoseType, PrognoseBuchungType prognoseTypeAutomatischeGegenbuchung = PrognoseBuchungType.None)
         {
-            List<IPrognoseKonto> list = konten.ToList();
-            foreach (IPrognoseKonto key in list)
+            List<IPrognoseKonto> kontenList = konten.ToList();
+            foreach (IPrognoseKonto konto in kontenList)
             {
-                RemoveBuchungenForKonto(key, prognoseType);
+                RemoveBuchungenForKonto(konto, prognoseType);
                 // A later Store overwrites the horizon, even with an earlier date.
-                _validData[key] = validUntil;
+                _validData[konto] = validUntil;
             }
             // Runs after the per-account removal and before adding, so the new batch is never
             // deleted by its own Store.
-            RemoveAutomatischeGegenbuchungen(list, prognoseTypeAutomatischeGegenbuchung);
+            RemoveAutomatischeGegenbuchungen(kontenList, prognoseTypeAutomatischeGegenbuchung);
             if (buchungen != null)
             {
                 _buchungen.AddRange(buchungen.Where((IAuswertungBuchung b) => b != null));
@@ -80,7 +80,7 @@ namespace Rendazo.DalraNex.Services.Prognose
 
                 // Compares the booking date against validUntil with its time of day, so a
                 // validUntil of 31.01 10:00 still includes bookings dated 31.01.
-                return (buchung.Valuta.Date <= validUntil) ? true : false;
+                return buchung.Valuta.Date <= validUntil;
             });
         }
 

@@ -131,16 +131,16 @@ namespace Rendazo.DalraNex.Services.WaehrungsHelper
         }
       }
 
-      internal void CallEvent(Action<KursAction, IEnumerable<WaehrungKur>> DoKurseChanged)
+      internal void CallEvent(Action<KursAction, IEnumerable<WaehrungKur>> doKurseChanged)
       {
         // Replays in a fixed order: adds, then deletes, then changes, regardless of the order they
         // happened in. Empty lists raise nothing.
         if (_addList.Any())
-          DoKurseChanged(KursAction.Add, _addList);
+          doKurseChanged(KursAction.Add, _addList);
         if (_deleteList.Any())
-          DoKurseChanged(KursAction.Delete, _deleteList);
+          doKurseChanged(KursAction.Delete, _deleteList);
         if (_changeList.Any())
-          DoKurseChanged(KursAction.Change, _changeList);
+          doKurseChanged(KursAction.Change, _changeList);
       }
     }
 
@@ -231,8 +231,8 @@ namespace Rendazo.DalraNex.Services.WaehrungsHelper
       // The currency coded PKT is never returned, nor are currencies used by neither accounts nor
       // securities.
       return includeHauswaehrung
-        ? Waehrungen.Where(w => w.Kuerzel != "PKT" && verwendeteWaehrungsKuerzel.Contains(w.Kuerzel))
-        : Waehrungen.Where(w => w.HausWaehrung != true && w.Kuerzel != "PKT" && verwendeteWaehrungsKuerzel.Contains(w.Kuerzel));
+        ? Waehrungen.Where(w => w.Kuerzel != DalraNexKonstanten.PUNKTEKONTO_KUERZEL && verwendeteWaehrungsKuerzel.Contains(w.Kuerzel))
+        : Waehrungen.Where(w => w.HausWaehrung != true && w.Kuerzel != DalraNexKonstanten.PUNKTEKONTO_KUERZEL && verwendeteWaehrungsKuerzel.Contains(w.Kuerzel));
     }
 
     public virtual IEnumerable<Konto> GetKonten()
@@ -348,7 +348,7 @@ namespace Rendazo.DalraNex.Services.WaehrungsHelper
     private IEnumerable<Waehrung> GetAllCurrencies()
     {
       // The home currency and PKT are excluded, since neither is fetched.
-      return Waehrungen.Where(w => w.HausWaehrung != true && w.Kuerzel != "PKT");
+      return Waehrungen.Where(w => w.HausWaehrung != true && w.Kuerzel != DalraNexKonstanten.PUNKTEKONTO_KUERZEL);
     }
 
     public void ChangeHauswaehrung(Waehrung basiswaehrung)
@@ -394,7 +394,7 @@ namespace Rendazo.DalraNex.Services.WaehrungsHelper
     public IEnumerable<WaehrungKur> Kurse(Waehrung waehrung)
     {
       // The earliest possible DateTime is passed as the limit day.
-      return Kurse(waehrung, new DateTime(1, 1, 1));
+      return Kurse(waehrung, DateTime.MinValue);
     }
 
     public IEnumerable<WaehrungKur> Kurse(Waehrung waehrung, DateTime grenztag)
@@ -653,12 +653,11 @@ namespace Rendazo.DalraNex.Services.WaehrungsHelper
     /// </summary>
     private void ResetDevisenKurse()
     {
-      var i = 1;
       foreach (var waehrung in Waehrungen)
       {
         // checkEwu is false here, so euro-zone rates are deleted as well.
         DeleteKurse(Kurse(waehrung), false);
-        waehrung.Kurs = i;
+        waehrung.Kurs = 1;
       }
       InitFromDb();
     }
