@@ -36,7 +36,7 @@ namespace Rendazo.DalraNex.Services.BaseClasses
                 if (value != _isVisible)
                 {
                     _isVisible = value;
-                    OnPropertyChanged(null, "IsVisible");
+                    OnPropertyChanged();
                 }
             }
         }
@@ -49,7 +49,7 @@ namespace Rendazo.DalraNex.Services.BaseClasses
             {
                 // Notifies even when the value is unchanged.
                 _isEnable = value;
-                OnPropertyChanged(null, "IsEnable");
+                OnPropertyChanged();
             }
         }
 
@@ -65,7 +65,7 @@ namespace Rendazo.DalraNex.Services.BaseClasses
                 if (_isExpanded != value)
                 {
                     _isExpanded = value;
-                    OnPropertyChanged(null, "IsExpanded");
+                    OnPropertyChanged();
                 }
             }
         }
@@ -82,7 +82,7 @@ namespace Rendazo.DalraNex.Services.BaseClasses
                 if (value != _displayIndex)
                 {
                     _displayIndex = value;
-                    OnPropertyChanged(null, "DisplayIndex");
+                    OnPropertyChanged();
                 }
             }
         }
@@ -116,7 +116,7 @@ namespace Rendazo.DalraNex.Services.BaseClasses
             set 
             {
                 _displayHeader = value;
-                OnPropertyChanged(null, "DisplayHeader");
+                OnPropertyChanged();
             }
 
         }
@@ -133,9 +133,9 @@ namespace Rendazo.DalraNex.Services.BaseClasses
                 if (_isSelected != value)
                 {
                     _isSelected = value;
-                    OnPropertyChanged(null, "IsSelected");
-                    OnPropertyChanged("VisibleIsSelected", "IsSelected");
-                    OnPropertyChanged("NotVisibleIsSelected", "IsSelected");
+                    OnPropertyChanged();
+                    OnPropertyChanged("VisibleIsSelected");
+                    OnPropertyChanged("NotVisibleIsSelected");
                 }
             }
         }
@@ -168,9 +168,9 @@ namespace Rendazo.DalraNex.Services.BaseClasses
                 {
                     IsFeatureAvailable = value.Any(c => c.IsFeatureAvailable);
                 }
-                OnPropertyChanged(null, "Children");
-                OnPropertyChanged("VisibleChildren", "Children");
-                OnPropertyChanged("NotVisibleChildren", "Children");
+                OnPropertyChanged();
+                OnPropertyChanged("VisibleChildren");
+                OnPropertyChanged("NotVisibleChildren");
             }
         }
 
@@ -213,7 +213,7 @@ namespace Rendazo.DalraNex.Services.BaseClasses
             set
             {
                 _parentItem = value;
-                OnPropertyChanged(null, "ParentItem");
+                OnPropertyChanged();
             }
         }
 
@@ -229,7 +229,7 @@ namespace Rendazo.DalraNex.Services.BaseClasses
             set
             {
                 _isFeatureAvailable = value;
-                OnPropertyChanged(null, "IsFeatureAvailable");
+                OnPropertyChanged();
             }
         }
 

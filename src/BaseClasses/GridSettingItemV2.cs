@@ -135,7 +135,7 @@ namespace Rendazo.DalraNex.Services.BaseClasses
                     _width = value;
                     // The owner is told only after the new value is stored, so PropertiesChanged
                     // always reads the current width.
-                    OnPropertyChanged(null, "Width");
+                    OnPropertyChanged();
                     InformOwner();
                 }
             }
@@ -153,7 +153,7 @@ namespace Rendazo.DalraNex.Services.BaseClasses
                 if (_sortOrder != value)
                 {
                     _sortOrder = value;
-                    OnPropertyChanged(null, "SortOrder");
+                    OnPropertyChanged();
                     InformOwner();
                 }
             }
@@ -171,7 +171,7 @@ namespace Rendazo.DalraNex.Services.BaseClasses
                 if (_sortIndex != value)
                 {
                     _sortIndex = value;
-                    OnPropertyChanged(null, "SortIndex");
+                    OnPropertyChanged();
                     InformOwner();
                 }
             }

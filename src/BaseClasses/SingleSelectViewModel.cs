@@ -24,7 +24,7 @@ namespace Rendazo.DalraNex.Services.BaseClasses
                     _selectedEntity = value;
                     // The property change notification is raised before the hook, so bindings
                     // already show the new value when SelectedEntityChanged runs.
-                    OnPropertyChanged(null, "SelectedEntity");
+                    OnPropertyChanged();
 
                     SelectedEntityChanged(oldValue, _selectedEntity);
                 }
