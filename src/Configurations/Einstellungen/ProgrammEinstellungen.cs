@@ -79,7 +79,7 @@ namespace Rendazo.DalraNex.Services.Configurations.Einstellungen
             set
             {
                 _showOverlay = value;
-                OnPropertyChanged(null, "ShowOverlay");
+                OnPropertyChanged();
             }
         }
 
@@ -332,7 +332,7 @@ namespace Rendazo.DalraNex.Services.Configurations.Einstellungen
                 Config.SetProperty(Config.Scope.Database, "Default", "AuftragsformularWechselOnlineOffline", value);
                 // Raised on the singleton because the property is static. Without it, bound views
                 // keep showing the old value.
-                Instance.OnPropertyChanged(null, "AuftragsformularWechselOnlineOffline");
+                Instance.OnPropertyChanged();
             }
         }
 
@@ -348,7 +348,7 @@ namespace Rendazo.DalraNex.Services.Configurations.Einstellungen
             set
             {
                 Config.SetProperty(Config.Scope.Database, "Default", "AuftragsformularShowMwStNebenBetrag", value);
-                Instance.OnPropertyChanged(null, "AuftragsformularShowMwStNebenBetrag");
+                Instance.OnPropertyChanged();
             }
         }
 
@@ -421,7 +421,7 @@ namespace Rendazo.DalraNex.Services.Configurations.Einstellungen
             set
             {
                 Config.SetProperty(Config.Scope.Database, "Default", "ZellenMitGleichenWertenHervorheben", value);
-                Instance.OnPropertyChanged(null, "ZellenMitGleichenWertenHervorheben");
+                Instance.OnPropertyChanged();
             }
         }
 
@@ -469,7 +469,7 @@ namespace Rendazo.DalraNex.Services.Configurations.Einstellungen
             {
                 Config.SetProperty(Config.Scope.Database, "Default", "KlassischeDatumsansicht", value);
                 ConfigurationProvider.Instance.KlassischeDatumsansicht = value;
-                Instance.OnPropertyChanged(null, "KlassischeDatumsansicht");
+                Instance.OnPropertyChanged();
             }
         }
 
@@ -479,7 +479,7 @@ namespace Rendazo.DalraNex.Services.Configurations.Einstellungen
             set 
             { 
                 Config.SetProperty(Config.Scope.Database, "Default", "ZeitfilterBuchungsdatum", value);
-                Instance.OnPropertyChanged(null, "ZeitfilterBuchungsdatum");
+                Instance.OnPropertyChanged();
             }
         }
 
@@ -513,7 +513,7 @@ namespace Rendazo.DalraNex.Services.Configurations.Einstellungen
             set
             {
                 Config.SetProperty(Config.Scope.Database, "Default", "AuswertungsdatumVerwenden", value);
-                Instance.OnPropertyChanged(null, "AuswertungsdatumVerwenden");
+                Instance.OnPropertyChanged();
             }
         }
         #endregion
@@ -602,7 +602,7 @@ namespace Rendazo.DalraNex.Services.Configurations.Einstellungen
             set
             {
                 Config.SetProperty(Config.Scope.Database, "Default", "BlockHeight", value);
-                Instance.OnPropertyChanged(null, "BlockHeight");
+                Instance.OnPropertyChanged();
             }
         }
 
@@ -619,7 +619,7 @@ namespace Rendazo.DalraNex.Services.Configurations.Einstellungen
             set
             {
                 Config.SetProperty(Config.Scope.Database, "Startseite", "MeineKontenAktualisierenDatumAnzeigen", value);
-                Instance.OnPropertyChanged(null, "UseLastUpdateDate");
+                Instance.OnPropertyChanged();
             }
         }
 
@@ -629,7 +629,7 @@ namespace Rendazo.DalraNex.Services.Configurations.Einstellungen
             set
             {
                 Config.SetProperty(Config.Scope.Database, "Startseite", "AccountFooterAlwaysVisible", value);
-                Instance.OnPropertyChanged(null, "AccountFooterAlwaysVisible");
+                Instance.OnPropertyChanged();
             }
         }
 
@@ -639,7 +639,7 @@ namespace Rendazo.DalraNex.Services.Configurations.Einstellungen
             set
             {
                 Config.SetProperty(Config.Scope.Database, "Startseite", "PendingPaymentsFooterAlwaysVisible", value);
-                Instance.OnPropertyChanged(null, "PendingPaymentsFooterAlwaysVisible");
+                Instance.OnPropertyChanged();
             }
         }
 
@@ -691,7 +691,7 @@ namespace Rendazo.DalraNex.Services.Configurations.Einstellungen
             set
             {
                 Config.SetProperty(Config.Scope.Database, "User", "TimedBackup", value);
-                Instance.OnPropertyChanged(null, "TimedBackup");
+                Instance.OnPropertyChanged();
             }
         }
 
@@ -701,7 +701,7 @@ namespace Rendazo.DalraNex.Services.Configurations.Einstellungen
             set
             {
                 Config.SetProperty(Config.Scope.Database, "User", "TimedBackupMinutes", value);
-                Instance.OnPropertyChanged(null, "TimedBackupMinutes");
+                Instance.OnPropertyChanged();
             }
         }
 
@@ -744,7 +744,7 @@ namespace Rendazo.DalraNex.Services.Configurations.Einstellungen
                 if (SaveLoginDataInDT != value)
                 {
                     Config.SetProperty(Config.Scope.Database, "Security", "SaveLoginDataInDT", value);
-                    Instance.OnPropertyChanged(null, "SaveLoginDataInDT");
+                    Instance.OnPropertyChanged();
                 }
             }
         }
@@ -763,7 +763,7 @@ namespace Rendazo.DalraNex.Services.Configurations.Einstellungen
                 if (SaveDTPassword != value)
                 {
                     Config.SetProperty(Config.Scope.Database, "Security", "SaveDTPassword", value);
-                    Instance.OnPropertyChanged(null, "SaveDTPassword");
+                    Instance.OnPropertyChanged();
                 }
             }
         }
@@ -1079,7 +1079,7 @@ namespace Rendazo.DalraNex.Services.Configurations.Einstellungen
                 if (!value.EqualsWithDelta(0.0))
                 {
                     Config.SetProperty(Config.Scope.Machine, "ShellViewModel", "ScaleFactor", value);
-                    Instance.OnPropertyChanged(null, "ScaleFactor");
+                    Instance.OnPropertyChanged();
                 }
             }
         }
