@@ -42,7 +42,7 @@ namespace Rendazo.DalraNex.Services.Prognose
 			return new AuswertungBuchung
 			              {
 				              Adresse = vorlage.Adresse,
-			                  AdresseID = vorlage.Adresse?.AdresseID ?? null,
+			                  AdresseID = vorlage.Adresse?.AdresseID,
 				              SplittID = 0,
 				              Valuta = datum,
 				              Buchungsdatum = datum,
@@ -53,7 +53,7 @@ namespace Rendazo.DalraNex.Services.Prognose
 				              PrognoseType = PrognoseBuchungType.Dauerauftraege,
 				              Fixkosten = vorlage.Kategorie1?.Fixkosten ?? false,
 				              Konto = konto,
-				              KontoID = konto?.KontoID ?? null,
+				              KontoID = konto?.KontoID,
 				              Betrag = vorlage.Betrag,
 				              BetragHauswaehrung = vorlage.BetragHauswaehrung,
 				              MWSTSatz = vorlage.MWSTSatz,
