@@ -47,13 +47,13 @@ namespace Rendazo.DalraNex.Services.Classes
 		//Methode um die ZuordnungsObjekte zu Serialisieren
 		public string Serialize()
 		{
-			System.Xml.Serialization.XmlSerializer Serializer = new System.Xml.Serialization.XmlSerializer(typeof(PanelSetting));
+			System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(typeof(PanelSetting));
 			StringBuilder stringBuilder = new StringBuilder();
 			// XmlWriter over a StringBuilder writes a UTF-16 XML declaration, which Deserialize
 			// reads back from a string without trouble.
 			using (XmlWriter writer = XmlWriter.Create(stringBuilder))
 			{
-				Serializer.Serialize(writer, this);
+				serializer.Serialize(writer, this);
 			}
 
 			return stringBuilder.ToString();
