@@ -193,8 +193,8 @@ namespace Rendazo.DalraNex.Services.Configurations
                     loop++;
                 }
             }
-            var ThreadId = Thread.CurrentThread.ManagedThreadId;
-            DefaultLogging.LogExceptionMessage($"Die folgende Exception trat in Configuration->LoadConfig->GetUnitOfWork() {loop} mal auf; ThreadId {ThreadId}.");
+            var threadId = Thread.CurrentThread.ManagedThreadId;
+            DefaultLogging.LogExceptionMessage($"Die folgende Exception trat in Configuration->LoadConfig->GetUnitOfWork() {loop} mal auf; ThreadId {threadId}.");
             DefaultLogging.Log(exception);
             throw exception ?? new Exception($"unbekannte Exception beim Zugriff auf DefaultUnitOfWork in Configuration->LoadConfig->GetUnitOfWork()");
         }
